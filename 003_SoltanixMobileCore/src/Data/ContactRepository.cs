@@ -1,0 +1,33 @@
+using System;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Soltanix.Mobile.Core.Models;
+using Soltanix.Mobile.Core.Services;
+using System.Net.Http;
+
+namespace Soltanix.Mobile.Core.Data
+{
+	public class ContactRepository : AbstractRepository, IContactRepository
+	{
+		public ContactRepository (ISettings settings) : base(settings)
+		{
+		}
+
+		public async Task<bool> Post (Contact contactData)
+		{
+			var jsonData = JsonConvert.SerializeObject (contactData);
+
+			var request = await SendRequest ("Contact", HttpMethod.Post, jsonData: jsonData);
+
+			// A failed status throws rather than returning false, so callers only ever see true or
+			// an exception.
+			if (request.IsSuccessStatusCode)
+			{
+				return true;
+			}
+
+			throw new UnauthorizedAccessException (request.ReasonPhrase);
+		}
+	
+	}
+}

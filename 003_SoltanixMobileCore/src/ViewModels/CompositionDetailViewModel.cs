@@ -1,0 +1,173 @@
+using System;
+using System.Net;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.ViewModels;
+using Common.Core.Extensions;
+using Common.Core.Services;
+using Common.Core.Utils;
+using Common.Core.ViewModels;
+using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Models;
+using Soltanix.Mobile.Core.Services;
+
+namespace Soltanix.Mobile.Core.ViewModels
+{
+        /// <summary>
+        /// Detail page for one composition: loads the composition, its author and the author's
+        /// profile, and offers abuse reporting, tag search and a jump to the comments.
+        /// </summary>
+        public class CompositionDetailViewModel : BasePageViewModel
+        {
+                private readonly ICompositionRepository _compositionRepository;
+                private readonly IAbuseRepository _abuseRepository;
+                private bool _scrollToComments;
+                private bool _abuseReported;
+                private int _compositionId;
+                private Items.CompositionViewModel _composition;
+                private Items.UserViewModel _user;
+                private UserProfileViewModel _userProfile;
+
+                public CompositionDetailViewModel(IAnalytics analaytics, ICompositionRepository compositionRepository) : base(analaytics)
+                {
+                        _compositionRepository = compositionRepository;
+                        _abuseRepository = Mvx.Resolve<IAbuseRepository>();
+                }
+
+                public async Task Init(int id, bool scrollToComments)
+                {
+                        ScrollToComments = scrollToComments;
+                        IsLoading = true;
+                        var userRepository = Mvx.Resolve<IUserRepository>();
+                        _compositionId = id;
+                        try
+                        {
+                                var comp = await _compositionRepository.Get(_compositionId);
+                                Composition =
+                                        new Items.CompositionViewModel(Mvx.Resolve<ILikeRepository>(),
+                                                Mvx.Resolve<ICommentRepository>(), userRepository, _compositionRepository, comp);
+                                // The author view model depends on the fetched composition, so it
+                                // can only be built after the Get call succeeds.
+                                User = new Items.UserViewModel(comp.User, userRepository);
+                                UserProfile = new UserProfileViewModel(Analaytics, userRepository,
+                                        Mvx.Resolve<IAccountService>(), Mvx.Resolve<ISettings>());
+                                // Uses the author's id from User, so the profile must be created
+                                // after User is assigned.
+                                await UserProfile.Init(User.Id);
+                        }
+                        catch (UnauthorizedAccessException e)
+                        {
+                                // Only goes to the sign-in page when the handler reports the
+                                // failure as handled; otherwise the page simply stops loading with
+                                // whatever was set before the failure.
+                                if (this.HandleUnauthorizedAccess(e))
+                                {
+                                        ShowViewModel<LoginRegisterViewModel>();
+                                }
+                        }
+                        catch (WebException e)
+                        {
+                                this.HandleWebException(e);
+                        }
+                        // Reached after success and after either handled exception, so the loading
+                        // state always clears; any other exception type skips this line and leaves
+                        // IsLoading true.
+                        IsLoading = false;
+                }
+
+                public bool ScrollToComments
+                {
+                        get { return _scrollToComments; }
+                        set { SetProperty(ref _scrollToComments, value); }
+                }
+
+                public bool AbuseReported
+                {
+                        get { return _abuseReported; }
+                        set { SetProperty(ref _abuseReported, value); }
+                }
+
+                public Items.CompositionViewModel Composition
+                {
+                        get { return _composition; }
+                        set { SetProperty(ref _composition, value); }
+                }
+
+                public Items.UserViewModel User
+                {
+                        get { return _user; }
+                        set { SetProperty(ref _user, value); }
+                }
+
+                public UserProfileViewModel UserProfile
+                {
+                        get { return _userProfile; }
+                        set { SetProperty(ref _userProfile, value); }
+                }
+
+                /// <summary>
+                /// async void because MvxCommand takes a plain Action; exceptions thrown after the
+                /// try block, such as from ShowOk, are not observed by the caller.
+                /// </summary>
+                private async void ReportAbuse()
+                {
+                        var p = new Models.AbuseApiModel
+                        {
+                                CompositionId = _compositionId,
+                        };
+                        Loader.Show();
+                        try
+                        {
+                                await _abuseRepository.Create(p);
+                        }
+                        catch (Exception)
+                        {
+                                // Every failure type is caught here, so the loader is hidden
+                                // before the error dialog and the early return leaves
+                                // AbuseReported false.
+                                Loader.Hide();
+                                await Message.ShowOk(Literal.abuse_report_error,
+                                        Literal.abuse_report_error_message);
+                                return;
+                        }
+                        Loader.Hide();
+                        await Message.ShowOk(Literal.abuse_report, Literal.abuse_report_message);
+                        // Set only after the user dismisses the success dialog, so bindings on it
+                        // change once the report is confirmed.
+                        AbuseReported = true;
+                }
+
+                private void GoToTagSearch(string tag)
+                {
+                        // The anonymous object's property name "tag" becomes the navigation
+                        // parameter name the search page receives.
+                        ShowViewModel<SearchViewModel>(new {tag});
+                }
+
+                public ICommand ReportAbuseCommand
+                {
+                        // A new command instance is created on every get; bindings read it once,
+                        // so this has no shared state.
+                        get { return new MvxCommand(ReportAbuse); }
+                }
+
+                public ICommand GoToTagSearchCommand
+                {
+                        get { return new MvxCommand<string>(t => GoToTagSearch(t)); }
+                }
+
+                public ICommand ScrollToCommentCommand
+                {
+                        get
+                        {
+                                return new MvxCommand(() =>
+                                {
+                                        // Only ever sets the flag to true; nothing here resets it
+                                        // to false after the view has scrolled.
+                                        ScrollToComments = true;
+                                });
+                        }
+                }
+        }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Net;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.ViewModels;
+using Common.Core.Services;
+using Common.Core.ViewModels;
+using FluentValidation;
+using FluentValidation.Results;
+using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Resources;
+using Soltanix.Mobile.Core.Services;
+using Soltanix.Mobile.Core.ViewModels;
+using lorreMex.Soltanix.Mobile.Core;
+using System.Windows.Input;
+
+namespace Soltanix.Mobile.Core.ViewModels
+{
+    public class ForgotPasswordViewModel : BasePageViewModel
+    {
+        private readonly IAuthenticationRepository _authenticationRepository;
+        private readonly ISettings _settings;
+
+        public ForgotPasswordViewModel(
+            IAnalytics analaytics,
+            IAuthenticationRepository authenticationRepository,
+            ISettings settings)
+            : base(analaytics)
+        {
+            // The validator comes from the MvvmCross container, so it must be registered before
+            // this view model is built, or Resolve throws.
+            Validator = Mvx.Resolve<IValidator<ForgotPasswordViewModel>>();
+
+            _authenticationRepository = authenticationRepository;
+            _settings = settings;
+        }
+
+        public void Init()
+        {
+            Analaytics.TrackPageView(this);
+        }
+
+        #region Observables
+
+        private String _email;
+
+        public String Email
+        {
+            get { return _email; }
+            set { SetProperty(ref _email, value); }
+        }
+
+        private bool _wasSent;
+
+        public bool WasSent
+        {
+            get { return _wasSent; }
+            set { SetProperty(ref _wasSent, value); }
+        }
+
+        #endregion
+
+        #region Commands
+
+        /// <summary>
+        /// async void, so exceptions other than the two caught ones escape to the synchronization
+        /// context. A caught exception leaves result false, which means the unknown-email error is
+        /// also added.
+        /// </summary>
+        private async void Send()
+        {
+            if (this.Validate())
+            {
+                IsLoading = true;
+
+                var result = false;
+
+                try
+                {
+                    result = await _authenticationRepository.PasswordLost(Email);
+                }
+                catch (UnauthorizedAccessException ex)
+                {
+                    if (this.HandleUnauthorizedAccess(ex))
+                        ShowViewModel<LoginRegisterViewModel>();
+                }
+                catch (WebException ex)
+                {
+                    this.HandleWebException(ex);
+                }
+
+                // This is reached only after success or one of the two handled exceptions. Any
+                // other exception leaves IsLoading true.
+                IsLoading = false;
+
+                if (!result)
+                {
+                    ValidationResult.Errors.Add(new ValidationFailure("Email", CoreResources.ForgotPasswordViewModel_UnknownEmail));
+                    RaisePropertyChanged(() => ValidationResult);
+                }
+
+                WasSent = result;
+            }
+
+            // Runs even when validation fails, so whatever was typed is saved as the stored email.
+            _settings.Email = Email;
+        }
+
+        protected override void NavigateBack(Object sender)
+        {
+            ShowViewModel<LoginRegisterViewModel>();
+        }
+
+        public ICommand SendCommand
+        {
+            // Each read creates a new command instance.
+            get { return new MvxCommand(Send); }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Cirrious.CrossCore;
+using Common.Core.ViewModels;
+using Cirrious.MvvmCross.ViewModels;
+using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Enumerations;
+using Soltanix.Mobile.Core.Models;
+using Soltanix.Mobile.Core.Resources;
+using Soltanix.Mobile.Core.Services;
+using Soltanix.Mobile.Core.ViewModels.Items;
+
+namespace Soltanix.Mobile.Core.ViewModels.Mediathek
+{
+    #region Uploads
+
+    /// <summary>
+    /// The user's own uploads offer every portal media type except speech.
+    /// </summary>
+    public class UploadsViewModel : BaseMediathekViewModel
+    {
+        private readonly IMediathekRepository _mediathekRepository;
+
+        public UploadsViewModel(IMediathekRepository mediathekRepository)
+            : base()
+        {
+            this._mediathekRepository = mediathekRepository;
+            this.SupportedMediaTypes = new List<MediaType> { MediaType.Video, MediaType.Picture, MediaType.Music, MediaType.Sound };
+            this.Caption = CoreResources.MediathekSource_Uploads;
+            this.MediaPool = MediaPool.Private;
+            // Going through the property setter, with DataLoaded still false, starts an unawaited
+            // LoadData from the constructor.
+            this.ActiveMediaType = this.SupportedMediaTypes.First();
+        }
+
+        public override async Task LoadData()
+        {
+            // At the root the filter value is the literal string "null". Inside a folder it is
+            // that folder's Uid.
+            var filter = this._activeFolderItem == null
+                ? ("rootitemuid", "null")
+                : ("rootitemuid", this._activeFolderItem.Uid);
+            var result = await this._mediathekRepository.FetchData(filter);
+
+            // Results are appended to ContentItems, so a second load adds to the items already
+            // present.
+            foreach (var i in result)
+            {
+                this.ContentItems.Add(i);
+            }
+        }
+    }
+
+    #endregion Uploads
+}

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Cirrious.CrossCore;
+using Cirrious.CrossCore.Localization;
+using Cirrious.MvvmCross.ViewModels;
+using Common.Core.Extensions;
+using Common.Core.Services;
+using Common.Core.ViewModels;
+using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Models;
+using Soltanix.Mobile.Core.ViewModels.Items;
+using Soltanix.Mobile.Core.ViewModels.Settings;
+using Task = System.Threading.Tasks.Task;
+
+namespace Soltanix.Mobile.Core.ViewModels
+{
+    /// <summary>
+    /// Search page; compositions and users share one term, and only the composition list is added
+    /// as a tab.
+    /// </summary>
+    public class SearchViewModel : ShBasePageViewModel, IMvxAndroidTabbedView
+    {
+        private readonly ISearchRepository _searchRepository;
+        private readonly IUserRepository _userRepository;
+        private readonly ILikeRepository _likeRepository;
+        private readonly ICommentRepository _commentRepository;
+        private string _searchTerm;
+        private bool _compositionSearchResultWasEmpty;
+        private bool _userSearchResultWasEmpty;
+        private bool _santaVisible;
+
+        public SearchViewModel(IAnalytics analytics, ISearchRepository searchRepository) : base(analytics)
+        {
+            _searchRepository = searchRepository;
+            _userRepository = Mvx.Resolve<IUserRepository>();
+            _likeRepository = Mvx.Resolve<ILikeRepository>();
+            _commentRepository = Mvx.Resolve<ICommentRepository>();
+            UserResult = new ObservableCollection<UserViewModel>();
+            CompositonResult = new ObservableCollection<CompositionViewModel>();
+            // The list view models receive the same collections, so filling CompositonResult or
+            // UserResult updates them directly.
+            CompositionsViewModel = new CompositionListViewModel(analytics, CompositonResult);
+            UserListViewModel = new UserListViewModel(analytics, UserResult);
+
+            //Tabs
+            TabViewModels = new List<BaseViewModel>();
+            TabViewModels.Add(CompositionsViewModel);
+        }
+
+        public async Task Init(string searchTerm)
+        {
+            SearchTerm = searchTerm;
+            await LoadData();
+            Analaytics.TrackPageView(this);
+        }
+
+        public override async Task LoadData()
+        {
+
+            // The result is not copied into CompositonResult or UserResult, and neither empty flag
+            // is set here.
+            var searchResult = await _searchRepository.Search(SearchTerm);
+            
+
+        }
+
+        public string SearchTerm
+        {
+            get { return _searchTerm; }
+            set
+            {
+                // Skipping an unchanged term avoids a redundant notification and a repeated
+                // easter-egg check.
+                if (_searchTerm == value) return;
+                _searchTerm = value;
+                RaisePropertyChanged(() => SearchTerm);
+
+                //Hidden function
+                if(_searchTerm.ToLower() == "santa is coming to town")
+                {
+                    // Nothing here sets SantaVisible back to false, so once shown it stays shown
+                    // for this view model.
+                    SantaVisible = true;
+                }
+            }
+        }
+
+        public ObservableCollection<UserViewModel> UserResult { get; private set; }
+
+        public ObservableCollection<CompositionViewModel> CompositonResult { get; private set; }
+
+        public List<BaseViewModel> TabViewModels { get; private set; }
+
+        public CompositionListViewModel CompositionsViewModel { get; private set; }
+
+        public UserListViewModel UserListViewModel { get; private set; }
+
+        public bool CompositionSearchResultWasEmpty
+        {
+            get { return _compositionSearchResultWasEmpty; }
+            private set
+            {
+                _compositionSearchResultWasEmpty = value;
+                RaisePropertyChanged(() => CompositionSearchResultWasEmpty);
+            }
+        }
+
+        public bool UserSearchResultWasEmpty
+        {
+            get { return _userSearchResultWasEmpty; }
+            private set
+            {
+                _userSearchResultWasEmpty = value;
+                RaisePropertyChanged(() => UserSearchResultWasEmpty);
+            }
+        }
+
+        public bool SantaVisible    
+        {
+            get { return _santaVisible; }
+            set { SetProperty(ref _santaVisible, value, () => SantaVisible, null); }
+        }
+
+        public ICommand SearchCommand
+        {
+            // A new command is built on every read, so bindings re-reading it get a fresh instance
+            // each time.
+            get { return new MvxCommand(Search); }
+        }
+
+        /// <summary>
+        /// async void, so exceptions from LoadData are not returned to the command and the caller
+        /// cannot await completion.
+        /// </summary>
+        private async void Search()
+        {
+            await LoadData();
+        }
+
+        public ICommand ClearSearchCommand
+        {
+            get { return new MvxCommand(() =>
+            {
+                // An empty term gives false on the easter-egg check, so SantaVisible keeps its
+                // current value.
+                SearchTerm = string.Empty;
+                // SearchTerm's setter already raised this unless the term was already empty, in
+                // which case this is the only notification.
+                RaisePropertyChanged(() => SearchTerm);
+            }); }
+        }
+    }
+}

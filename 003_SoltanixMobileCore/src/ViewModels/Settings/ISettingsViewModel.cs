@@ -1,0 +1,10 @@
+namespace Soltanix.Mobile.Core.ViewModels.Settings
+{
+    /// <summary>
+    /// Settings screen view model exposing its title.
+    /// </summary>
+    public interface ISettingsViewModel
+    {
+        string Caption { get; }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Text;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Util;
+using Android.Widget;
+
+namespace Soltanix.Mobile.Droid.Controls
+{
+    [Android.Runtime.Register("soltanix.mobile.droid.controls.customButton")]
+    public class CustomButton : Button
+    {
+        private const string Tag = "CustomButton";
+
+        protected CustomButton(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public CustomButton(Context context) : this(context, null)
+        {
+        }
+
+        public CustomButton(Context context, IAttributeSet attrs) : this(context, attrs, 0)
+        {
+        }
+
+        /// <summary>
+        /// Reads the customFont attribute from the layout and applies it; the typed array is
+        /// recycled afterwards as Android requires.
+        /// </summary>
+        public CustomButton(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+        {
+            TypedArray array = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomFonts);
+            string asset = array.GetString(Resource.Styleable.CustomFonts_customFont);
+            SetCustomFont(asset);
+            array.Recycle();
+        }
+
+        /// <summary>
+        /// Loads a typeface from the app assets; on failure the error is logged and the current
+        /// typeface stays in place.
+        /// </summary>
+        public void SetCustomFont(string asset)
+        {
+            Typeface tf = null;
+            try
+            {
+                tf = Typeface.CreateFromAsset(this.Context.Assets, asset);
+            }
+            catch (Exception e)
+            {
+                Android.Util.Log.Error(Tag, string.Format("Could not get Typeface: {0} Error: {1}", asset, e));
+                return;
+            }
+
+            if (tf == null)
+                return;
+
+            // The existing style, bold or italic, is carried over to the new typeface, with 0 as
+            // the normal style when none is set.
+            TypefaceStyle tfStyle = 0;
+            if (Typeface != null)
+                tfStyle = this.Typeface.Style;
+
+            SetTypeface(tf, tfStyle);
+        }
+    }
+}
