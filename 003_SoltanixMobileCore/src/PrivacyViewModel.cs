@@ -49,7 +49,7 @@ namespace Soltanix.Mobile.Core
 
         public async Task LoadData()
         {
-            HtmlContent = await _staticContentRepository.GetPrivacy();
+            HtmlContent = await _staticContentRepository.GetPrivacyStatement();
         }
 
         public string Caption
@@ -67,11 +67,7 @@ namespace Soltanix.Mobile.Core
         /// </summary>
         private async void SendMail()
         {
-            var mailHelper = Mvx.Resolve<IMailHelper>();
-
-            bool key = await mailHelper.SendAsync
-                ("Vote-If Privacy",
-                    "For enquires contact the Vote-If admin");
+            bool key = await _staticContentRepository.MailPrivacyStatement();
 
             // A false result means no mail could be composed, so the user is told instead.
             if (key == false)

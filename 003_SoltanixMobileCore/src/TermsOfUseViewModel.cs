@@ -49,7 +49,7 @@ namespace Soltanix.Mobile.Core
 
         public async Task LoadData()
         {
-            HtmlContent = await _staticContentRepository.GetTermsOfUse();
+            HtmlContent = await _staticContentRepository.GetTerms();
         }
 
         public string Caption
@@ -68,11 +68,7 @@ namespace Soltanix.Mobile.Core
         /// </summary>
         private async void SendMail()
         {
-            var mailHelper = Mvx.Resolve<IMailHelper>();
-
-            bool key = await mailHelper.SendAsync
-                ("Vote-If Terms of Use",
-                    "For legal enquires contact the Vote-If admin");
+            bool key = await _staticContentRepository.MailTermsOfService();
 
             // A false result means no mail could be composed, so the user gets an alert instead of
             // silence.

@@ -1,7 +1,6 @@
 using Common.Core;
 using Common.Core.Ads;
 using Common.Core.Services;
-using Common.Core.Services.Localization;
 using Common.Core.Utils;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Converters;

@@ -17,7 +17,7 @@ namespace Soltanix.Mobile.Core.Data
 
         public static string BaseUrl = "https://www.app.example/api/v2/";
         private readonly bool Verbose;
-        public readonly int VideoUploadTimeoutMinutes = 10;
+        public const int VideoUploadTimeoutMinutes = 10;
 
         /// <summary>
         /// Trace is resolved from the container, so IMvxTrace must be registered before any

@@ -17,7 +17,7 @@ namespace Soltanix.Mobile.Core.Data
 		{
 			var jsonData = JsonConvert.SerializeObject (contactData);
 
-			var request = await SendRequest ("Contact", HttpMethod.Post, jsonData: jsonData);
+			var request = await SendRequest ("Contact", HttpMethod.Post, data: jsonData);
 
 			// A failed status throws rather than returning false, so callers only ever see true or
 			// an exception.

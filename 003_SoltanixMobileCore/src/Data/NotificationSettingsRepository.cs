@@ -5,8 +5,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Soltanix.Mobile.Core.Enumerations;
 using Soltanix.Mobile.Core.Models;
-using Soltanix.Mobile.Core.RestClient;
-using Soltanix.Mobile.Core.RestClient.Requests;
 using Soltanix.Mobile.Core.Services;
 
 namespace Soltanix.Mobile.Core.Data

@@ -230,10 +230,10 @@ namespace Soltanix.Mobile.Core.Data
                         // digits with no hyphens.
                         SplitUpload upload = new SplitUpload()
                         {
-                            Guid = Guid.NewGuid().ToString("N").ToLower(),
+                            Token = Guid.NewGuid().ToString("N").ToLower(),
                             MediaType = mediaType,
-                            OriginalFileName = originalFileName,
-                            VideoFilter = videoFilter
+                            OriginalFilename = originalFileName,
+                            VideoFilterType = videoFilter
                         };
 
                         // Step 1: Upload chunks
@@ -267,7 +267,7 @@ namespace Soltanix.Mobile.Core.Data
                                 var tuploadStatus = uploadStatusList[part - 1];
                                 // All chunks are started without awaiting, so every part is in
                                 // flight at once and each may run its own retries in parallel.
-                                listParts.Add(this.UploadChunk(upload.Guid, chunk, part, cancellationToken)
+                                listParts.Add(this.UploadChunk(upload.Token, chunk, part, cancellationToken)
                                     .ContinueWith(t =>
                                     {
                                         // UploadChunk catches every exception and returns false,
@@ -297,7 +297,7 @@ namespace Soltanix.Mobile.Core.Data
                         }
 
                         // Step 2. Finish Upload
-                        var response = await this.PostMultiform<SplitUpload>("SplitUpload", upload, cancellationToken);
+                        var response = await this.SendRequest("SplitUpload", HttpMethod.Post, JsonConvert.SerializeObject(upload));
                         string json = await response.Content.ReadAsStringAsync();
 
                         if (response.IsSuccessStatusCode)

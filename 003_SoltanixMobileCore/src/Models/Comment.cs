@@ -10,6 +10,8 @@ namespace Soltanix.Mobile.Core.Models
 
 		}
 
+		public int? ParentId { get; set; }
+
 		public User User { get; set; }
 
 		public Composition Composition { get; set; }

@@ -14,5 +14,7 @@ namespace Soltanix.Mobile.Core.Models
         public int LikeCount { get; set; }
 
         public IList<User> Likes { get; set; }
+
+        public User User { get; set; }
     }
 }

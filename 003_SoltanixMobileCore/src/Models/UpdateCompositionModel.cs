@@ -3,7 +3,6 @@ namespace Soltanix.Mobile.Core.Models
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
-    using Soltanix.Mobile.Core.Builders;
     using Soltanix.Mobile.Core.Enumerations;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Soltanix.Mobile.Core.Builders;
 
 namespace Soltanix.Mobile.Core.Models
 {

@@ -5,7 +5,6 @@ namespace Soltanix.Mobile.Core.Models
     using Common.Core.Services;
     using Newtonsoft.Json;
     using Soltanix.Mobile.Core.Enumerations;
-    using Soltanix.Mobile.Core.Extensions;
     using Soltanix.Mobile.Core.Services;
 
     /// <summary>

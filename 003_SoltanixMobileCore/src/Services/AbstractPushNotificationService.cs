@@ -2,7 +2,6 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.ViewModels;
 using Common.Core.Services;
-using Soltanix.Mobile.Core.Messages;
 using Soltanix.Mobile.Core.ViewModels;
 using System.Threading.Tasks;
 

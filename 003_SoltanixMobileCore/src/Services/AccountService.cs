@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Cirrious.CrossCore;
-using Common.Core.Extensions;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Models;
 using Task = System.Threading.Tasks.Task;

@@ -8,11 +8,11 @@ using Cirrious.CrossCore;
 using Cirrious.CrossCore.Platform;
 using Cirrious.MvvmCross.Plugins.File;
 using Cirrious.MvvmCross.Plugins.Messenger;
+using Common.Core.Messenger;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Enumerations;
 using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Resources;
-using Soltanix.Mobile.Core.Utilities;
 using Soltanix.Mobile.Core.ViewModels.Items;
 
 namespace Soltanix.Mobile.Core.Services
@@ -799,7 +799,7 @@ namespace Soltanix.Mobile.Core.Services
 				var sceneComposition = videoElementsEnumerator.MoveNext() ? videoElementsEnumerator.Current : null;
 				// Each scene gets its own timeout source. It is replaced only after a
 				// cancellation, so a source that is still unused carries over to the next pass.
-				CancellationTokenSource sceneCancellationTokenSource = new CancellationTokenSource (new TimeSpan ((uint) Resources.Composition.UploadTimeout));
+				CancellationTokenSource sceneCancellationTokenSource = new CancellationTokenSource (TimeSpan.FromMinutes (AbstractRepository.VideoUploadTimeoutMinutes));
 
 				// Each pass registers the source and walks the remaining files. A successful
 				// upload removes its file from videoFiles, which the caller sees as well.
@@ -828,8 +828,8 @@ namespace Soltanix.Mobile.Core.Services
 						{
 							if (muteAudioTracksOfVideos) sceneComposition.Volume = 0;
 							// Set image width and height
-							sceneComposition.ImageWidth = result.Width;
-							sceneComposition.ImageHeight = result.Height;
+							sceneComposition.ImageWidth = result.MaxWidth;
+							sceneComposition.ImageHeight = result.MaxHeight;
 							// The element's own layer is passed, so no free-slot search is done
 							// and its StartTime is kept.
 							bool success = await AddElement (templateTrackCompositionComposition, sceneComposition, sceneComposition.Layer);
@@ -847,7 +847,7 @@ namespace Soltanix.Mobile.Core.Services
 					}
 					if (sceneCancellationTokenSource.IsCancellationRequested)
 					{
-						sceneCancellationTokenSource = new CancellationTokenSource (new TimeSpan ((uint) Resources.Composition.UploadTimeout));
+						sceneCancellationTokenSource = new CancellationTokenSource (TimeSpan.FromMinutes (AbstractRepository.VideoUploadTimeoutMinutes));
 					}
 				}
 
@@ -862,62 +862,30 @@ namespace Soltanix.Mobile.Core.Services
 			#endregion
 
             // send composition to backend
-			var updateApiModel = new UpdateTrackCompositionApiModel(templateTrackCompositionComposition);
-            var composition = await _compositionRepository.UpdateComposition(updateApiModel);
+			var updateApiModel = new UpdateTrackCompositionApiModel
+			{
+				Title = templateTrackCompositionComposition.Title,
+				Description = templateTrackCompositionComposition.Description,
+				Privacy = templateTrackCompositionComposition.Privacy.ToString(),
+				TemplateId = templateTrackCompositionComposition.TemplateId,
+				Tracks = templateTrackCompositionComposition.GetApiTrackModels()
+			};
+            var composition = await _compositionRepository.PostTrackComposition(updateApiModel);
 
             // update to message backend
             if (shareModel != null)
             {
-                // Sharing reads CurrentComposition, so it must happen before CurrentComposition is
-                // cleared below.
-                await _shareRepository.Share(CurrentComposition.Title, CurrentComposition.Id, shareModel);
+                // The share names the composition the backend has just stored.
+                shareModel.Id = composition.Id;
+                await _shareRepository.Post(shareModel);
             }
 
             // Delete CurrentComposition if video file and image uploads are complete
             CurrentComposition = null;
 
-			// The library is updated only for logged-in users, for compositions not already in the
-			// Mediathek pool, and for anonymous users still below their video limit.
-			if (AccountService.UserIsLoggedIn && MediaPool.Mediathek != composition.MediaPool &&
-				!(AccountService.IsLoggedInAnonymously && (_settings.AnonymousMaximumVideosPerAccount <= _settings.AnonymousNumberOfVideos)))
-			{
-				await _mediathekRepository.UpdateMediathekItem (composition);
+			_messenger.Publish (new ToastMessage (this, ToastMessageType.Success, CoreResources.UploadFinishedMediathek));
 
-				// Post-increment, so the value before counting this video is used. With an
-				// interval of 5, offsets 0, 5, 10 and so on trigger a full video refresh.
-				var compositionTask = AccountService.VideosOffset++;
-
-				if (!_settings.UseOptimizedMediathek || (0 == (compositionTask % _settings.MediathekUpdateInterval)))
-				{
-					await _accountService.UpdateVideos (false);
-				}
-
-				if (AccountService.IsLoggedInAnonymously)
-				{
-					_settings.AnonymousNumberOfVideos = _settings.AnonymousNumberOfVideos + 1;
-					// The account is deleted only once, because the dialog flag is set right
-					// after.
-					if ((_settings.AnonymousMaximumVideosPerAccount <= _settings.AnonymousNumberOfVideos)
-						&& !_settings.DialogAnonymousMaximumVideosPerAccountShown)
-					{
-						await AccountService.LogoutAndDeleteAccount ();
-						_settings.DialogAnonymousMaximumVideosPerAccountShown = true;
-					}
-				}
-				
-				await Task.Delay (0); // Necessary to handle status bar updates from non UI thread
-				_messenger.Publish (new StatusBarStateChangedMessage(this, VisibilityState.FadeOut));
-				await Task.Delay (_settings.SuccessMessageTimeout);
-				string message = _settings.VideoSuccessfulShared;
-				if (composition.MediaPool == MediaPool.BuildSceneInstagram)
-				{
-					message = _settings.VideoSuccessfulSharedInstagram;
-				}
-				await Task.Delay (0); // Necessary to handle status bar updates from non UI thread
-				_messenger.Publish (new StatusBarStateChangedMessage(this, VisibilityState.FadeOut, message, MessagesTextResources.HideMessage, HideLabelVisible.FadeOutInAfterDelay));
-			}
-
-            return new TrackCompositionViewModel(composition, this);
+            return new TrackCompositionViewModel(await _compositionRepository.GetTrackComposition(composition.Id), this);
         }
 
         #endregion

@@ -14,7 +14,6 @@ using FluentValidation;
 using FluentValidation.Results;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Enumerations;
-using Soltanix.Mobile.Core.Messages;
 using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Resources;
 using Soltanix.Mobile.Core.Services;

@@ -4,12 +4,13 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
-using Common.Core.Extensions;
 using Common.Core.Services;
 using Common.Core.Utils;
 using Common.Core.ViewModels;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Models;
+using Soltanix.Mobile.Core.Resources;
+using Chance.MvvmCross.Plugins.UserInteraction;
 using Soltanix.Mobile.Core.Services;
 
 namespace Soltanix.Mobile.Core.ViewModels
@@ -46,7 +47,7 @@ namespace Soltanix.Mobile.Core.ViewModels
                                 var comp = await _compositionRepository.Get(_compositionId);
                                 Composition =
                                         new Items.CompositionViewModel(Mvx.Resolve<ILikeRepository>(),
-                                                Mvx.Resolve<ICommentRepository>(), userRepository, _compositionRepository, comp);
+                                                Mvx.Resolve<ICommentRepository>(), userRepository, _compositionRepository, comp, this);
                                 // The author view model depends on the fetched composition, so it
                                 // can only be built after the Get call succeeds.
                                 User = new Items.UserViewModel(comp.User, userRepository);
@@ -108,31 +109,30 @@ namespace Soltanix.Mobile.Core.ViewModels
 
                 /// <summary>
                 /// async void because MvxCommand takes a plain Action; exceptions thrown after the
-                /// try block, such as from ShowOk, are not observed by the caller.
+                /// try block, such as from AlertAsync, are not observed by the caller.
                 /// </summary>
                 private async void ReportAbuse()
                 {
                         var p = new Models.AbuseApiModel
                         {
-                                CompositionId = _compositionId,
+                                ContentItemId = _compositionId,
                         };
-                        Loader.Show();
+                        IsLoading = true;
                         try
                         {
-                                await _abuseRepository.Create(p);
+                                await _abuseRepository.Post(p);
                         }
                         catch (Exception)
                         {
-                                // Every failure type is caught here, so the loader is hidden
-                                // before the error dialog and the early return leaves
-                                // AbuseReported false.
-                                Loader.Hide();
-                                await Message.ShowOk(Literal.abuse_report_error,
-                                        Literal.abuse_report_error_message);
+                                // Every failure type is caught here, so loading ends before the
+                                // error dialog and the early return leaves AbuseReported false.
+                                IsLoading = false;
+                                await Mvx.Resolve<IUserInteraction>().AlertAsync(CoreResources.AbuseReportErrorMessage,
+                                        CoreResources.AbuseReportError);
                                 return;
                         }
-                        Loader.Hide();
-                        await Message.ShowOk(Literal.abuse_report, Literal.abuse_report_message);
+                        IsLoading = false;
+                        await Mvx.Resolve<IUserInteraction>().AlertAsync(CoreResources.AbuseReportMessage, CoreResources.AbuseReport);
                         // Set only after the user dismisses the success dialog, so bindings on it
                         // change once the report is confirmed.
                         AbuseReported = true;

@@ -7,7 +7,6 @@ using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.ViewModels;
 using Common.Core.Messenger;
 using Common.Core.Services;
-using Soltanix.Mobile.Core.Messenger;
 using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Resources;
 using Soltanix.Mobile.Core.Services;

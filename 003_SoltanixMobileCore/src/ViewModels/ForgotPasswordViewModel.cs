@@ -10,7 +10,6 @@ using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Resources;
 using Soltanix.Mobile.Core.Services;
 using Soltanix.Mobile.Core.ViewModels;
-using lorreMex.Soltanix.Mobile.Core;
 using System.Windows.Input;
 
 namespace Soltanix.Mobile.Core.ViewModels

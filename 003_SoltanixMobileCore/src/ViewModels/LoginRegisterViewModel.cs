@@ -5,7 +5,6 @@ using System.Net;
 using System.Windows.Input;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
-using Common.Core.Extensions;
 using Common.Core.Services;
 using Common.Core.Services.OAuth;
 using Common.Core.ViewModels;

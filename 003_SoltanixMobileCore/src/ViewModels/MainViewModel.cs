@@ -7,15 +7,14 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Exceptions;
+using Cirrious.CrossCore.Platform;
 using Cirrious.MvvmCross.Plugins.File;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.ViewModels;
 using Common.Core.Services;
 using Common.Core.Services.OAuth;
 using Soltanix.Mobile.Core.Data;
-using Soltanix.Mobile.Core.Exceptions;
 using Soltanix.Mobile.Core.Models;
-using Soltanix.Mobile.Core.Models.Notifications;
 using Soltanix.Mobile.Core.Resources;
 using Soltanix.Mobile.Core.Services;
 using Soltanix.Mobile.Core.Services.RateMyApp;
@@ -127,7 +126,8 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         public async Task LoadAccount()
         {
-            var memberships = await _accountService.GetOAuthMembershipsData(true);
+            await _accountService.Load();
+            var memberships = _accountService.Account.OAuthMemberships;
             List<User> friends = null;
             // Friends are only fetched for Facebook memberships; without one, FbFriends stays null
             // and GotFbFriends is false.
@@ -140,13 +140,13 @@ namespace Soltanix.Mobile.Core.ViewModels
                 // prompt.
                 try
                 {
-                    friends = await _fbFriendsRepository.GetFacebookFriends(facebookm.OAuthMembershipId);
+                    friends = await _fbFriendsRepository.Get();
                 }
-                catch (UserNotLoggedInException) { }
+                catch (UnauthorizedAccessException) { }
                 catch (HttpRequestException) { }
                 catch (Exception e)
                 {
-                    Log.Trace(e);
+                    Mvx.Resolve<IMvxTrace>().Trace(MvxTraceLevel.Warning, GetType().Name, e.Message);
                 }
                 // FbFriends is only replaced when the fetch returned a list; an empty list still
                 // yields an empty collection.
@@ -159,7 +159,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             await base.LoadData();
 
-            await Mvx.Resolve<IRateMyAppService>().Init();
+            await Mvx.Resolve<IRateMyAppService>().CheckForRating();
         }
 
 	    public async Task Init()

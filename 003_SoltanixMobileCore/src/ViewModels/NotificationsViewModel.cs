@@ -36,7 +36,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         public async Task Init()
         {
             await LoadData();
-            Analaytics.TrackPageView(typeof (NotificationsViewModel));
+            Analaytics.TrackPageView(this);
         }
 
 

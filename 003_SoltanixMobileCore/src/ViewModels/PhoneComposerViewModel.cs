@@ -463,6 +463,12 @@ namespace Soltanix.Mobile.Core.ViewModels
 			}
 		}
 
+		private async Task GenerateSpeechItem(bool isTemporary = true)
+		{
+			var request = new TtsRequest { Text = SpeechText, SelectedVoice = SpeechVoiceType, Pitch = VoicePitch, Rate = VoiceRate, IsTemporary = isTemporary };
+			SpeechItem = await TtsViewModel.GenerateSpeechItem(_ttsRepository, request);
+		}
+
 		private void ToggleSpeechModal()
 		{
 			SoundSelectorVisible = false;

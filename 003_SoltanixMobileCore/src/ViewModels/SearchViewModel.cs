@@ -4,9 +4,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Cirrious.CrossCore;
-using Cirrious.CrossCore.Localization;
 using Cirrious.MvvmCross.ViewModels;
-using Common.Core.Extensions;
 using Common.Core.Services;
 using Common.Core.ViewModels;
 using Soltanix.Mobile.Core.Data;
@@ -62,7 +60,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
             // The result is not copied into CompositonResult or UserResult, and neither empty flag
             // is set here.
-            var searchResult = await _searchRepository.Search(SearchTerm);
+            var searchResult = await _searchRepository.Get(SearchTerm);
             
 
         }

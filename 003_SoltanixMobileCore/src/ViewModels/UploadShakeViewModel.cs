@@ -285,7 +285,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         /// </summary>
         public override async Task LoadData()
         {
-            TrackCompositionViewModel = await _composerService.GetTrackComposition();
+            TrackCompositionViewModel = _composerService.CurrentComposition ?? await _composerService.Create();
             RaisePropertyChanged(() => TrackCompositionViewModel);
         }
 

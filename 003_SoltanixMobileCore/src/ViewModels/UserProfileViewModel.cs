@@ -4,19 +4,16 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Resources;
-using Soltanix.Mobile.Core.Utilities;
 using System.Collections.ObjectModel;
 using Soltanix.Mobile.Core.Services;
 using System.Linq;
 using System.Threading.Tasks;
 using Soltanix.Mobile.Core.Models;
-using Soltanix.Mobile.Core.Messages;
 using Soltanix.Mobile.Core.ViewModels.Items;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.CrossCore.Platform;
 using Common.Core.Services;
-using Soltanix.Mobile.Core.Utilities.TinyMessenger;
 
 namespace Soltanix.Mobile.Core.ViewModels
 {
@@ -112,7 +109,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 						}));
 					_compositions = new ObservableCollection<CompositionViewModel> (
 						_profile.CompositionList.Select (c => {
-								return new CompositionViewModel (_likeRepository, _commentRepository, _userRepository, _compositionRepository, c);
+								return new CompositionViewModel (_likeRepository, _commentRepository, _userRepository, _compositionRepository, c, this);
 								}));
 				}
 
@@ -232,12 +229,11 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 		public override async Task LoadData()
 		{
-			Profile = await _userRepository.GetMyProfile();
+			Profile = await _userRepository.GetProfile(_profileId);
 		}
 
 		public async Task Init (int profileId = 0) 
 		{
-			// The id is stored but LoadData always fetches the signed-in user's own profile.
 			_profileId = profileId;
 			await LoadData ();
 			Analaytics.TrackPageView (this);
@@ -271,7 +267,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 				} else {
 					foreach (var composition in compositions) {
 						_compositions.Add (
-							new CompositionViewModel (_likeRepository, _commentRepository, _userRepository, _compositionRepository, composition)
+							new CompositionViewModel (_likeRepository, _commentRepository, _userRepository, _compositionRepository, composition, this)
 						);
 					}
 
@@ -315,7 +311,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 			} else {
 				foreach (var composition in compositions) {
 					_compositions.Add (
-						new CompositionViewModel (_likeRepository, _commentRepository, _userRepository, _compositionRepository, composition)
+						new CompositionViewModel (_likeRepository, _commentRepository, _userRepository, _compositionRepository, composition, this)
 					);
 				}
 

@@ -62,7 +62,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             // A null result leaves TrackComposition and Images as they were; on the first load
             // Images then stays null.
-            TrackCompositionViewModel compositionViewModel = await _compositionService.GetCompositionById(ItemId);
+            TrackCompositionViewModel compositionViewModel = await _compositionService.Copy(ItemId);
 
             if (compositionViewModel != null)
             {

@@ -63,7 +63,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             // A null result from the repository leaves the current Compositions untouched, so an
             // earlier list stays visible instead of being cleared.
-            IList<Composition> list = await _compositionRepository.GetAll();
+            IList<Composition> list = await _compositionRepository.GetTemplates();
 
             if (list != null)
             {

@@ -11,6 +11,8 @@ namespace Common.Core.Services.OAuth
         Flickr = 4,
         Vimeo = 5,
         Instagram = 6,
-        Dropbox = 7
+        Dropbox = 7,
+        LinkedIn = 8,
+        Twitter = 9
     }
 }

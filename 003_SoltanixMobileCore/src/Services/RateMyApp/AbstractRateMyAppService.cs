@@ -7,8 +7,6 @@ using Soltanix.Mobile.Core.Enumerations;
 using Cirrious.CrossCore;
 using Newtonsoft.Json;
 using Soltanix.Mobile.Core.Resources;
-using Soltanix.Mobile.Core.Messages;
-using Cirrious.CrossCore.Localization;
 
 namespace Soltanix.Mobile.Core.Services.RateMyApp
 {

@@ -1,5 +1,4 @@
 using Cirrious.CrossCore;
-using Common.Core.Extensions;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Resources;

@@ -365,7 +365,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             // Acts only when the clip is not yet liked by this user; a second tap does nothing.
             if (!LikedByMe)
             {
-                Like like = await _likeRepository.LikeClip(Item.Id);
+                Like like = await _likeRepository.Post(Item);
                 // The count is raised before the list reload so the captions and the more-likes
                 // button reflect the new like.
                 LikeCount++;
@@ -380,13 +380,12 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         }
 
         /// <summary>
-        /// Asks the repository with 5 as an argument and replaces the shown likes with the users it
-        /// returns.
+        /// Replaces the shown likes with the users the repository returns.
         /// </summary>
         private async void LoadAllLikes()
         {
             LikesLoading = true;
-            List<User> users = await _likeRepository.LikesOfClip(Item.Id, 5);
+            List<User> users = await _likeRepository.Get(Item.Id);
             LikesLoading = false;
             // The list is cleared only after the request returns, so the old entries stay visible
             // while loading.
@@ -401,11 +400,11 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         private async void LoadAllComments()
         {
             CommentsLoading = true;
-            CommentResult commentResult = await _commentRepository.GetComments(Item.Id, 5);
+            CommentResult commentResult = await _commentRepository.Get(Item.Id);
             CommentsLoading = false;
             // Writes to Item directly rather than through CommentCount, so the count's change
             // notifications are not raised here.
-            Item.CommentCount = commentResult.TotalItemCount;
+            Item.CommentCount = commentResult.CommentCount;
             // New comments are appended after the ones already shown; nothing is removed first.
             foreach (var comment in commentResult.Comments)
             {
@@ -415,7 +414,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
         private async void SendComment()
         {
-            CommentResult result = await _commentRepository.CommentClip(CommentText, Item.Id);
+            CommentResult result = await _commentRepository.Post(Item.Id, CommentText);
             // A null result leaves both the list and the typed text unchanged.
             if (result != null)
             {

@@ -31,7 +31,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         public ContentItemViewModel(ContentItem item, IComposerService composerService, ISettings settings) : base(item)
         {
             // Fixed at construction from the item's privacy flag; it also decides CanDelete.
-            MediaPool = item.IsPrivate ? MediaPool.Private : MediaPool.Public;
+            MediaPool = item.IsPrivate ? MediaPool.Private : MediaPool.MediaCenter;
 
             this._composerService = composerService;
             this._settings = settings;

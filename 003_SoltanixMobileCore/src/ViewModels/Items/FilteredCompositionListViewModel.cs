@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Cirrious.MvvmCross.ViewModels;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Enumerations;
-using Soltanix.Mobile.Core.Extensions;
 using System.Collections.ObjectModel;
 using Common.Core.Utils;
 using Soltanix.Mobile.Core.Models;

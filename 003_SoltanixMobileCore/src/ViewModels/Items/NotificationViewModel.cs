@@ -4,13 +4,11 @@ using Cirrious.MvvmCross.ViewModels;
 using Common.Core.Utils;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Enumerations;
-using Soltanix.Mobile.Core.Extensions;
 using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Resources;
 using Soltanix.Mobile.Core.Services;
 using Cirrious.CrossCore;
 using Common.Core.Services;
-using Soltanix.Mobile.Core.ViewModels.Updates;
 
 namespace Soltanix.Mobile.Core.ViewModels.Items
 {

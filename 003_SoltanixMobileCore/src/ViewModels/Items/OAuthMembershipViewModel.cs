@@ -153,11 +153,11 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             }
             // A null model or a failed authentication leaves the item untouched, so IsConnected
             // stays false.
-            if (model != null && model.AuthenticationSucceeded)
+            if (model != null && !string.IsNullOrEmpty(model.Token))
             {
                 try
                 {
-                    var membership = await _authenticationRepository.Connect(Item.Provider, model.AccessToken, model.UserId, model.Secret, model.ExpireTime);
+                    var membership = await _authenticationRepository.Connect(model);
                     if (membership != null)
                     {
                         // Replacing Item only when the repository returns a membership keeps the

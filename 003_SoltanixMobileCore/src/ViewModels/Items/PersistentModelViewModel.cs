@@ -10,7 +10,6 @@ using FluentValidation;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.ViewModels.Items;
-using lorreMex.Soltanix.Mobile.Core;
 using System.Windows.Input;
 
 namespace Soltanix.Mobile.Core.ViewModels.Items

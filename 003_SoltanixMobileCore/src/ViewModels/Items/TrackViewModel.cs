@@ -6,7 +6,6 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Localization;
 using Cirrious.MvvmCross.ViewModels;
 using Common.Core.Data;
-using Common.Core.Messages;
 using Common.Core.ViewModels;
 using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Resources;

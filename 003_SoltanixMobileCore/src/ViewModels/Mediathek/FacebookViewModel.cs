@@ -37,7 +37,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
         {
             // The flag is true only while videos are active. Fetched links are appended to
             // ContentItems, and nothing here clears the collection first.
-            var links = await _facebookService.FetchLinksAsync(this._activeMediaType == MediaType.Video);
+            var links = this._activeMediaType == MediaType.Video
+                ? await _facebookService.GetVideos()
+                : await _facebookService.GetAlbums();
 
             foreach (var i in links)
             {

@@ -37,7 +37,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
         {
             // The flag is true only while pictures are active. Links are appended to ContentItems
             // without clearing it.
-            var links = await _instagramService.FetchLinksAsync(this._activeMediaType == MediaType.Picture);
+            var links = await _instagramService.GetItems(this._activeMediaType);
 
             foreach (var i in links)
             {

@@ -48,12 +48,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
 
         public override async Task LoadData()
         {
-            // At the root the filter value is the literal string "null", not a null reference.
-            // Inside a folder it is that folder's Uid.
-            var filter = this._activeFolderItem == null
-                ? ("rootitemuid", "null")
-                : ("rootitemuid", this._activeFolderItem.Uid);
-            var result = await this._mediathekRepository.FetchData(filter);
+            var result = (await this._mediathekRepository.GetContent(this.MediaPool, this.ActiveMediaType))
+                .Select(c => new ContentItemViewModel(c, Mvx.Resolve<IComposerService>(), Mvx.Resolve<ISettings>()));
 
             foreach (var i in result)
             {

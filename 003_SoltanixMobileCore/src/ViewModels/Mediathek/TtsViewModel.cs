@@ -261,7 +261,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
 
         public async Task LoadData()
         {
-            TtsSetupResult = await _ttsRepository.GetTtsSetup();
+            TtsSetupResult = await _ttsRepository.Get();
         }
 
         #region Service Tts Request
@@ -272,11 +272,19 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
         /// </summary>
         private async Task<CompositionElementViewModel> GenerateSpeechItem(bool isTemporary = true)
         {
-            TtsRequest request = new TtsRequest { Text = this.Text, Voice = this.SelectedVoice.Name, Language = SelectedVoice.Language, Pitch = this.Pitch, Rate = this.Rate };
+            TtsRequest request = new TtsRequest { Text = this.Text, SelectedVoice = this.SelectedVoice.Value, Pitch = this.Pitch, Rate = this.Rate, IsTemporary = isTemporary };
 
-            var itemModel = await _ttsRepository.PostTextToSpeech(request);
+            return await GenerateSpeechItem(_ttsRepository, request);
+        }
 
-            return new CompositionElementViewModel(itemModel, isTemporary);
+        /// <summary>
+        /// Also used by the phone composer for its narration.
+        /// </summary>
+        public static async Task<CompositionElementViewModel> GenerateSpeechItem(ITtsRepository ttsRepository, TtsRequest request)
+        {
+            var itemModel = await ttsRepository.Post(request);
+
+            return new CompositionElementViewModel(itemModel);
         }
         #endregion
 
@@ -285,7 +293,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
         {
             // Regenerates only when there is no item or the text differs from the item title.
             if (SpeechItem == null || SpeechItem.Title != Text)
-                await GenerateSpeechItem(false);
+                SpeechItem = await GenerateSpeechItem(false);
 
             // Toggles, so a second tap stops the preview that the first tap started.
             PlaySpeechItem = !PlaySpeechItem;
@@ -298,7 +306,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
 
             //Just create a new item if the speech changed or hasn't been created yet.
             if (SpeechItem == null || SpeechItem.Title != Text)
-                await GenerateSpeechItem(false);
+                SpeechItem = await GenerateSpeechItem(false);
 
             // - add to composer
             if (SpeechItem != null)

@@ -61,7 +61,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
             {
                 try
                 {
-                    var products = await _inAppPurchase.RequestProduct(new List<string> { Constants.DefaultPremiumInAppProductIdentifier });
+                    var products = await _inAppPurchase.RequestProductData(new List<string> { Constants.DefaultPremiumInAppProductIdentifier });
                     ProductInfo = new ObservableCollection<InAppProduct>(products);
                 }
                 catch

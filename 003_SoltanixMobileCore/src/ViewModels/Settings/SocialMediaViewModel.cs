@@ -1,7 +1,6 @@
 using System;
 using Cirrious.MvvmCross.ViewModels;
 using Soltanix.Mobile.Core.Data;
-using Soltanix.Mobile.Core.Extensions;
 using Soltanix.Mobile.Core.Services;
 using Common.Core.Services;
 using Common.Core.Services.OAuth;
@@ -32,7 +31,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
             _settings = settings;
         }
 
-        public string Caption { get { return Resources.SettingsSocialMedia; } }
+        public string Caption { get { return Resources.CoreResources.SettingsSocialMedia; } }
 
         public async Task Init()
         {

@@ -1,0 +1,22 @@
+using Cirrious.MvvmCross.Plugins.Messenger;
+using Soltanix.Mobile.Core.ViewModels.Items;
+
+namespace Soltanix.Mobile.Core.Events
+{
+    /// <summary>
+    /// Published when a composition was liked; Action names what happened ("like").
+    /// </summary>
+    public class LikeMessage : MvxMessage
+    {
+        public LikeMessage(object sender, string action, CompositionViewModel composition)
+            : base(sender)
+        {
+            Action = action;
+            Composition = composition;
+        }
+
+        public string Action { get; private set; }
+
+        public CompositionViewModel Composition { get; private set; }
+    }
+}

@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using System.Linq;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.ViewModels;
+using Cirrious.MvvmCross.Views;
+using Common.Core.Services;
+using FluentValidation;
+using Soltanix.Mobile.Core;
+using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Enumerations;
+using Soltanix.Mobile.Core.Services;
+using Soltanix.Mobile.Core.ViewModels;
+using Xunit;
+
+namespace Soltanix.Tests
+{
+    /// <summary>The portable core as App joins it, without the Android host.</summary>
+    [Collection("Mvx")]
+    public class CoreStartTests
+    {
+        private class MemorySettings : Soltanix.Mobile.Core.Services.AbstractSettings
+        {
+            private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
+            protected override string GetSetting(string key) { string v; return _values.TryGetValue(key, out v) ? v : null; }
+            protected override void SaveSetting(string key, string value) { _values[key] = value; }
+        }
+
+        private class RecordingDispatcher : IMvxViewDispatcher
+        {
+            public readonly List<MvxViewModelRequest> Shown = new List<MvxViewModelRequest>();
+            public bool ShowViewModel(MvxViewModelRequest request) { Shown.Add(request); return true; }
+            public bool ChangePresentation(MvxPresentationHint hint) { return true; }
+        }
+
+        private class NoTrace : Cirrious.CrossCore.Platform.IMvxTrace
+        {
+            public void Trace(Cirrious.CrossCore.Platform.MvxTraceLevel level, string tag, System.Func<string> message) { }
+            public void Trace(Cirrious.CrossCore.Platform.MvxTraceLevel level, string tag, string message) { }
+            public void Trace(Cirrious.CrossCore.Platform.MvxTraceLevel level, string tag, string message, params object[] args) { }
+        }
+
+        private static (ISettings, RecordingDispatcher) StartApp()
+        {
+            Mvx.Reset();
+            var settings = new MemorySettings();
+            var dispatcher = new RecordingDispatcher();
+            Mvx.RegisterSingleton<ISettings>(settings);
+            Mvx.RegisterSingleton<IMvxViewDispatcher>(dispatcher);
+            Mvx.RegisterSingleton<Cirrious.CrossCore.Platform.IMvxTrace>(new NoTrace());
+            Cirrious.MvvmCross.Plugins.Messenger.PluginLoader.Instance.EnsureLoaded();
+            new App().Initialize();
+            return (settings, dispatcher);
+        }
+
+        [Fact]
+        public void InitializeRegistersRepositoriesServicesAndValidators()
+        {
+            StartApp();
+            Assert.IsType<CompositionRepository>(Mvx.Resolve<ICompositionRepository>());
+            Assert.NotSame(Mvx.Resolve<ICompositionRepository>(), Mvx.Resolve<ICompositionRepository>());
+            Assert.Same(Mvx.Resolve<IComposerService>(), Mvx.Resolve<IComposerService>());
+            Assert.IsType<NotificationSettingsRepository>(Mvx.Resolve<INotificationSettingsRepository>());
+            Assert.NotNull(Mvx.Resolve<IValidator<LoginRegisterViewModel>>());
+            Assert.NotNull(Mvx.Resolve<IMvxAppStart>());
+        }
+
+        [Fact]
+        public void AppStartShowsIntroWithoutTokenAndMainWithOne()
+        {
+            var (settings, dispatcher) = StartApp();
+            Mvx.Resolve<IMvxAppStart>().Start();
+            settings.Token = "abc";
+            Mvx.Resolve<IMvxAppStart>().Start();
+            Assert.Equal(new[] { typeof(IntroViewModel), typeof(MainViewModel) }, dispatcher.Shown.Select(r => r.ViewModelType));
+            Assert.Equal(2, settings.StartCount);
+        }
+
+        [Fact]
+        public void LoginRegisterValidatorSkipsRegisterRulesWhenLoggingIn()
+        {
+            StartApp();
+            Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
+            Mvx.RegisterSingleton<Common.Core.Services.OAuth.IOAuthLogin>(new Common.Core.Services.OAuth.AbstractOAuthLogin(Mvx.Resolve<ISettings>()));
+            var vm = Mvx.IocConstruct<LoginRegisterViewModel>();
+            vm.Email = "not-a-mail";
+            vm.Password = "short";
+            vm.ActiveState = LoginRegisterState.Login;
+            Assert.False(vm.Validate());
+            Assert.Equal(new[] { "Email", "Password" }, vm.ValidationResult.Errors.Select(e => e.PropertyName));
+
+            vm.Email = "a@b.example";
+            vm.Password = "longenough";
+            Assert.True(vm.Validate());
+
+            vm.ActiveState = LoginRegisterState.Register;
+            vm.Username = "x";
+            Assert.False(vm.Validate());
+            Assert.Equal(new[] { "Username", "EulaAccepted" }, vm.ValidationResult.Errors.Select(e => e.PropertyName));
+        }
+    }
+}
