@@ -18,38 +18,10 @@ namespace Soltanix.Tests
     [Collection("Mvx")]
     public class CoreStartTests
     {
-        private class MemorySettings : Soltanix.Mobile.Core.Services.AbstractSettings
+        private static (ISettings, TestApp.RecordingDispatcher) StartApp()
         {
-            private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
-            protected override string GetSetting(string key) { string v; return _values.TryGetValue(key, out v) ? v : null; }
-            protected override void SaveSetting(string key, string value) { _values[key] = value; }
-        }
-
-        private class RecordingDispatcher : IMvxViewDispatcher
-        {
-            public readonly List<MvxViewModelRequest> Shown = new List<MvxViewModelRequest>();
-            public bool ShowViewModel(MvxViewModelRequest request) { Shown.Add(request); return true; }
-            public bool ChangePresentation(MvxPresentationHint hint) { return true; }
-        }
-
-        private class NoTrace : Cirrious.CrossCore.Platform.IMvxTrace
-        {
-            public void Trace(Cirrious.CrossCore.Platform.MvxTraceLevel level, string tag, System.Func<string> message) { }
-            public void Trace(Cirrious.CrossCore.Platform.MvxTraceLevel level, string tag, string message) { }
-            public void Trace(Cirrious.CrossCore.Platform.MvxTraceLevel level, string tag, string message, params object[] args) { }
-        }
-
-        private static (ISettings, RecordingDispatcher) StartApp()
-        {
-            Mvx.Reset();
-            var settings = new MemorySettings();
-            var dispatcher = new RecordingDispatcher();
-            Mvx.RegisterSingleton<ISettings>(settings);
-            Mvx.RegisterSingleton<IMvxViewDispatcher>(dispatcher);
-            Mvx.RegisterSingleton<Cirrious.CrossCore.Platform.IMvxTrace>(new NoTrace());
-            Cirrious.MvvmCross.Plugins.Messenger.PluginLoader.Instance.EnsureLoaded();
-            new App().Initialize();
-            return (settings, dispatcher);
+            TestApp.Start();
+            return (TestApp.Settings, TestApp.Dispatcher);
         }
 
         [Fact]

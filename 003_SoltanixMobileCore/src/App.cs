@@ -26,6 +26,9 @@ namespace Soltanix.Mobile.Core
             // created below can issue one.
             ImageWebRequestCreate.Register();
 
+            // The backend's address may be set for this machine; the built-in one stays the default.
+            AbstractRepository.BaseUrl = System.Environment.GetEnvironmentVariable("SOLTANIX_API_URL") ?? AbstractRepository.BaseUrl;
+
             // Every JsonConvert call without explicit settings now writes and reads enums as their
             // names rather than numbers.
             JsonConvert.DefaultSettings = () => new JsonSerializerSettings
