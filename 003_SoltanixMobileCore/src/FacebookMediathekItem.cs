@@ -126,9 +126,9 @@ namespace Soltanix.Mobile.Core
 				IsPrivate = true
 			};
 
-			// The -1 and the zeros are passed through as given; their meaning is defined by
-			// AddElement.
-			_composerService.AddElement (item, MediaPool.Facebook, -1, 0, 0, 0);
+			// The -1 and the zero are passed through as given; their meaning is defined by
+			// AddElement. A picture needs its size to be placed.
+			_composerService.AddElement (item, MediaPool.Facebook, -1, 0, ImageWidth, ImageHeight);
 		}
 
 		#endregion

@@ -111,12 +111,12 @@ namespace SoltanixApi
 
 		private class SeedFile { public List<SeedUser> Users; public List<SeedComp> Compositions; public List<SeedItem> Library; public List<SeedMedia> ProviderMedia; }
 		private class SeedUser { public string Email, Password, FirstName, LastName, Language; public List<string> Follows; }
-		private class SeedComp { public string Author, Title, Description; public PrivacyType Privacy = PrivacyType.Public; public bool Template; public int Views; public string Video; public List<string> Likes; public List<SeedComment> Comments; }
+		private class SeedComp { public string Author, Title, Description; public PrivacyType Privacy = PrivacyType.Public; public bool Template; public int Views; public string Video; public List<string> Likes; public List<SeedComment> Comments; public List<TrackIn> Tracks; }
 		private class SeedComment { public string Author, Text; }
 		private class SeedItem { public string Title, Description; public MediaType MediaType; public double Duration; public bool Free = true; }
 		private class SeedMedia { public OAuthProvider Provider; public string Email, Type, Title, Album; }
 
-		/// <summary>Loads users, compositions (likes, comments, an optional video file beside the seed), library items and provider media.</summary>
+		/// <summary>Loads users, library items, compositions (likes, comments, tracks, an optional video file beside the seed) and provider media.</summary>
 		private static void Seed(Store s, string path)
 		{
 			// "dotnet run --project" starts in the project folder; a path relative to the caller's folder ($PWD) works too.
@@ -128,6 +128,14 @@ namespace SoltanixApi
 			foreach (var x in seed.Users ?? new List<SeedUser>())
 				foreach (var f in x.Follows ?? new List<string>())
 					s.Follow(s.ByEmail(x.Email), s.ByEmail(f) ?? throw new InvalidDataException("unknown user " + f));
+			// The library comes first, so its items are files 1, 2, ... that seeded tracks can name.
+			foreach (var x in seed.Library ?? new List<SeedItem>())
+			{
+				var picture = x.MediaType == MediaType.Picture;
+				var f = s.AddFile(0, x.MediaType, picture ? ".png" : ".wav", x.Title, picture ? Store.Png : Store.Silence(x.Duration), x.Duration);
+				f.Description = x.Description;
+				f.Free = x.Free;
+			}
 			var comps = seed.Compositions ?? new List<SeedComp>();
 			for (int i = 0; i < comps.Count; i++)
 			{
@@ -135,6 +143,7 @@ namespace SoltanixApi
 				var owner = s.ByEmail(x.Author) ?? throw new InvalidDataException("unknown user " + x.Author);
 				var c = new CompRec { Id = s.Next("composition"), OwnerId = owner.Id, Title = x.Title, Description = x.Description, Privacy = x.Privacy, Template = x.Template, Views = x.Views };
 				c.Created = c.Changed = DateTime.UtcNow.AddMinutes(i - comps.Count);
+				c.Tracks = x.Tracks ?? new List<TrackIn>();
 				if (x.Template)
 					c.EditPrivacy = PrivacyType.Public;
 				if (!string.IsNullOrEmpty(x.Video))
@@ -147,13 +156,6 @@ namespace SoltanixApi
 					s.Like(c, s.ByEmail(l));
 				foreach (var m in x.Comments ?? new List<SeedComment>())
 					s.AddComment(c, s.ByEmail(m.Author), m.Text);
-			}
-			foreach (var x in seed.Library ?? new List<SeedItem>())
-			{
-				var picture = x.MediaType == MediaType.Picture;
-				var f = s.AddFile(0, x.MediaType, picture ? ".png" : ".wav", x.Title, picture ? Store.Png : Store.Silence(x.Duration), x.Duration);
-				f.Description = x.Description;
-				f.Free = x.Free;
 			}
 			foreach (var x in seed.ProviderMedia ?? new List<SeedMedia>())
 			{

@@ -36,8 +36,7 @@ namespace Soltanix.Mobile.Core.Data
         {
             var uploadTask = new UploadTask();            
             // The task is registered before the null check so every exit path must call
-            // FinishUploadTask. Exceptions from the post or the read are not caught, so those
-            // calls skip it.
+            // FinishUploadTask, a cancelled or failed post as well.
             _backgroundNotificationService.AddUploadTask(uploadTask);
 
             if (video != null)
@@ -50,7 +49,16 @@ namespace Soltanix.Mobile.Core.Data
                 // uploads send it upper-cased.
                 multipart.Add(new StringContent(filterType.ToString()), "videoFilterType");                
 
-                var response = await this.PostMultiform("Upload", multipart, cancellationToken);
+                HttpResponseMessage response;
+                try
+                {
+                    response = await this.PostMultiform("Upload", multipart, cancellationToken);
+                }
+                catch
+                {
+                    _backgroundNotificationService.FinishUploadTask(uploadTask);
+                    throw;
+                }
                 string json = await response.Content.ReadAsStringAsync();
 
                 _backgroundNotificationService.FinishUploadTask(uploadTask);

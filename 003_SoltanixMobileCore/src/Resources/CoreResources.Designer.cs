@@ -1247,7 +1247,7 @@ namespace Soltanix.Mobile.Core.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Female.
+        ///   Looks up a localized string similar to 1.
         /// </summary>
         public static string TtsFemaleValue {
             get {
@@ -1256,7 +1256,7 @@ namespace Soltanix.Mobile.Core.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Male.
+        ///   Looks up a localized string similar to 2.
         /// </summary>
         public static string TtsMaleValue {
             get {

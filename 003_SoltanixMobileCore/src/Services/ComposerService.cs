@@ -806,6 +806,7 @@ namespace Soltanix.Mobile.Core.Services
 				while ((null != sceneComposition) && (0 < videoFiles.Count))
 				{
 					CancellationTokenSources.Add (sceneCancellationTokenSource);
+					var filesBefore = videoFiles.Count;
 					var enumerator = videoFiles.GetEnumerator ();
 
 					while (enumerator.MoveNext () && (null != sceneComposition))
@@ -830,36 +831,42 @@ namespace Soltanix.Mobile.Core.Services
 							// Set image width and height
 							sceneComposition.ImageWidth = result.MaxWidth;
 							sceneComposition.ImageHeight = result.MaxHeight;
-							// The element's own layer is passed, so no free-slot search is done
-							// and its StartTime is kept.
-							bool success = await AddElement (templateTrackCompositionComposition, sceneComposition, sceneComposition.Layer);
-							if (success)
-							{
-								// advance enumerators
-								elementTmp = sceneComposition;
-								sceneComposition = (videoElementsEnumerator.MoveNext ()) ? videoElementsEnumerator.Current : null;
-							}
+							// The scene names the uploaded file. It is already in its track, so it
+							// is filled in place rather than added a second time.
+							sceneComposition.SetContentItem (result);
+							// advance enumerators
+							elementTmp = sceneComposition;
+							sceneComposition = (videoElementsEnumerator.MoveNext ()) ? videoElementsEnumerator.Current : null;
 
 
 							// move to next scene
 							break;
 						}
 					}
+					// A pass that uploads nothing ends the loop instead of trying the same files forever.
+					if (videoFiles.Count == filesBefore)
+						break;
 					if (sceneCancellationTokenSource.IsCancellationRequested)
 					{
 						sceneCancellationTokenSource = new CancellationTokenSource (TimeSpan.FromMinutes (AbstractRepository.VideoUploadTimeoutMinutes));
 					}
 				}
-
-				if (null != elementTmp)
-				{
-					// This removes the last element added in the loop from the tracks of
-					// CurrentComposition, not from the composition passed in.
-					DeleteElement (elementTmp);
-				}
 			}
 
 			#endregion
+
+			// Pictures swapped in from the device (the wizard) are uploaded, so the composition
+			// names the uploaded files.
+			var imageCancellationTokenSource = new CancellationTokenSource (TimeSpan.FromMinutes (AbstractRepository.VideoUploadTimeoutMinutes));
+			CancellationTokenSources.Add (imageCancellationTokenSource);
+			foreach (var image in templateTrackCompositionComposition.Tracks.SelectMany(t => t.Elements)
+				.Where(e => e.MediaType == MediaType.Picture && e.ContentItemId == 0 && !(MediaPool.Instagram == e.MediaPool)).ToList ())
+			{
+				var uploaded = await UploadImageFile (image.Url, image.Title, imageCancellationTokenSource.Token);
+				if (null != uploaded)
+					image.SetContentItem (uploaded);
+			}
+			CancellationTokenSources.Remove (imageCancellationTokenSource);
 
             // send composition to backend
 			var updateApiModel = new UpdateTrackCompositionApiModel
@@ -883,7 +890,8 @@ namespace Soltanix.Mobile.Core.Services
             // Delete CurrentComposition if video file and image uploads are complete
             CurrentComposition = null;
 
-			_messenger.Publish (new ToastMessage (this, ToastMessageType.Success, CoreResources.UploadFinishedMediathek));
+			// The server renders the clip now and mails when it is ready.
+			_messenger.Publish (new ToastMessage (this, ToastMessageType.Success, CoreResources.UploadFinishedEmail));
 
             return new TrackCompositionViewModel(await _compositionRepository.GetTrackComposition(composition.Id), this);
         }

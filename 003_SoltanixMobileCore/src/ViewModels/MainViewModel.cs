@@ -286,9 +286,8 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 		public ICommand CameraCommand
         {
-			// On tablets Recording is null, so SetActiveTab gets null: IndexOf returns -1 and
-			// tab.DataLoaded is then read on null.
-			get { return new MvxCommand(() => { HideWelcome(); SetActiveTab(Recording); }); }
+			// On tablets Recording is null and the composer tab takes its place.
+			get { return new MvxCommand(() => { HideWelcome(); SetActiveTab(Recording ?? (ShBasePageViewModel)Composer); }); }
         }
 
 		public ICommand AssistantCommand

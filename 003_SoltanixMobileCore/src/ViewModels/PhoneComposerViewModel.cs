@@ -465,7 +465,9 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 		private async Task GenerateSpeechItem(bool isTemporary = true)
 		{
-			var request = new TtsRequest { Text = SpeechText, SelectedVoice = SpeechVoiceType, Pitch = VoicePitch, Rate = VoiceRate, IsTemporary = isTemporary };
+			// The server's voice for the chosen voice type is the value its resource gives.
+			var voice = int.Parse(Voice.VoiceType == Enumerations.VoiceTypes.Female ? CoreResources.TtsFemaleValue : CoreResources.TtsMaleValue);
+			var request = new TtsRequest { Text = SpeechText, SelectedVoice = voice, Pitch = VoicePitch, Rate = VoiceRate, IsTemporary = isTemporary };
 			SpeechItem = await TtsViewModel.GenerateSpeechItem(_ttsRepository, request);
 		}
 
@@ -582,6 +584,12 @@ namespace Soltanix.Mobile.Core.ViewModels
 					_fileStore.DeleteFile(file);
 				}
 			}
+			// Each clip that goes to the upload is a video element of the first track; the upload
+			// fills these elements with the uploaded files, in order.
+			foreach (var file in r)
+			{
+				await _composerService.AddElement(new ContentItem { MediaType = MediaType.Video, Title = System.IO.Path.GetFileNameWithoutExtension(file) }, MediaPool.Private, 0);
+			}
 			if (SoundItem != null)
 			{
 				await _composerService.AddElement(
@@ -594,14 +602,15 @@ namespace Soltanix.Mobile.Core.ViewModels
 				await _composerService.AddElement(SpeechItem, 2);
 			}
 
-			// The filter name must match a VideoFilterType member, ignoring case, or Enum.Parse
-			// throws.
-			_composerService.VideoFilterEffect = (VideoFilterType)Enum.Parse(typeof(VideoFilterType), VideoFilterEffect, true);
+			// The filter name is matched to a VideoFilterType member, ignoring case; a preview-only
+			// effect of the view (such as "autofix") has no member and is sent as None.
+			VideoFilterType filter;
+			_composerService.VideoFilterEffect = Enum.TryParse(VideoFilterEffect, true, out filter) ? filter : VideoFilterType.None;
 
 			ShowViewModel<UploadShakeViewModel>(new
 			{
 				videoFiles = string.Join(";", r),
-				muteAudio = MuteAudioTracks,
+				muteAudioTracksOfVideos = MuteAudioTracks,
 			});
 		}
 

@@ -154,8 +154,8 @@ namespace Soltanix.Mobile.Core.ViewModels
             if (CapturedFiles.Any())
             {
                 // Paths are joined with ';', so the receiving screen must split on the same
-                // character.
-                ShowViewModel<PhoneComposerViewModel>(new { recordedVideo = string.Join(";", CapturedFiles), recordedVideoWidth=CapturedVideoWidth, recordedVideoHeight=CapturedVideoHeight });
+                // character; the names are those PhoneComposerViewModel.Init takes.
+                ShowViewModel<PhoneComposerViewModel>(new { videoFiles = string.Join(";", CapturedFiles), videoWidth=CapturedVideoWidth, videoHeight=CapturedVideoHeight });
             }
             else
             {

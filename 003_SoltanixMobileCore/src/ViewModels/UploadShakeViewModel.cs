@@ -307,7 +307,8 @@ namespace Soltanix.Mobile.Core.ViewModels
                     };
                 }
 
-                _shareModel.Email = Emails != null ? Emails.Split(' ', ',', ';').ToList() : null;
+                // The contact picker joins addresses with ", ", so empty parts are dropped.
+                _shareModel.Email = Emails != null ? Emails.Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries).ToList() : null;
                 return _shareModel;
             }
         }
@@ -357,8 +358,10 @@ namespace Soltanix.Mobile.Core.ViewModels
 
                 try
                 {
+                    // A copy, since the upload takes uploaded files out of the list it gets and all
+                    // of them are deleted below.
                     compositionViewModel = await _composerService.UploadComposition(TrackCompositionViewModel, ShareModel,
-                                                                                    _videoFiles, _muteAudioTracksOfVideos);
+                                                                                    _videoFiles.ToList(), _muteAudioTracksOfVideos);
                 }
                 catch (OperationCanceledException ex)
                 {

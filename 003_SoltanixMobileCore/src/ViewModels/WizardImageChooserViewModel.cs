@@ -72,9 +72,9 @@ namespace Soltanix.Mobile.Core.ViewModels
                 IEnumerable<CompositionElementViewModel> images =
                     TrackComposition.Tracks.SelectMany(t => t.Elements)
                                     .Where(e => e.MediaType == MediaType.Picture);
-                // Images has a private setter and raises no change notification, so a view bound
-                // before this assignment will not see the new collection.
+                // Raised, so a view bound before this assignment sees the new collection.
                 Images = new ObservableCollection<CompositionElementViewModel>(images);
+                RaisePropertyChanged(() => Images);
             }
         }
 

@@ -455,7 +455,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
         private void WizardChoseAsTemplate()
         {
-            ShowViewModel<WizardImageChooserViewModel>(new {compositionId = Item.Id});
+            ShowViewModel<WizardImageChooserViewModel>(new {id = Item.Id});
         }
 
         #region Overrides of PersistentModelViewModel

@@ -163,6 +163,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                         // Replacing Item only when the repository returns a membership keeps the
                         // old item, without a token, on a null result.
                         Item = membership;
+                        // The account holds the new link, as Disconnect drops it from there.
+                        RemoveFromAccount();
+                        _account.OAuthMemberships.Add(membership);
                     }
                 }
                 catch (UnauthorizedAccessException exception)
@@ -174,6 +177,10 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 {
                     this.HandleWebException(webException);
                 }
+            }
+            if (completed != null)
+            {
+                completed(IsConnected);
             }
         }
 

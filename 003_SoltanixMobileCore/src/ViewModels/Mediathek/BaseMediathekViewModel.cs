@@ -144,7 +144,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
             }
             set
             {
-                this.SetProperty(ref this._freeOnly, value);
+                // A changed filter lists the source's content again.
+                if (this.SetProperty(ref this._freeOnly, value))
+                    this.LoadData();
             }
         }
 
@@ -158,7 +160,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
             }
             set
             {
-                this.SetProperty(ref this._hdOnly, value);
+                // A changed filter lists the source's content again.
+                if (this.SetProperty(ref this._hdOnly, value))
+                    this.LoadData();
             }
         }
 
@@ -172,7 +176,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
             }
             set
             {
-                this.SetProperty(ref this._searchTerm, value);
+                // A changed filter lists the source's content again.
+                if (this.SetProperty(ref this._searchTerm, value))
+                    this.LoadData();
             }
         }
 

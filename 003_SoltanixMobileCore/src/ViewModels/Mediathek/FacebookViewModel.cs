@@ -35,11 +35,13 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
 
         public override async Task LoadData()
         {
-            // The flag is true only while videos are active. Fetched links are appended to
-            // ContentItems, and nothing here clears the collection first.
+            // Videos, or the albums; an opened album lists its pictures (as many as it holds).
             var links = this._activeMediaType == MediaType.Video
                 ? await _facebookService.GetVideos()
+                : this._activeFolderItem != null
+                ? await _facebookService.GetAlbumImages(this._activeFolderItem, (int)this._activeFolderItem.Duration)
                 : await _facebookService.GetAlbums();
+            this.ContentItems.Clear();
 
             foreach (var i in links)
             {

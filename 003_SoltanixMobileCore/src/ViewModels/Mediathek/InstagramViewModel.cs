@@ -35,9 +35,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
 
         public override async Task LoadData()
         {
-            // The flag is true only while pictures are active. Links are appended to ContentItems
-            // without clearing it.
             var links = await _instagramService.GetItems(this._activeMediaType);
+            this.ContentItems.Clear();
 
             foreach (var i in links)
             {

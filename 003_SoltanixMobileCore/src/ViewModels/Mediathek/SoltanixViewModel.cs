@@ -48,8 +48,10 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
 
         public override async Task LoadData()
         {
-            var result = (await this._mediathekRepository.GetContent(this.MediaPool, this.ActiveMediaType))
+            var result = (await this._mediathekRepository.GetContent(this.MediaPool, this.ActiveMediaType, this.SearchTerm, this.HdOnly, this.FreeOnly))
                 .Select(c => new ContentItemViewModel(c, Mvx.Resolve<IComposerService>(), Mvx.Resolve<ISettings>()));
+            // The new list replaces what an earlier load (another type or search) showed.
+            this.ContentItems.Clear();
 
             foreach (var i in result)
             {

@@ -262,6 +262,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
         public async Task LoadData()
         {
             TtsSetupResult = await _ttsRepository.Get();
+            // The lists the voice and suggestion pickers show come from the setup.
+            Voices = TtsSetupResult.Voices;
+            SuggestionCategories = TtsSetupResult.AllCategories;
         }
 
         #region Service Tts Request

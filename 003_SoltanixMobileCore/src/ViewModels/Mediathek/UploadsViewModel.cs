@@ -37,11 +37,11 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
 
         public override async Task LoadData()
         {
-            var result = (await this._mediathekRepository.GetContent(this.MediaPool, this.ActiveMediaType))
+            var result = (await this._mediathekRepository.GetContent(this.MediaPool, this.ActiveMediaType, this.SearchTerm, this.HdOnly, this.FreeOnly))
                 .Select(c => new ContentItemViewModel(c, Mvx.Resolve<IComposerService>(), Mvx.Resolve<ISettings>()));
+            // The new list replaces what an earlier load (another type or search) showed.
+            this.ContentItems.Clear();
 
-            // Results are appended to ContentItems, so a second load adds to the items already
-            // present.
             foreach (var i in result)
             {
                 this.ContentItems.Add(i);

@@ -111,7 +111,8 @@ namespace Soltanix.Mobile.Touch.Services
         private async Task<string> GetItems()
         {
             var httpClient = new HttpClient();
-            httpClient.BaseAddress = new Uri("https://api.instagram.com/v1/");
+            // SOLTANIX_INSTAGRAM_URL may point this at another host.
+            httpClient.BaseAddress = new Uri(Environment.GetEnvironmentVariable("SOLTANIX_INSTAGRAM_URL") ?? "https://api.instagram.com/v1/");
             // The token goes in the query string, read from Membership at call time.
             var request = new HttpRequestMessage(HttpMethod.Get, string.Format("users/self/media/recent/?access_token={0}", Membership.AccessToken));
 
