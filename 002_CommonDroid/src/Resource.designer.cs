@@ -44,6 +44,22 @@ namespace Common.Droid
 			}
 		}
 
+		public partial class Id
+		{
+
+			// aapt resource value: 0x7f080104
+			public static int oauth_account = 2131230980;
+
+			static Id()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Id()
+			{
+			}
+		}
+
 		public partial class Layout
 		{
 

@@ -6,7 +6,6 @@ using Android.Opengl;
 using Android.OS;
 using Android.Widget;
 using Chance.MvvmCross.Plugins.UserInteraction;
-using Common.Core.Extensions;
 using Common.Core.ViewModels;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Binding.BindingContext;

@@ -41,7 +41,7 @@ namespace Soltanix.Mobile.Droid
 					}
 					catch (Exception)
 					{
-						_messenger.Publish(new ToastMessage(this, ToastMessageType.Normal, CoreResources.ErrorNoPlayer));
+						_messenger.Publish(new ToastMessage(this, ToastMessageType.Error, CoreResources.ErrorNoPlayer));
 					}
 				});
 		}

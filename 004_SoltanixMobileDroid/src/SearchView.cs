@@ -102,7 +102,7 @@ namespace Soltanix.Mobile.Droid
                 switch (keyCode)
                 {
                     case Keycode.Enter:
-                        ViewModel.SearchCommand.Execute();
+                        ViewModel.SearchCommand.Execute(null);
 
                         var appContext = this.ApplicationContext;
                         var imm = (InputMethodManager)appContext.GetSystemService(Context.InputMethodService);

@@ -10,7 +10,6 @@ using System.Reflection;
 using Common.Core.Services;
 using Common.Core.Services.OAuth;
 using Common.Droid;
-using Common.Droid.Converter;
 using Common.Droid.Services;
 using Common.Droid.Services.OAuth;
 using Common.Droid.Utils;
@@ -22,9 +21,7 @@ using Soltanix.Mobile.Droid.Services;
 using Soltanix.Mobile.Touch.Services;
 using Common.Core.Converter;
 using Soltanix.Mobile.Core.Resources;
-using Soltanix.Mobile.Droid.Transformations;
 using Common.Core.Resources;
-using Common.Droid.Transformations;
 using Common.Droid.Controls;
 using Soltanix.Mobile.Core.Services.RateMyApp;
 
@@ -111,7 +108,7 @@ namespace Soltanix.Mobile.Droid
 			{
 				var assemblies = base.ValueConverterAssemblies;
 				assemblies.Add(typeof(ResxTextProvider).Assembly);
-				assemblies.Add(typeof(BoolInverse).Assembly);
+				assemblies.Add(typeof(CustomFontButton).Assembly);
 				return assemblies;
 			}
 		}

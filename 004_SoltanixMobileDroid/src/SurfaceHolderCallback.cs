@@ -11,9 +11,9 @@ namespace Soltanix.Mobile.Droid
 	/// </summary>
 	class SurfaceHolderCallback: Java.Lang.Object, ISurfaceHolderCallback
 	{
-		private Camera _camera;
+		private Android.Hardware.Camera _camera;
 
-		public SurfaceHolderCallback(Camera camera)
+		public SurfaceHolderCallback(Android.Hardware.Camera camera)
 		{
 			_camera = camera;
 		}

@@ -16,8 +16,6 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.Views;
 using Cirrious.MvvmCross.ViewModels;
 
-using Soltanix.Mobile.Core.Util.Extensions;
-using Common.Core.Extensions;
 
 using Soltanix.Mobile.Core.ViewModels.Items;
 

@@ -100,6 +100,8 @@ namespace Soltanix.Mobile.Droid.Utils
 		}
 	}
 
+	public delegate void DownlaodPercentageEventHandler(DownloadPercentageArgs args);
+
 	public class DownloadPercentageArgs
 	{
 		public int Percentage {get; private set;}
