@@ -31,10 +31,13 @@ namespace Soltanix.Tests
         }
 
         [Fact]
-        public async Task MissingProfileReadsAsNull()
+        public async Task MissingProfileReadsAsNullAndFailedNotificationCountAsZero()
         {
             TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().Authenticate("anna@example.com", "anna-secret");
             Assert.Null(await Mvx.Resolve<IUserRepository>().GetProfile(987654));
+
+            AbstractRepository.BaseUrl = _server.Url + "nowhere/";
+            Assert.Equal(0, await Mvx.Resolve<INotificationRepository>().GetNotificationCount());
         }
     }
 }
