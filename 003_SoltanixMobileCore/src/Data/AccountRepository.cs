@@ -18,9 +18,9 @@ namespace Soltanix.Mobile.Core.Data
 
         public async Task<Account> Get()
         {
-            // Blocks the calling thread until the profile response arrives, then reads the body
-            // asynchronously.
-            var response = Task.Run(() => GetProfile()).Result;
+            // Awaited, so a 401 reaches the caller as UnauthorizedAccessException, not wrapped
+            // in an AggregateException.
+            var response = await GetProfile();
 
             if (response.IsSuccessStatusCode)
             {

@@ -59,6 +59,12 @@ namespace Soltanix.Mobile.Core.Services
                 case Common.Core.Services.OAuth.OAuthProvider.Twitter:
                     return "YOUR_TWITTER_CLIENT_ID";
 
+                case Common.Core.Services.OAuth.OAuthProvider.Dropbox:
+                    return "YOUR_DROPBOX_CLIENT_ID";
+
+                case Common.Core.Services.OAuth.OAuthProvider.Instagram:
+                    return "YOUR_INSTAGRAM_CLIENT_ID";
+
                 default:
                     return base.GetOAuthClientId(authenticationProvider);
             };
@@ -88,6 +94,10 @@ namespace Soltanix.Mobile.Core.Services
             switch (authenticationProvider)
             {
                 case Common.Core.Services.OAuth.OAuthProvider.Twitter:
+                case Common.Core.Services.OAuth.OAuthProvider.Microsoft:
+                case Common.Core.Services.OAuth.OAuthProvider.Google:
+                case Common.Core.Services.OAuth.OAuthProvider.Dropbox:
+                case Common.Core.Services.OAuth.OAuthProvider.Instagram:
                     return "http://www.clipapp.example/";
 
                 case Common.Core.Services.OAuth.OAuthProvider.Facebook:

@@ -1,0 +1,182 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Chance.MvvmCross.Plugins.UserInteraction;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.ViewModels;
+using Common.Core.Services;
+using Common.Core.Services.OAuth;
+using Newtonsoft.Json.Linq;
+using Soltanix.Mobile.Core.Enumerations;
+using Soltanix.Mobile.Core.Resources;
+using Soltanix.Mobile.Core.Services;
+using Soltanix.Mobile.Core.ViewModels;
+using Xunit;
+
+namespace Soltanix.Tests
+{
+    /// <summary>Sign in, register, forgotten password, provider sign-in and log out (issue 5) through the view models.</summary>
+    [Collection("Mvx")]
+    public class LoginTests
+    {
+        private readonly ServerFixture _server;
+        private readonly FakeOAuthLogin _oAuth = new FakeOAuthLogin();
+        private readonly FakePush _push;
+
+        public LoginTests(ServerFixture server)
+        {
+            _server = server;
+            TestApp.Start(server.Url);
+            TestApp.Settings.IsPhone = true;
+            Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
+            Mvx.RegisterSingleton<IOAuthLogin>(_oAuth);
+            Mvx.RegisterSingleton<IUserInteraction>(new SilentUserInteraction());
+            _push = new FakePush();
+            Mvx.RegisterSingleton<IPushNotificationService>(_push);
+        }
+
+        [Fact]
+        public async Task RegisterOpensMainAndKeepsTokenAndATakenEmailShowsTheEmailError()
+        {
+            var vm = LoginRegister(LoginRegisterState.Register, "dora@example.com", "dora-secret");
+            vm.Username = "dora";
+            vm.EulaAccepted = true;
+            await Run(vm.RegisterCommand, () => Shown(typeof(MainViewModel)));
+            Assert.False(string.IsNullOrEmpty(TestApp.Settings.Token));
+            Mvx.Resolve<IMvxAppStart>().Start();
+            Assert.Equal(typeof(MainViewModel), TestApp.Dispatcher.Shown.Last().ViewModelType);
+
+            TestApp.Settings.Token = "";
+            var again = LoginRegister(LoginRegisterState.Register, "dora@example.com", "dora-secret");
+            again.Username = "dora";
+            again.EulaAccepted = true;
+            await Run(again.RegisterCommand, () => !again.IsLoading && again.ValidationResult.Errors.Count > 0);
+            Assert.Equal(CoreResources.LoginRegisterEmailError, again.ValidationResult.Errors.Single(e => e.PropertyName == "Email").ErrorMessage);
+        }
+
+        [Fact]
+        public async Task LoginWithAWrongPasswordShowsThePasswordErrorAndRemembersTheEmail()
+        {
+            var vm = LoginRegister(LoginRegisterState.Login, "ben@example.com", "wrong-password");
+            await Run(vm.LoginCommand, () => !vm.IsLoading && vm.ValidationResult.Errors.Count > 0);
+            Assert.Equal(CoreResources.LoginRegisterPasswordError, vm.ValidationResult.Errors.Single().ErrorMessage);
+            Assert.Equal("ben@example.com", TestApp.Settings.Email);
+
+            vm.Password = "ben-secret";
+            await Run(vm.LoginCommand, () => Shown(typeof(MainViewModel)));
+            Assert.False(string.IsNullOrEmpty(TestApp.Settings.Token));
+        }
+
+        [Fact]
+        public async Task ForgottenPasswordIsSentForAKnownEmailOnly()
+        {
+            var vm = Mvx.IocConstruct<ForgotPasswordViewModel>();
+            vm.Email = "nobody@example.com";
+            await Run(vm.SendCommand, () => !vm.IsLoading && vm.ValidationResult.Errors.Count > 0);
+            Assert.Equal(CoreResources.ForgotPasswordViewModel_UnknownEmail, vm.ValidationResult.Errors.Single().ErrorMessage);
+
+            vm.Email = "cleo@example.com";
+            await Run(vm.SendCommand, () => vm.WasSent);
+        }
+
+        [Fact]
+        public async Task EachOfferedProviderSignsInThroughAuthenticateExternal()
+        {
+            var vm = LoginRegister(LoginRegisterState.Login, null, null);
+            var commands = new[] { vm.LoginRegisterFacebookCommand, vm.LoginRegisterMicrosoftCommand, vm.GoogleAuthCommand, vm.DropboxAuthCommand, vm.InstagramAuthCommand };
+            var providers = new[] { OAuthProvider.Facebook, OAuthProvider.Microsoft, OAuthProvider.Google, OAuthProvider.Dropbox, OAuthProvider.Instagram };
+            for (var i = 0; i < commands.Length; i++)
+            {
+                TestApp.Settings.Token = "";
+                _oAuth.Model = await ProviderSignIn(providers[i], "eve@example.com");
+                await Run(commands[i], () => !string.IsNullOrEmpty(TestApp.Settings.Token) && !vm.IsLoading);
+                Assert.Equal(providers[i], _oAuth.Asked);
+                Assert.Equal("eve@example.com", TestApp.Settings.Email);
+            }
+            Assert.Equal(5, TestApp.Dispatcher.Shown.Count(r => r.ViewModelType == typeof(MainViewModel)));
+        }
+
+        [Fact]
+        public async Task LogoutAndAnExpiredSessionClearTheTokenUnregisterPushAndShowLogin()
+        {
+            var vm = LoginRegister(LoginRegisterState.Login, "anna@example.com", "anna-secret");
+            await Run(vm.LoginCommand, () => Shown(typeof(MainViewModel)));
+
+            Mvx.IocConstruct<SettingsViewModel>().LogoutCommand.Execute(null);
+            Assert.Equal("", TestApp.Settings.Token);
+            Assert.Equal(1, _push.Unregistered);
+            Assert.Equal(typeof(LoginRegisterViewModel), TestApp.Dispatcher.Shown.Last().ViewModelType);
+            Mvx.Resolve<IMvxAppStart>().Start();
+            Assert.Equal(typeof(IntroViewModel), TestApp.Dispatcher.Shown.Last().ViewModelType);
+
+            TestApp.Settings.Token = "expired-token";
+            await Mvx.IocConstruct<SettingsViewModel>().Init();
+            Assert.Equal("", TestApp.Settings.Token);
+            Assert.Equal(2, _push.Unregistered);
+            Assert.Equal(typeof(LoginRegisterViewModel), TestApp.Dispatcher.Shown.Last().ViewModelType);
+        }
+
+        private static LoginRegisterViewModel LoginRegister(LoginRegisterState state, string email, string password)
+        {
+            var vm = Mvx.IocConstruct<LoginRegisterViewModel>();
+            vm.Init(state);
+            vm.Email = email;
+            vm.Password = password;
+            return vm;
+        }
+
+        private static bool Shown(Type viewModel)
+        {
+            return TestApp.Dispatcher.Shown.Any(r => r.ViewModelType == viewModel);
+        }
+
+        /// <summary>Runs an async-void command and waits until its result shows.</summary>
+        private static async Task Run(ICommand command, Func<bool> done)
+        {
+            command.Execute(null);
+            for (var i = 0; i < 500 && !done(); i++)
+                await Task.Delay(10);
+            Assert.True(done());
+        }
+
+        /// <summary>The provider's sign-in as the device does it: the token from the redirect, then the account from "me".</summary>
+        private async Task<OAuthLoginModel> ProviderSignIn(OAuthProvider provider, string email)
+        {
+            var root = _server.Url + "oauth/" + provider.ToString().ToLowerInvariant() + "/";
+            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                var redirect = await client.GetAsync(root + "authorize?response_type=token&client_id=" + Uri.EscapeDataString(TestApp.Settings.GetOAuthClientId(provider))
+                    + "&redirect_uri=" + Uri.EscapeDataString(TestApp.Settings.GetOAuthRedirectUrl(provider)) + "&login_hint=" + email);
+                var token = redirect.Headers.Location.Fragment.Split('&')[0].Split('=')[1];
+                var me = JObject.Parse(await client.GetStringAsync(root + "me?access_token=" + token));
+                return new OAuthLoginModel { Id = (string)me["id"], Token = token, Provider = provider, EMail = (string)(me["email"] ?? me["emails"]["preferred"]) };
+            }
+        }
+
+        private class FakeOAuthLogin : IOAuthLogin
+        {
+            public OAuthLoginModel Model;
+            public OAuthProvider Asked;
+            public Task<OAuthLoginModel> Login(OAuthProvider authenticationProvider) { Asked = authenticationProvider; return Task.FromResult(Model); }
+            public Task<bool> Disconnect(OAuthProvider authenticationProvider, string token) { return Task.FromResult(true); }
+        }
+
+        private class FakePush : AbstractPushNotificationService
+        {
+            public int Unregistered;
+            public FakePush() : base(TestApp.Settings) { }
+            public override Task RegisterPushNotifications() { return Task.CompletedTask; }
+            public override Task UnRegisterPushNotifications() { Unregistered++; return Task.CompletedTask; }
+        }
+
+        private class SilentUserInteraction : IUserInteraction
+        {
+            public void Alert(string message, Action done = null, string title = "", string okButton = "OK") { }
+            public Task AlertAsync(string message, string title = "", string okButton = "OK") { return Task.CompletedTask; }
+            public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel") { }
+            public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") { return Task.FromResult(false); }
+        }
+    }
+}
