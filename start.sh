@@ -9,5 +9,6 @@ dotnet stubs/SoltanixApi/bin/Debug/net10.0/SoltanixApi.dll --urls "http://127.0.
 SERVER=$!
 trap 'kill $SERVER' EXIT
 until (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null; do sleep 0.2; done
-export SOLTANIX_API_URL="http://127.0.0.1:$PORT/" SOLTANIX_OAUTH_URL="http://127.0.0.1:$PORT/oauth/"
+export SOLTANIX_API_URL="http://127.0.0.1:$PORT/" SOLTANIX_OAUTH_URL="http://127.0.0.1:$PORT/oauth/" \
+	SOLTANIX_FACEBOOK_URL="http://127.0.0.1:$PORT/facebook/" SOLTANIX_INSTAGRAM_URL="http://127.0.0.1:$PORT/instagram/v1/"
 dotnet stubs/Android/Device/bin/Debug/net10.0/Device.dll "$@"

@@ -43,7 +43,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         private ContentItem _soundItem;
         private bool _muteAudioTracksOfVideos;
         private OAuthMembershipViewModel _facebookViewModel;
-        private bool _internetConnection;
+        private bool _internetConnection = true;
         private TrackCompositionViewModel _trackCompositionViewModel;
         private bool _shareFacebook;
         private string _title;
@@ -285,6 +285,8 @@ namespace Soltanix.Mobile.Core.ViewModels
         /// </summary>
         public override async Task LoadData()
         {
+            // The account is read below (Facebook link, the author's name), as the settings pages load it.
+            await _accountService.Load();
             TrackCompositionViewModel = _composerService.CurrentComposition ?? await _composerService.Create();
             RaisePropertyChanged(() => TrackCompositionViewModel);
         }
@@ -418,9 +420,10 @@ namespace Soltanix.Mobile.Core.ViewModels
                 }
                 NavigateBack(this);
                 // On phones the back navigation alone does not reach the main screen, so it is
-                // shown explicitly.
+                // shown explicitly; the clip is given up, so the next recording starts afresh.
                 if (_settings.IsPhone)
                 {
+                    await _composerService.Create();
                     ShowViewModel<MainViewModel>();
                 }
             }

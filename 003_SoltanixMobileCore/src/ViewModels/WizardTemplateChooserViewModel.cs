@@ -91,7 +91,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         private readonly ICommentRepository _commentRepository;
 
-        private bool _internetConnection;
+        private bool _internetConnection = true;
 
         private ObservableCollection<CompositionViewModel> _compositions;
 

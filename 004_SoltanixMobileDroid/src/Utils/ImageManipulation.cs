@@ -56,23 +56,24 @@ namespace Soltanix.Mobile.Droid.Utils
 			if (imageWidth >= 360 && imageHeight >= 360)
 			{
 				
+				// The crop is made in the decoded (sampled) bitmap's own pixels.
 				if (imgRatio > cellRatio)
 				{
 
-					int newWidth = (int)(imageHeight * cellRatio);
-					int cropWidth = imageWidth - newWidth;
+					int newWidth = (int)(scaled.Height * cellRatio);
+					int cropWidth = scaled.Width - newWidth;
 					scaled = Bitmap.CreateBitmap(scaled,
 					                             cropWidth / 2, 0,
-					                             newWidth, imageHeight);
+					                             newWidth, scaled.Height);
 				}
 				else
 				{
 
-					int newHeight = (int)(imageWidth / cellRatio);
-					int cropHeight = imageHeight - newHeight;
+					int newHeight = (int)(scaled.Width / cellRatio);
+					int cropHeight = scaled.Height - newHeight;
 					scaled = Bitmap.CreateBitmap(scaled,
 					                             0, cropHeight / 2,
-					                             imageWidth, newHeight);
+					                             scaled.Width, newHeight);
 				}
 			}
 

@@ -21,8 +21,7 @@ namespace Soltanix.Mobile.Droid.Views
         private const string Feed = "feed";
         private const string Profile = "profile";
         /// <summary>
-        /// No tab is added with this tag, so selecting it through the view model leaves
-        /// SetCurrentTab asking for a tag that does not exist.
+        /// On tablets the second tab has this tag and shows the composer instead of the recorder.
         /// </summary>
         private const string Composer = "composer";
         private const string Wizard = "wizard";
@@ -55,7 +54,8 @@ namespace Soltanix.Mobile.Droid.Views
             tabSpec.SetContent(CreateIntentFor(ViewModel.Feed));
             TabHost.AddTab(tabSpec);
 
-            tabSpec = TabHost.NewTabSpec(Recording);
+            // Tablets have a composer, phones a recorder (MainViewModel builds one or the other).
+            tabSpec = TabHost.NewTabSpec(ViewModel.Composer != null ? Composer : Recording);
             
             inflatedLayout = LayoutInflater.Inflate(Resource.Layout._template_TabButton, null);
 
@@ -67,8 +67,13 @@ namespace Soltanix.Mobile.Droid.Views
             // Recording is the only tab whose content is an inline view in this activity rather
             // than a child activity, so it is inflated into the tab content area first and then
             // referenced by ID.
-            LayoutInflater.Inflate(Resource.Layout.RecorderView, (ViewGroup) TabHost.TabContentView, true);
-            tabSpec.SetContent(Resource.Id.mainView_recordLayout);
+            if (ViewModel.Composer != null)
+                tabSpec.SetContent(CreateIntentFor(ViewModel.Composer));
+            else
+            {
+                LayoutInflater.Inflate(Resource.Layout.RecorderView, (ViewGroup) TabHost.TabContentView, true);
+                tabSpec.SetContent(Resource.Id.mainView_recordLayout);
+            }
             TabHost.AddTab(tabSpec);
 
             tabSpec = TabHost.NewTabSpec(Wizard);

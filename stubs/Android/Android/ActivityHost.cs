@@ -365,11 +365,16 @@ namespace Android.App
 			if (Top != null) Top.OnBackPressed();
 		}
 
-		/// <summary>Answers an external intent that was started for a result (as the other app would).</summary>
+		/// <summary>The newest external intent started for a result and not answered yet, or null.</summary>
+		public static Intent Waiting { get { return ExternalIntents.LastOrDefault(i => i.Caller != null && i.RequestCode >= 0); } }
+
+		/// <summary>Answers an external intent that was started for a result (as the other app would), once.</summary>
 		public static void DeliverResult(Intent external, Result result, Intent data)
 		{
 			var caller = external.Caller;
-			if (caller != null && external.RequestCode >= 0) Post(() => caller.PerformActivityResult(external.RequestCode, result, data));
+			var requestCode = external.RequestCode;
+			external.RequestCode = -1;
+			if (caller != null && requestCode >= 0) Post(() => caller.PerformActivityResult(requestCode, result, data));
 		}
 		#endregion
 	}

@@ -222,8 +222,26 @@ namespace Android.Content
 		internal static readonly ContentResolver Instance = new ContentResolver();
 		public List<Android.Net.Uri> PersistedUris { get; } = new List<Android.Net.Uri>();
 
+		/// <summary>The device's contacts, an e-mail address each; a contact's id is its index.</summary>
+		public static readonly List<string> Contacts = new List<string>();
+
+		/// <summary>A contact's row (its _id), a contact's e-mails (contact_id = ?), else nothing.</summary>
 		public ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
 		{
+			int id;
+			if (uri.ToString().StartsWith(Android.Provider.ContactsContract.Contacts.ContentUri + "/") && int.TryParse(uri.LastPathSegment, out id) && id < Contacts.Count)
+			{
+				var contact = new MatrixCursor(new[] { "_id" });
+				contact.AddRow(new object[] { id });
+				return contact;
+			}
+			if (uri.Equals(Android.Provider.ContactsContract.CommonDataKinds.Email.ContentUri))
+			{
+				var emails = new MatrixCursor(new[] { "contact_id", "data1" });
+				if (selectionArgs != null && selectionArgs.Length > 0 && int.TryParse(selectionArgs[0], out id) && id < Contacts.Count)
+					emails.AddRow(new object[] { id, Contacts[id] });
+				return emails;
+			}
 			return new MatrixCursor(projection ?? new string[0]);
 		}
 

@@ -18,7 +18,7 @@ namespace Android.Device
 	/// <summary>
 	/// Usage: Device [--tablet] [--data DIR] [--clear] [--app-dir DIR] [--app ASSEMBLY] [--pictures DIR] [--settle MS] [--log]
 	/// Commands (one a line): screen, tap ID, type ID TEXT (a trailing \n presses Enter), check ID, item ID N, tab TAG,
-	/// back, dialog BUTTON, push JSON, scroll ID, refresh ID, quit.
+	/// back, dialog BUTTON, push JSON, scroll ID, refresh ID, pick [EMAIL|FILE], quit.
 	/// </summary>
 	public static class Program
 	{
@@ -145,10 +145,34 @@ namespace Android.Device
 					}
 				case "dialog": Dialog(line.Substring(6).Trim()); break;
 				case "push": Gcm.GcmClient.DeliverMessage(line.Substring(4).Trim()); break;
+				case "pick": Pick(line.Substring(4).Trim()); break;
 				case "scroll": (Find(arg) as AbsListView ?? throw new InvalidOperationException(arg + " is not a list")).Scroll(); break;
 				case "refresh": (Find(arg) as SwipeRefreshLayout ?? throw new InvalidOperationException(arg + " is not a refresh layout")).PullToRefresh(); break;
-				default: throw new InvalidOperationException("commands: screen, tap ID, type ID TEXT, check ID, item ID N, tab TAG, back, dialog BUTTON, push JSON, scroll ID, refresh ID, quit");
+				default: throw new InvalidOperationException("commands: screen, tap ID, type ID TEXT, check ID, item ID N, tab TAG, back, dialog BUTTON, push JSON, scroll ID, refresh ID, pick [EMAIL|FILE], quit");
 			}
+		}
+
+		static int _pictures;
+
+		/// <summary>Answers the open picker as the picking app would: a contact pick with a contact of that e-mail, a picture
+		/// pick with that file or else the next picture of the --pictures folder.</summary>
+		static void Pick(string value)
+		{
+			var intent = ActivityHost.Waiting ?? throw new InvalidOperationException("No picker is open");
+			Android.Net.Uri picked;
+			if (intent.Action == Android.Content.Intent.ActionPick)
+			{
+				Android.Content.ContentResolver.Contacts.Add(value);
+				picked = Android.Net.Uri.Parse(Android.Provider.ContactsContract.Contacts.ContentUri + "/" + (Android.Content.ContentResolver.Contacts.Count - 1));
+			}
+			else
+			{
+				var folder = Cirrious.MvvmCross.Plugins.PictureChooser.MvxPictureChooserTask.PictureFolder;
+				var files = folder != null && Directory.Exists(folder) ? Directory.GetFiles(folder).OrderBy(f => f).ToArray() : new string[0];
+				var file = value.Length > 0 ? value : files.Length > 0 ? files[_pictures++ % files.Length] : throw new InvalidOperationException("No picture: name a file or start with --pictures DIR");
+				picked = Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(file)));
+			}
+			ActivityHost.DeliverResult(intent, Result.Ok, new Android.Content.Intent().SetData(picked));
 		}
 
 		static void Dialog(string button)
