@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -31,7 +32,7 @@ namespace Soltanix.Tests
                 RedirectStandardOutput = true,
                 UseShellExecute = false
             });
-            _server.OutputDataReceived += (s, e) => { };
+            _server.OutputDataReceived += (s, e) => { if (e.Data != null) Output.Enqueue(e.Data); };
             _server.BeginOutputReadLine();
 
             using (var client = new HttpClient())
@@ -44,6 +45,9 @@ namespace Soltanix.Tests
         }
 
         public string Url { get; private set; }
+
+        /// <summary>The server's console lines: one for each mail, contact, abuse, share or receipt it records.</summary>
+        public readonly ConcurrentQueue<string> Output = new ConcurrentQueue<string>();
 
         public void Dispose()
         {

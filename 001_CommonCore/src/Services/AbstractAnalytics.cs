@@ -35,7 +35,7 @@ namespace Common.Core.Services
             throw new NotImplementedException();
         }
 
-        public void TrackTransaction(InAppProduct product, string transactionId)
+        public virtual void TrackTransaction(InAppProduct product, string transactionId)
         {
             throw new NotImplementedException();
         }

@@ -22,7 +22,7 @@ namespace Soltanix.Mobile.Core.Data
 
         /// <summary>
         /// Sends the three fields as one JSON object and returns the raw response body as a string,
-        /// whatever the status code.
+        /// or null when the server did not accept it.
         /// </summary>
         public async Task<object> UpdateProfile(string firstname, string lastname, string language)
         {
@@ -36,7 +36,7 @@ namespace Soltanix.Mobile.Core.Data
             var postContent = Newtonsoft.Json.JsonConvert.SerializeObject(postDictionary);
             var response = await this.SendRequest("UpdateProfilesettings", HttpMethod.Post, postContent);
 
-            return await response.Content.ReadAsStringAsync();
+            return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : null;
         }
 
         public async Task<Profile> GetProfile(int id)

@@ -47,6 +47,24 @@ namespace Soltanix.Mobile.Core.ViewModels
             {
                 new SettingsLink
                 {
+                    Label = CoreResources.SettingsAccount,
+                    Section = CoreResources.SettingsAccount,
+                    Command = new MvxCommand(ShowViewModelInSettingsDeviceAgnostic<AccountViewModel>)
+                },
+                new SettingsLink
+                {
+                    Label = CoreResources.SettingsProfile,
+                    Section = CoreResources.SettingsAccount,
+                    Command = new MvxCommand(ShowViewModelInSettingsDeviceAgnostic<ProfileViewModel>)
+                },
+                new SettingsLink
+                {
+                    Label = CoreResources.SettingsPremium,
+                    Section = CoreResources.SettingsAccount,
+                    Command = ShowPremiumCommand
+                },
+                new SettingsLink
+                {
                     Label = CoreResources.ShowSocialMedia,
                     Section = CoreResources.SettingsAccount,
                     Command = ShowSocialMediaAccountsCommand
@@ -112,6 +130,8 @@ namespace Soltanix.Mobile.Core.ViewModels
             // busy flag is cleared. Pages load one after another, not in parallel.
             if (_settings.IsTablet)
             {
+                await Pages.OfType<AccountViewModel>().First().LoadData();
+                await Pages.OfType<ProfileViewModel>().First().LoadData();
                 await SocialMedia.LoadData();
                 await NotificationSettings.LoadData();
                 await Privacy.LoadData();
@@ -140,6 +160,8 @@ namespace Soltanix.Mobile.Core.ViewModels
                 new NotificationSettingsViewModel(_analytics, Mvx.Resolve<INotificationSettingsRepository>(), _settings), 
                 new PrivacyViewModel(_analytics, Mvx.Resolve<IAccountService>(), Mvx.Resolve<IStaticContentRepository>(), _settings), 
                 new TermsOfUseViewModel(_analytics, Mvx.Resolve<IAccountService>(), Mvx.Resolve<IStaticContentRepository>(), _settings), 
+                new ProfileViewModel(_analytics, Mvx.Resolve<IUserRepository>(), Mvx.Resolve<IAccountService>(), _settings),
+                new PremiumViewModel(_analytics, Mvx.Resolve<IAccountService>()),
             };
         }
 

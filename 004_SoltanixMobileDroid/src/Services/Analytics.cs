@@ -40,7 +40,7 @@ namespace Soltanix.Mobile.Droid.Services
             tracker.Send(hit);
         }
 
-        public void TrackTransaction(InAppProduct product, string transactionId)
+        public override void TrackTransaction(InAppProduct product, string transactionId)
         {
             // Revenue goes to Adjust too, as well as to Google Analytics below.
             Adjust.TrackRevenue((double)product.Price, product.Title);

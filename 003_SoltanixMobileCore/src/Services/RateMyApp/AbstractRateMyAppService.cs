@@ -125,9 +125,8 @@ namespace Soltanix.Mobile.Core.Services.RateMyApp
 
 	    public async Task CheckForRating ()
 		{
-			// The post-increment persists the new count but compares the value before this start,
-			// so the first check sees the stored count unchanged.
-			var currentCount = _settings.StartCount++;
+			// AppStart has already counted this start.
+			var currentCount = _settings.StartCount;
 
 			// ReSharper disable once RedundantLogicalConditionalExpressionOperand
 			if (_previewMode || currentCount == StartCount ||

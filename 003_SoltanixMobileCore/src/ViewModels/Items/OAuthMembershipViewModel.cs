@@ -97,8 +97,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         }
 
         /// <summary>
-        /// Unlinks the provider remotely, then clears the local token and user id and drops the
-        /// provider from the account before telling the repository.
+        /// Unlinks the provider remotely, then tells the repository; only when the server has
+        /// dropped the link are the local token and user id cleared and the provider dropped from
+        /// the account.
         /// </summary>
         public async Task Disconnect()
         {
@@ -114,16 +115,17 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
             if (result)
             { 
-                Item.AccessToken = null;
-                Item.ProviderUserId = null;
-
-                // Removal matches on Provider, not reference, so any membership for the same
-                // provider is dropped from the account.
-                RemoveFromAccount();
-
                 try
                 {
-                    await _authenticationRepository.Disconnect(Item.Provider);
+                    if (await _authenticationRepository.Disconnect(Item.Provider))
+                    {
+                        Item.AccessToken = null;
+                        Item.ProviderUserId = null;
+
+                        // Removal matches on Provider, not reference, so any membership for the
+                        // same provider is dropped from the account.
+                        RemoveFromAccount();
+                    }
                 }
                 catch (UnauthorizedAccessException exception)
                 {
@@ -146,9 +148,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             }
             catch (NotImplementedException e)
             {
-                // A non-empty placeholder token makes IsConnected report true for providers whose
-                // login is not implemented.
-                Item.AccessToken = "NOT IMPLEMENTED";
+                // A provider whose login is not implemented stays unconnected.
                 return;
             }
             // A null model or a failed authentication leaves the item untouched, so IsConnected

@@ -60,6 +60,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
             {
                 await _accountService.Load();
                 _account = _accountService.Account;
+                RaiseAllPropertiesChanged();
             }
             catch (UnauthorizedAccessException exception)
             {

@@ -54,6 +54,24 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
         public async Task LoadData()
         {
+            // The account comes first, as the subscription and picture properties read it.
+            try
+            {
+                await _accountService.Load();
+                _account = _accountService.Account;
+            }
+            catch (UnauthorizedAccessException unauthorizedAccessException)
+            {
+                if (this.HandleUnauthorizedAccess(unauthorizedAccessException))
+                {
+                    ShowViewModel<LoginRegisterViewModel>();
+                }
+            }
+            catch (WebException webException)
+            {
+                this.HandleWebException(webException);
+            }
+
             // The store is asked for the product only when no subscription is active. Any failure
             // is swallowed and leaves ProductInfo unset, so ProductAvailable and ReadyToBuy stay
             // false and the buy option stays hidden.
@@ -68,6 +86,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
                 {
                 }
             }
+
+            RaiseAllPropertiesChanged();
         }
 
         public string Caption
@@ -263,6 +283,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
                     await _inAppPurchaseRepository.Post(InAppPurchaseItem);
                     Analaytics.TrackTransaction(SoltanixNonRenewableSubscriptionItem, InAppPurchaseItem.TransactionId);
                     await _accountService.Load();
+                    _account = _accountService.Account;
                 }
                 catch(UnauthorizedAccessException unauthorizedAccessException)
                 {

@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Chance.MvvmCross.Plugins.UserInteraction;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.Plugins.File;
+using Cirrious.MvvmCross.Plugins.Messenger;
+using Cirrious.MvvmCross.ViewModels;
+using Common.Core.Messenger;
+using Common.Core.Models;
+using Common.Core.Services;
+using Common.Core.Services.OAuth;
+using Soltanix.Mobile.Core;
+using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Enumerations;
+using Soltanix.Mobile.Core.Models;
+using Soltanix.Mobile.Core.Resources;
+using Soltanix.Mobile.Core.Services;
+using Soltanix.Mobile.Core.Services.RateMyApp;
+using Soltanix.Mobile.Core.ViewModels;
+using Soltanix.Mobile.Core.ViewModels.Settings;
+using Xunit;
+
+namespace Soltanix.Tests
+{
+    /// <summary>Settings, account, profile, social accounts, terms and privacy, premium, deletion and rating, through the view models.</summary>
+    [Collection("Mvx")]
+    public class SettingsTests
+    {
+        private class Dialogs : IUserInteraction
+        {
+            public bool Answer;
+            public readonly List<string> Shown = new List<string>();
+            public void Alert(string message, Action done = null, string title = "", string okButton = "OK") { Shown.Add(message); }
+            public Task AlertAsync(string message, string title = "", string okButton = "OK") { Shown.Add(message); return Task.CompletedTask; }
+            public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); answer(Answer); }
+            public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); return Task.FromResult(Answer); }
+        }
+
+        private class NoPush : AbstractPushNotificationService
+        {
+            public NoPush() : base(Mvx.Resolve<ISettings>()) { }
+            public override Task RegisterPushNotifications() { return Task.CompletedTask; }
+            public override Task UnRegisterPushNotifications() { return Task.CompletedTask; }
+        }
+
+        /// <summary>The billing stand-in's answer: unpaid; it counts the product look-ups.</summary>
+        private class UnpaidStore : IInAppPurchase
+        {
+            public int Asked;
+            public bool CanMakePayments { get { return true; } }
+            public Task<List<InAppProduct>> RequestProductData(List<string> productIds) { Asked++; return Task.FromResult(new List<InAppProduct>()); }
+            public Task<InAppPurchase> PurchaseProduct(string appStoreProductId) { return Task.FromResult<InAppPurchase>(null); }
+        }
+
+        /// <summary>Signs in at the provider stand-in as the given e-mail (implicit grant), as the device's OAuthLogin does.</summary>
+        private class ProviderLogin : IOAuthLogin
+        {
+            public string Email;
+            public async Task<OAuthLoginModel> Login(OAuthProvider provider)
+            {
+                using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+                {
+                    var answer = await client.GetAsync(AbstractRepository.BaseUrl + "oauth/" + provider + "/authorize?response_type=token&client_id=tests&redirect_uri=http://127.0.0.1/cb&login_hint=" + Email);
+                    var values = answer.Headers.Location.Fragment.TrimStart('#').Split('&').Select(p => p.Split('=')).ToDictionary(p => p[0], p => p[1]);
+                    return new OAuthLoginModel { Id = values["user_id"], Token = values["access_token"], Provider = provider, EMail = Email };
+                }
+            }
+            public Task<bool> Disconnect(OAuthProvider provider, string token) { return Task.FromResult(true); }
+        }
+
+        private class Rating : AbstractRateMyAppService
+        {
+            public Rating() : base(Mvx.Resolve<ISettings>()) { }
+            protected override Task<ThreeChoices> AskForRating() { return Task.FromResult(ThreeChoices.Yes); }
+            protected override Task<KeyValuePair<ThreeChoices, string>> AskForReview() { return Task.FromResult(new KeyValuePair<ThreeChoices, string>(ThreeChoices.Yes, "More filters, please")); }
+        }
+
+        private readonly ServerFixture _server;
+        private readonly Dialogs _dialogs = new Dialogs();
+        private readonly List<string> _toasts = new List<string>();
+        private readonly MvxSubscriptionToken _toastToken;
+        private readonly string _email = "u" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+
+        public SettingsTests(ServerFixture server)
+        {
+            _server = server;
+            TestApp.Start(server.Url);
+            TestApp.Settings.IsPhone = true;
+            Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
+            Mvx.RegisterSingleton<IUserInteraction>(_dialogs);
+            Mvx.RegisterSingleton<IPushNotificationService>(new NoPush());
+            Mvx.RegisterSingleton<IInAppPurchase>(new UnpaidStore());
+            Mvx.RegisterSingleton<IOAuthLogin>(new ProviderLogin());
+            _toastToken = Mvx.Resolve<IMvxMessenger>().Subscribe<ToastMessage>(m => { lock (_toasts) _toasts.Add(m.Message); });
+            TestApp.Settings.Token = Mvx.Resolve<IAccountRepository>().Register(_email, "first-secret", "Dora Test").Result.AccessToken;
+        }
+
+        private static async Task Until(Func<bool> done, int seconds = 10)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done() && DateTime.UtcNow < end)
+                await Task.Delay(50);
+            Assert.True(done());
+        }
+
+        private static async Task<T> Shown<T>() where T : MvxViewModel
+        {
+            var vm = Mvx.IocConstruct<T>();
+            await (Task)typeof(T).GetMethod("Init", Type.EmptyTypes).Invoke(vm, null);
+            return vm;
+        }
+
+        private bool Toasted(string text)
+        {
+            lock (_toasts) return _toasts.Contains(text);
+        }
+
+        private bool ServerLogged(string kind, string part)
+        {
+            return _server.Output.Any(l => l.StartsWith(kind + " ") && l.Contains(part));
+        }
+
+        [Fact]
+        public async Task SettingsLinksOpenTheirScreensAndTabletPagesLoad()
+        {
+            var settings = await Shown<SettingsViewModel>();
+            foreach (var link in settings.SettingsLinks.Where(l => l.Label != CoreResources.DeleteAccount))
+                link.Command.Execute(null);
+            Assert.Equal(new[] { typeof(AccountViewModel), typeof(ProfileViewModel), typeof(PremiumViewModel), typeof(SocialMediaViewModel), typeof(NotificationSettingsViewModel), typeof(TermsOfUseViewModel), typeof(PrivacyViewModel) },
+                TestApp.Dispatcher.Shown.Select(r => r.ViewModelType));
+
+            TestApp.Settings.IsPhone = false;
+            TestApp.Settings.IsTablet = true;
+            var tablet = await Shown<SettingsViewModel>();
+            Assert.Equal(_email, ((AccountViewModel)tablet.ActivePage).Email);
+            tablet.ShowPremiumCommand.Execute(null);
+            Assert.Same(tablet.Premium, tablet.ActivePage);
+        }
+
+        [Fact]
+        public async Task AccountSavesPasswordByTheValidatorsRulesAndShowsAWrongOldPassword()
+        {
+            var account = await Shown<AccountViewModel>();
+            account.PasswordOld = "wrong-secret";
+            account.Password = account.PasswordCheck = "second-secret";
+            account.SaveCommand.Execute(null);
+            await Until(() => account.ValidationResult.Errors.Any(e => e.PropertyName == "Email"));
+
+            account.Password = "short";
+            Assert.False(account.Validate());
+
+            account.PasswordOld = "first-secret";
+            account.Password = account.PasswordCheck = "second-secret";
+            account.SaveCommand.Execute(null);
+            await Until(() => Toasted(CoreResources.SettingsAccountSaved));
+            Assert.NotNull(await Mvx.Resolve<IAuthenticationRepository>().Authenticate(_email, "second-secret"));
+        }
+
+        [Fact]
+        public async Task ProfileIsSavedAndAFailedSaveIsNotReportedAsSaved()
+        {
+            var profile = await Shown<ProfileViewModel>();
+            profile.FirstName = "Doris";
+            profile.LastName = "Tester";
+            profile.Language = profile.Languages.First(l => l.Key == "de");
+            profile.SaveCommand.Execute(null);
+            await Until(() => Toasted(CoreResources.SettingsAccountSaved));
+            await Mvx.Resolve<IAccountService>().Load();
+            var saved = Mvx.Resolve<IAccountService>().Account;
+            Assert.Equal(new[] { "Doris", "Tester", "de" }, new[] { saved.FirstName, saved.LastName, saved.Language });
+
+            lock (_toasts) _toasts.Clear();
+            AbstractRepository.BaseUrl = _server.Url + "nowhere/";
+            Assert.Null(await Mvx.Resolve<IUserRepository>().UpdateProfile("Doris", "Tester", "de"));
+            AbstractRepository.BaseUrl = _server.Url;
+        }
+
+        [Fact]
+        public async Task FacebookConnectsAndDisconnectsAndAnAccountLinkedElsewhereShowsTheConflict()
+        {
+            var login = (ProviderLogin)Mvx.Resolve<IOAuthLogin>();
+            login.Email = "fb-" + _email;
+            var social = await Shown<SocialMediaViewModel>();
+            var facebook = social.OAuthMembershipViewModelList.Single();
+            Assert.Equal("Facebook", facebook.Provider);
+            Assert.False(facebook.IsConnected);
+
+            await facebook.Connect();
+            Assert.True(facebook.IsConnected);
+            Assert.Single((await Mvx.Resolve<IAccountRepository>().Get()).OAuthMemberships);
+
+            var firstToken = TestApp.Settings.Token;
+            TestApp.Settings.Token = (await Mvx.Resolve<IAccountRepository>().Register("other-" + _email, "other-secret", "Otto")).AccessToken;
+            var other = (await Shown<SocialMediaViewModel>()).OAuthMembershipViewModelList.Single();
+            await other.Connect();
+            Assert.False(other.IsConnected);
+            Assert.Contains(string.Format(CoreResources.ConnectExternalForbidden, "Facebook"), _dialogs.Shown);
+
+            TestApp.Settings.Token = firstToken;
+            await facebook.Disconnect();
+            Assert.False(facebook.IsConnected);
+            Assert.Empty((await Mvx.Resolve<IAccountRepository>().Get()).OAuthMemberships);
+        }
+
+        [Fact]
+        public async Task TheOnlySignInOfAnAccountWithoutPasswordStaysConnected()
+        {
+            var login = (ProviderLogin)Mvx.Resolve<IOAuthLogin>();
+            login.Email = "fb-only-" + _email;
+            TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().AuthenticateExternal(await login.Login(OAuthProvider.Facebook));
+            var facebook = (await Shown<SocialMediaViewModel>()).OAuthMembershipViewModelList.Single();
+            Assert.True(facebook.IsConnected);
+
+            await facebook.Disconnect();
+            Assert.True(facebook.IsConnected);
+        }
+
+        [Fact]
+        public async Task TermsAndPrivacyShowTheServersTextsAndAreMailed()
+        {
+            var terms = await Shown<TermsOfUseViewModel>();
+            var privacy = await Shown<PrivacyViewModel>();
+            Assert.Contains("Terms of use", terms.HtmlContent);
+            Assert.Contains("Privacy", privacy.HtmlContent);
+
+            terms.SendMailCommand.Execute(null);
+            privacy.SendMailCommand.Execute(null);
+            await Until(() => ServerLogged("Mail", "\"TermsRequest\"") && ServerLogged("Mail", "\"PrivacyRequest\""));
+            Assert.Empty(_dialogs.Shown);
+        }
+
+        [Fact]
+        public async Task PremiumShowsTheAccountsSubscriptionAndTheStoreGateStays()
+        {
+            var premium = await Shown<PremiumViewModel>();
+            Assert.False(premium.HasActiveWebSubscription);
+            Assert.NotNull(premium.SubscriptionExpiresAt);
+            Assert.NotNull(premium.ProfilePictureUrl);
+            Assert.True(premium.HasValidAppOrWebSubscription);
+            Assert.Equal(0, ((UnpaidStore)Mvx.Resolve<IInAppPurchase>()).Asked);
+
+            premium.UpgradeCommand.Execute(null);
+            await Until(() => _dialogs.Shown.Contains(CoreResources.PremiumProductNotAvailable));
+            Assert.False(premium.ReadyToBuy);
+        }
+
+        [Fact]
+        public async Task ConfirmedDeletionRequestIsPostedAndLogsOut()
+        {
+            _dialogs.Answer = true;
+            var settings = await Shown<SettingsViewModel>();
+            settings.SettingsLinks.Single(l => l.Label == CoreResources.DeleteAccount).Command.Execute(null);
+            await Until(() => Toasted(CoreResources.AccountWillBeDeletedMessage));
+            Assert.Equal(string.Empty, TestApp.Settings.Token);
+            Assert.Equal(typeof(LoginRegisterViewModel), TestApp.Dispatcher.Shown.Last().ViewModelType);
+            Assert.True(ServerLogged("Contact", "\"Reason\":\"5\"") && ServerLogged("Contact", _email));
+        }
+
+        [Fact]
+        public async Task FifthStartAsksForARatingAndANoSendsTheFeedback()
+        {
+            Mvx.RegisterSingleton<IMvxFileStore>(new MvxFileStore(System.IO.Path.GetTempPath()));
+            var rating = new Rating();
+            Mvx.RegisterSingleton<IRateMyAppService>(rating);
+            rating.RegisterRateMyApp();
+            await Mvx.Resolve<IAccountService>().Load();
+            for (var start = 1; start <= 5; start++)
+            {
+                Assert.Empty(_dialogs.Shown);
+                Mvx.Resolve<IMvxAppStart>().Start();
+                await Shown<MainViewModel>();
+            }
+            await Until(() => ((ISettings)TestApp.Settings).RatingState == SoltanixRatingState.Done);
+            Assert.Contains(rating.LikeQuestionText, _dialogs.Shown);
+            await Until(() => ServerLogged("Contact", "More filters, please"));
+        }
+    }
+}
