@@ -912,6 +912,48 @@ namespace Soltanix.Mobile.Droid
 			// aapt resource value: 0x7f080104
 			public static int oauth_account = 2131230980;
 
+			// aapt resource value: 0x7f080105
+			public static int premium_activeUntil = 2131230981;
+
+			// aapt resource value: 0x7f080106
+			public static int premium_caption = 2131230982;
+
+			// aapt resource value: 0x7f080107
+			public static int premium_error = 2131230983;
+
+			// aapt resource value: 0x7f080108
+			public static int premium_expiresAt = 2131230984;
+
+			// aapt resource value: 0x7f080109
+			public static int premium_extend = 2131230985;
+
+			// aapt resource value: 0x7f08010a
+			public static int premium_loading = 2131230986;
+
+			// aapt resource value: 0x7f08010b
+			public static int premium_noSubscription = 2131230987;
+
+			// aapt resource value: 0x7f08010c
+			public static int premium_paymentsError = 2131230988;
+
+			// aapt resource value: 0x7f08010d
+			public static int premium_picture = 2131230989;
+
+			// aapt resource value: 0x7f08010e
+			public static int premium_product = 2131230990;
+
+			// aapt resource value: 0x7f08010f
+			public static int premium_recordingTime = 2131230991;
+
+			// aapt resource value: 0x7f080110
+			public static int premium_restore = 2131230992;
+
+			// aapt resource value: 0x7f080111
+			public static int premium_upgrade = 2131230993;
+
+			// aapt resource value: 0x7f080112
+			public static int itemOAuthMembership_provider = 2131230994;
+
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1071,6 +1113,9 @@ namespace Soltanix.Mobile.Droid
 
 			// aapt resource value: 0x7f030030
 			public static int uploadshakeview = 2130903088;
+
+			// aapt resource value: 0x7f030031
+			public static int PremiumView = 2130903089;
 
 			static Layout()
 			{

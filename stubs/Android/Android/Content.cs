@@ -279,6 +279,7 @@ namespace Android.Content.PM
 			var list = new List<ResolveInfo>();
 			if (intent.ActivityType != null) list.Add(new ResolveInfo { Name = intent.ActivityType.FullName });
 			else if (intent.Data != null && (intent.Data.Scheme == "http" || intent.Data.Scheme == "https")) list.Add(new ResolveInfo { Name = "browser" });
+			else if (intent.Data != null && intent.Data.Scheme == "market") list.Add(new ResolveInfo { Name = "store" });
 			return list;
 		}
 	}

@@ -93,6 +93,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             // Raised after the await so bindings see the state the operation actually produced,
             // not the value the view wrote.
             RaisePropertyChanged(() => IsConnected);
+            RaisePropertyChanged(() => DisplayName);
             IsLoading = false;
         }
 
