@@ -260,6 +260,17 @@ namespace Soltanix.Tests
         }
 
         [Fact]
+        public void PremiumAndPrivacyScreensShowOnTheDevice()
+        {
+            var output = DeviceTests.Run(_server, "tap intro_login; type loginRegister_email cleo@example.com; type loginRegister_password cleo-secret; "
+                + "tap loginRegister_login; tap mainView_settings; item settings_links 2; back; item settings_links 7");
+            var premium = output.Substring(output.IndexOf("> item settings_links 2", StringComparison.Ordinal));
+            Assert.Contains("[stack: MainView > SettingsView > PremiumView]", premium);
+            Assert.Contains("TextView #premium_noSubscription \"No active Premium subscription\"", premium);
+            Assert.Contains("WebView #webView html=\" <h1>Privacy</h1>", output.Substring(output.IndexOf("> item settings_links 7", StringComparison.Ordinal)));
+        }
+
+        [Fact]
         public async Task FifthStartAsksForARatingAndANoSendsTheFeedback()
         {
             Mvx.RegisterSingleton<IMvxFileStore>(new MvxFileStore(System.IO.Path.GetTempPath()));

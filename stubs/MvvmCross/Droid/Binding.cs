@@ -135,8 +135,15 @@ namespace Cirrious.MvvmCross.Binding.Binders
 					_unsubscribe.Add(() => npc.PropertyChanged -= h);
 				}
 				var p = Property(current.GetType(), name);
-				current = p == null ? null : p.GetValue(current);
+				current = p == null ? null : Read(p, current);
 			}
+		}
+
+		/// <summary>A getter that throws (a view model read before it has loaded) reads as no value, as in MvvmCross.</summary>
+		static object Read(PropertyInfo p, object source)
+		{
+			try { return p.GetValue(source); }
+			catch (TargetInvocationException) { return null; }
 		}
 
 		void Unsubscribe() { foreach (var u in _unsubscribe) u(); _unsubscribe.Clear(); }
@@ -159,7 +166,7 @@ namespace Cirrious.MvvmCross.Binding.Binders
 				if (value == null) return false;
 				var p = Property(value.GetType(), name);
 				if (p == null || !p.CanRead) { value = null; return false; }
-				value = p.GetValue(value);
+				value = Read(p, value);
 			}
 			return _parts.Length > 0 || _root != null;
 		}
