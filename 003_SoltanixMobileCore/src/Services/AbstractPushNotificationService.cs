@@ -48,7 +48,7 @@ namespace Soltanix.Mobile.Core.Services
 
 		public virtual void OpenUserDetail (int userId)
 		{
-            ShowViewModel<UserProfileViewModel>(new { userId = userId });
+            ShowViewModel<UserProfileViewModel>(new { profileId = userId });
 		}
 
         private readonly MvxSubscriptionToken _token;

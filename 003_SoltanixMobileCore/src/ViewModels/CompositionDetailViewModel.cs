@@ -140,9 +140,9 @@ namespace Soltanix.Mobile.Core.ViewModels
 
                 private void GoToTagSearch(string tag)
                 {
-                        // The anonymous object's property name "tag" becomes the navigation
+                        // The anonymous object's property name "searchTerm" becomes the navigation
                         // parameter name the search page receives.
-                        ShowViewModel<SearchViewModel>(new {tag});
+                        ShowViewModel<SearchViewModel>(new {searchTerm = tag});
                 }
 
                 public ICommand ReportAbuseCommand

@@ -126,7 +126,10 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         public async Task LoadAccount()
         {
+            // The welcome waits while the account and friends load (see ShowWelcome).
+            FbFriendsLoading = true;
             await _accountService.Load();
+            UserViewModel = new UserViewModel(_accountService.Account, _userRepository);
             var memberships = _accountService.Account.OAuthMemberships;
             List<User> friends = null;
             // Friends are only fetched for Facebook memberships; without one, FbFriends stays null
@@ -153,6 +156,8 @@ namespace Soltanix.Mobile.Core.ViewModels
                 if (friends != null)
                     FbFriends = new ObservableCollection<UserViewModel>(friends.Select(f => new UserViewModel(f, _userRepository)));
             }
+            FbFriendsLoading = false;
+            RaiseAllPropertiesChanged();
         }
 
         public override async Task LoadData()
@@ -164,6 +169,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 	    public async Task Init()
         {
+            await LoadAccount();
             await LoadData();
             return;
         }
@@ -333,9 +339,9 @@ namespace Soltanix.Mobile.Core.ViewModels
             { 
                 return new MvxCommand(() => 
                 { 
-                    // Each friend's follow command toggles, so friends already followed would be
-                    // unfollowed; FbFriends is null when no friends were loaded.
-                    foreach (var user in FbFriends)
+                    // Each friend's follow command toggles, so friends already followed are
+                    // skipped; FbFriends is null when no friends were loaded.
+                    foreach (var user in FbFriends.Where(f => !f.IsFollowedByCurrentUser))
                     {
                         user.FollowUnFollowCommand.Execute(null); 
                     }

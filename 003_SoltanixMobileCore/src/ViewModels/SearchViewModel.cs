@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Cirrious.CrossCore;
@@ -57,12 +58,24 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         public override async Task LoadData()
         {
-
-            // The result is not copied into CompositonResult or UserResult, and neither empty flag
-            // is set here.
-            var searchResult = await _searchRepository.Get(SearchTerm);
-            
-
+            UserResult.Clear();
+            CompositonResult.Clear();
+            // No term (a new or cleared screen) asks nothing and shows no empty state.
+            var searchResult = string.IsNullOrEmpty(SearchTerm) ? null : await _searchRepository.Get(SearchTerm);
+            if (searchResult != null)
+            {
+                // A failed search has null lists; a clip found by text and by tag is shown once.
+                foreach (var user in searchResult.Users ?? new ObservableCollection<User>())
+                    UserResult.Add(new UserViewModel(user, _userRepository));
+                var clips = (searchResult.ClipsByText ?? new ObservableCollection<Composition>()).Concat(searchResult.ClipsByTag ?? new ObservableCollection<Composition>());
+                foreach (var clip in clips.GroupBy(c => c.Id).Select(g => g.First()))
+                    CompositonResult.Add(new CompositionViewModel(_likeRepository, _commentRepository, _userRepository, Mvx.Resolve<ICompositionRepository>(), clip, this));
+            }
+            CompositionSearchResultWasEmpty = searchResult != null && CompositonResult.Count == 0;
+            UserSearchResultWasEmpty = searchResult != null && UserResult.Count == 0;
+            // Assigned again so the tabs raise HasCompositions and HasUsers.
+            CompositionsViewModel.Compositions = CompositonResult;
+            UserListViewModel.Users = UserResult;
         }
 
         public string SearchTerm
@@ -148,6 +161,8 @@ namespace Soltanix.Mobile.Core.ViewModels
                 // SearchTerm's setter already raised this unless the term was already empty, in
                 // which case this is the only notification.
                 RaisePropertyChanged(() => SearchTerm);
+                // With no term, the search empties both result lists and their empty states.
+                Search();
             }); }
         }
     }

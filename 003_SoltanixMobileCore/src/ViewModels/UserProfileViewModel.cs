@@ -229,7 +229,10 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 		public override async Task LoadData()
 		{
-			Profile = await _userRepository.GetProfile(_profileId);
+			// Profile id 0 (the profile tab) is the signed-in account's own profile.
+			if (_profileId == 0)
+				await _accountService.Load();
+			Profile = await _userRepository.GetProfile(_profileId != 0 ? _profileId : _accountService.Account.Id);
 		}
 
 		public async Task Init (int profileId = 0) 

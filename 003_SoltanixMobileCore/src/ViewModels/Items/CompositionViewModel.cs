@@ -489,7 +489,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
         private void GoToTagSearch(string tag)
         {
-            ShowViewModel<SearchViewModel>(new {tag});
+            ShowViewModel<SearchViewModel>(new {searchTerm = tag});
         }
 
         public ICommand LikeUnlikeCommand

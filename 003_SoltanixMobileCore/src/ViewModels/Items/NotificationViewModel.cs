@@ -92,7 +92,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             // opens instead.
             if (Item.CompositionId == 0)
             {
-                ShowViewModel<UserProfileViewModel>(new { UserId = Item.FromUser.Id });
+                ShowViewModel<UserProfileViewModel>(new { profileId = Item.FromUser.Id });
             }
             else
             {

@@ -110,13 +110,14 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             }
         }
 
-        private void FollowUnFollow()
+        private async void FollowUnFollow()
         {
+            var done = false;
             if (IsFollowedByCurrentUser)
             {
                 try
                 {
-                    _userRepository.DeleteRelation(Item.Id);
+                    done = await _userRepository.DeleteRelation(Item.Id);
                 }
                 catch (UnauthorizedAccessException e)
                 {
@@ -134,7 +135,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             {
                 try
                 {
-                    _userRepository.PostRelation(Item.Id);
+                    done = await _userRepository.PostRelation(Item.Id);
                 }
                 catch (UnauthorizedAccessException e)
                 {
@@ -149,15 +150,15 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 }
             }
 
-            // The flag flips even when the server call threw and was handled, so the shown state
-            // can differ from the server's.
-            IsFollowedByCurrentUser = !IsFollowedByCurrentUser;
+            // The flag flips only when the server accepted the change.
+            if (done)
+                IsFollowedByCurrentUser = !IsFollowedByCurrentUser;
         }
 
         protected override void NavigateTo(object parameters = null)
         {
             // The profile is opened by user id only, passed as an anonymous object.
-            ShowViewModel<UserProfileViewModel>(new { Id });
+            ShowViewModel<UserProfileViewModel>(new { profileId = Id });
         }
 
         public ICommand FollowUnFollowCommand

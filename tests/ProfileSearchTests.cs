@@ -1,0 +1,227 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Chance.MvvmCross.Plugins.UserInteraction;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.Plugins.File;
+using Cirrious.MvvmCross.ViewModels;
+using Common.Core.Services;
+using Common.Core.Services.OAuth;
+using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Services;
+using Soltanix.Mobile.Core.Services.RateMyApp;
+using Soltanix.Mobile.Core.ViewModels;
+using Soltanix.Mobile.Core.ViewModels.Items;
+using Xunit;
+
+namespace Soltanix.Tests
+{
+    /// <summary>Profiles, following, search, tag search, the welcome and Facebook-friends prompts.</summary>
+    [Collection("Mvx")]
+    public class ProfileSearchTests
+    {
+        private readonly ServerFixture _server;
+
+        public ProfileSearchTests(ServerFixture server)
+        {
+            _server = server;
+            TestApp.Start(server.Url);
+            Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
+            Mvx.RegisterSingleton<IUserInteraction>(new NoDialogs());
+            Mvx.RegisterSingleton<IMvxFileStore>(new MvxFileStore(System.IO.Path.GetTempPath()));
+            Mvx.RegisterSingleton<IRateMyAppService>(new NoRating(TestApp.Settings));
+            TestApp.Settings.IsPhone = true;
+            TestApp.Settings.StartCount = 1; // no rate prompt (and its 5 s wait) in MainViewModel.Init
+        }
+
+        private class NoDialogs : IUserInteraction
+        {
+            public void Alert(string message, Action done = null, string title = "", string okButton = "OK") { }
+            public Task AlertAsync(string message, string title = "", string okButton = "OK") { return Task.CompletedTask; }
+            public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel") { }
+            public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") { return Task.FromResult(false); }
+        }
+
+        private class NoRating : AbstractRateMyAppService
+        {
+            public NoRating(ISettings settings) : base(settings) { }
+            protected override Task<ThreeChoices> AskForRating() { return Task.FromResult(ThreeChoices.Later); }
+            protected override Task<System.Collections.Generic.KeyValuePair<ThreeChoices, string>> AskForReview() { return Task.FromResult(default(System.Collections.Generic.KeyValuePair<ThreeChoices, string>)); }
+        }
+
+        /// <summary>Counts the async void work a command starts, so a test can wait for it to end.</summary>
+        private class Ops : SynchronizationContext
+        {
+            public int Running;
+            public override void OperationStarted() { Interlocked.Increment(ref Running); }
+            public override void OperationCompleted() { Interlocked.Decrement(ref Running); }
+        }
+
+        private static async Task Run(Action command)
+        {
+            var ops = new Ops();
+            var outer = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(ops);
+            try { command(); } finally { SynchronizationContext.SetSynchronizationContext(outer); }
+            await Until(() => ops.Running == 0);
+        }
+
+        private static async Task Until(Func<bool> done)
+        {
+            for (var i = 0; i < 500 && !done(); i++)
+                await Task.Delay(20);
+            Assert.True(done());
+        }
+
+        /// <summary>Builds the view model the last navigation asked for, as the presenter does.</summary>
+        private static T Shown<T>()
+        {
+            return (T)new MvxViewModelLoader().LoadViewModel(TestApp.Dispatcher.Shown.Last());
+        }
+
+        private static async Task SignIn(string email, string password)
+        {
+            TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().Authenticate(email, password);
+        }
+
+        /// <summary>Signs in (a new user on first use) with the Facebook stand-in's account for this e-mail.</summary>
+        private async Task FacebookSignIn(string email)
+        {
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                var reply = await http.GetAsync(_server.Url + "oauth/facebook/authorize?response_type=token&client_id=tests&redirect_uri=app%3A%2F%2Fcb&login_hint=" + Uri.EscapeDataString(email));
+                var answer = System.Web.HttpUtility.ParseQueryString(reply.Headers.Location.OriginalString.Split('#')[1]);
+                var login = new OAuthLoginModel { Id = answer["user_id"], Token = answer["access_token"], Provider = OAuthProvider.Facebook, EMail = email };
+                TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().AuthenticateExternal(login);
+            }
+        }
+
+        [Fact]
+        public async Task ProfileTabShowsOwnProfileAndAFollowerOpensTheirs()
+        {
+            await SignIn("anna@example.com", "anna-secret");
+            var main = Mvx.IocConstruct<MainViewModel>();
+            await Run(() => main.ActiveTabViewModel = main.Profile);
+            Assert.Equal("Anna Berg", main.Profile.User.Name);
+            Assert.Equal(new[] { "Morning run" }, main.Profile.CompositionsViewModel.Compositions.Select(c => c.Title));
+            Assert.Equal(1, main.Profile.FollowingCount);
+
+            main.Profile.FollowerViewModel.Users.Single(u => u.Name == "Ben Stone").NavigateToCommand.Execute(null);
+            var ben = Shown<UserProfileViewModel>();
+            await Until(() => ben.CompositionsViewModel.Compositions.Count == 1);
+            Assert.Equal("Ben Stone", ben.User.Name);
+            Assert.Equal(new[] { "Beach day" }, ben.Compositions.Select(c => c.Title));
+            Assert.Equal(1, ben.FollowerCount);
+
+            await ben.RefreshComposition();
+            Assert.Equal(new[] { "Beach day" }, ben.CompositionsViewModel.Compositions.Select(c => c.Title));
+        }
+
+        [Fact]
+        public async Task FollowAndUnfollowChangeTheServerAndTheCaption()
+        {
+            await SignIn("anna@example.com", "anna-secret");
+            var users = Mvx.Resolve<IUserRepository>();
+            var cleo = new UserViewModel((await Mvx.Resolve<ISearchRepository>().Get("cleo")).Users.Single(), users);
+
+            await Run(() => cleo.FollowUnFollowCommand.Execute(null));
+            Assert.True(cleo.IsFollowedByCurrentUser);
+            Assert.Equal(1, (await users.GetProfile(cleo.Id)).FollowerCount);
+
+            await Run(() => cleo.FollowUnFollowCommand.Execute(null));
+            Assert.False(cleo.IsFollowedByCurrentUser);
+            Assert.Equal(0, (await users.GetProfile(cleo.Id)).FollowerCount);
+        }
+
+        [Fact]
+        public async Task AFollowTheServerRefusesLeavesTheCaption()
+        {
+            await SignIn("anna@example.com", "anna-secret");
+            var users = Mvx.Resolve<IUserRepository>();
+            var self = new UserViewModel(await Mvx.Resolve<IAccountRepository>().Get(), users);
+            var caption = self.FollowUnfollowCommandCaption;
+
+            await Run(() => self.FollowUnFollowCommand.Execute(null));
+            Assert.False(self.IsFollowedByCurrentUser);
+            Assert.Equal(caption, self.FollowUnfollowCommandCaption);
+        }
+
+        [Fact]
+        public async Task SearchFillsBothTabsShowsEmptyStateAndClears()
+        {
+            await SignIn("anna@example.com", "anna-secret");
+            Mvx.IocConstruct<MainViewModel>().SearchCommand.Execute(null);
+            var search = Shown<SearchViewModel>();
+            await Run(() => search.SearchCommand.Execute(null));
+            Assert.False(search.CompositionSearchResultWasEmpty || search.UserSearchResultWasEmpty);
+
+            search.SearchTerm = "berg";
+            await Run(() => search.SearchCommand.Execute(null));
+            Assert.Equal(new[] { "Anna Berg" }, search.UserListViewModel.Users.Select(u => u.Name));
+            Assert.True(search.CompositionSearchResultWasEmpty);
+            Assert.False(search.CompositionsViewModel.HasCompositions);
+
+            search.SearchTerm = "beach";
+            await Run(() => search.SearchCommand.Execute(null));
+            Assert.Equal(new[] { "Beach day" }, search.CompositionsViewModel.Compositions.Select(c => c.Title));
+            Assert.True(search.UserSearchResultWasEmpty);
+
+            await Run(() => search.ClearSearchCommand.Execute(null));
+            Assert.Equal("", search.SearchTerm);
+            Assert.Empty(search.CompositonResult);
+            Assert.False(search.CompositionSearchResultWasEmpty || search.UserSearchResultWasEmpty);
+        }
+
+        [Fact]
+        public async Task TagInADescriptionOpensTheSearchForIt()
+        {
+            await SignIn("anna@example.com", "anna-secret");
+            var search = Mvx.IocConstruct<SearchViewModel>();
+            search.SearchTerm = "beach day";
+            await search.LoadData();
+
+            search.CompositonResult.Single().GoToTagSearchCommand.Execute("#summer");
+            var tagSearch = Shown<SearchViewModel>();
+            Assert.Equal("#summer", tagSearch.SearchTerm);
+            await Until(() => tagSearch.CompositonResult.Count == 1);
+            Assert.Equal("Beach day", tagSearch.CompositonResult[0].Title);
+        }
+
+        [Fact]
+        public async Task WelcomeAndFacebookFriendsPromptAfterSignIn()
+        {
+            await SignIn("cleo@example.com", "cleo-secret");
+            var main = Mvx.IocConstruct<MainViewModel>();
+            await main.Init();
+            Assert.True(main.ShowWelcome);
+            Assert.False(main.ShowFbConnectPopup);
+
+            var tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            await FacebookSignIn("b" + tag + "@example.com");
+            var b = (await Mvx.Resolve<IAccountRepository>().Get()).Id;
+            await FacebookSignIn("c" + tag + "@example.com");
+            var c = (await Mvx.Resolve<IAccountRepository>().Get()).Id;
+            await FacebookSignIn("a" + tag + "@example.com");
+            await Mvx.Resolve<IUserRepository>().PostRelation(c);
+
+            main = Mvx.IocConstruct<MainViewModel>();
+            await main.Init();
+            Assert.StartsWith("a" + tag, main.UserName);
+            Assert.True(main.ShowFbConnectPopup);
+            Assert.False(main.ShowWelcome);
+            Assert.Contains(main.FbFriends, f => f.Id == b && !f.IsFollowedByCurrentUser);
+
+            await Run(() => main.FollowAllCommand.Execute(null));
+            var users = Mvx.Resolve<IUserRepository>();
+            Assert.True((await users.GetProfile(b)).UserProfile.IsFollowedByCurrentUser);
+            Assert.True((await users.GetProfile(c)).UserProfile.IsFollowedByCurrentUser);
+
+            main.HideFbConnectFriendsCommand.Execute(null);
+            Assert.True(main.ShowWelcome);
+            main.HideWelcomeCommand.Execute(null);
+            Assert.False(main.ShowWelcome);
+        }
+    }
+}
