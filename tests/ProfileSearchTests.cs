@@ -223,5 +223,17 @@ namespace Soltanix.Tests
             main.HideWelcomeCommand.Execute(null);
             Assert.False(main.ShowWelcome);
         }
+
+        [Fact]
+        public async Task DeviceShowsTheFacebookFriendsPromptOnAndroidSettings()
+        {
+            // Android settings answer "" for a flag never saved, where the test settings answer null.
+            var tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            await FacebookSignIn("x" + tag + "@example.com");
+            var output = DeviceTests.Run(_server, "tap intro_login; tap loginRegister_facebook; type oauth_account y" + tag + "@example.com; dialog Sign in");
+            Assert.Contains("RelativeLayout #mainView_welcomePopup (gone)", output);
+            Assert.Contains("RelativeLayout #mainView_fbConnectPopup\n", output.Replace("\r", ""));
+            Assert.Contains("TextView #itemUser_name \"x" + tag + "\"", output);
+        }
     }
 }

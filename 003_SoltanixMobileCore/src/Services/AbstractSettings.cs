@@ -183,9 +183,8 @@ namespace Soltanix.Mobile.Core.Services
 
         public bool WelcomeFacebookScreenDone
         {
-            // Convert.ToBoolean reads a null setting as false, but throws FormatException for an
-            // empty string.
-            get { return Convert.ToBoolean(GetSetting(WelcomeFacebookScreenDoneKey)); }
+            // A null or empty stored value reads as false, as for WelcomeScreenDone.
+            get { var value = GetSetting(WelcomeFacebookScreenDoneKey); return !string.IsNullOrEmpty(value) && Convert.ToBoolean(value); }
             set { SaveSetting(WelcomeFacebookScreenDoneKey, value.ToString()); }
         }
 
