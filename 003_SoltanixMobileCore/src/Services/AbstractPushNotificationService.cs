@@ -42,8 +42,8 @@ namespace Soltanix.Mobile.Core.Services
 
 		public virtual void OpenCompositionDetail (int compositionId)
 		{
-            // alert is passed as false, so the detail view opens without its alert.
-            ShowViewModel<CompositionDetailViewModel>(new { compositionId = compositionId, alert = false });
+            // The detail view opens at its top, not scrolled to the comments.
+            ShowViewModel<CompositionDetailViewModel>(new { id = compositionId, scrollToComments = false });
 		}
 
 		public virtual void OpenUserDetail (int userId)

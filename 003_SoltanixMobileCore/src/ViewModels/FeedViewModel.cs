@@ -53,6 +53,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         public async override Task LoadData()
         {
+            await ActiveFilteredCompositionList.LoadData();
             await SwitchList();
         }
 
@@ -185,6 +186,8 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         public async Task LoadMoreData()
         {
+            IsLoadingMoreItems = true;
+            await ActiveFilteredCompositionList.LoadMoreData();
             var list = new List<CompositionViewModel>();
 
             foreach (var com in ActiveFilteredCompositionList.Compositions)
@@ -196,11 +199,7 @@ namespace Soltanix.Mobile.Core.ViewModels
                 }
             }
 
-            foreach (var itm in list)
-            {
-                ActiveFilteredCompositionList.Compositions.Remove(itm);
-            }
-
+            IsLoadingMoreItems = false;
             return;
         }
 

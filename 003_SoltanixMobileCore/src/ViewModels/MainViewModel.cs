@@ -158,6 +158,9 @@ namespace Soltanix.Mobile.Core.ViewModels
         public override async Task LoadData()
         {
             await base.LoadData();
+            // The first tab is active from the start without being activated, so it loads here.
+            if (!ActiveTabViewModel.DataLoaded)
+                await ActiveTabViewModel.LoadData();
 
             await Mvx.Resolve<IRateMyAppService>().CheckForRating();
         }

@@ -401,15 +401,17 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         {
             CommentsLoading = true;
             CommentResult commentResult = await _commentRepository.Get(Item.Id);
-            CommentsLoading = false;
             // Writes to Item directly rather than through CommentCount, so the count's change
             // notifications are not raised here.
             Item.CommentCount = commentResult.CommentCount;
-            // New comments are appended after the ones already shown; nothing is removed first.
+            // The ones already shown are replaced by the full list.
+            Comments.Clear();
             foreach (var comment in commentResult.Comments)
             {
                 Comments.Add(new CommentViewModel(comment));
             }
+            // Cleared after the list is filled, so AllCommentsLoaded is raised with the full list.
+            CommentsLoading = false;
         }
 
         private async void SendComment()
@@ -418,6 +420,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             // A null result leaves both the list and the typed text unchanged.
             if (result != null)
             {
+                CommentCount = result.CommentCount;
                 foreach (Comment comment in result.Comments)
                 {
                     // Only top-level comments (no parent) are added to the list; replies in the
@@ -500,9 +503,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
         public ICommand CommentCommand
         {
-            // Opens the detail view with focus set so the comment box can be focused; this goes
-            // through NavigateTo and so also requires a converted clip.
-            get { return new MvxCommand(() => NavigateTo(new {id = Item.Id, focus = true})); }
+            // Opens the detail view scrolled to the comments; this goes through NavigateTo and so
+            // also requires a converted clip.
+            get { return new MvxCommand(() => NavigateTo(new {id = Item.Id, scrollToComments = true})); }
         }
 
         public ICommand ShareCommand

@@ -96,7 +96,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             }
             else
             {
-                ShowViewModel<CompositionDetailViewModel>(new { CompositionId = Item.CompositionId });
+                ShowViewModel<CompositionDetailViewModel>(new { id = Item.CompositionId });
             }
             // Marked read only after navigation has been requested; a failure here does not undo
             // the navigation.

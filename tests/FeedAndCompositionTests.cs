@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Chance.MvvmCross.Plugins.UserInteraction;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.Plugins.File;
+using Cirrious.MvvmCross.Plugins.Messenger;
+using Cirrious.MvvmCross.Plugins.Share;
+using Cirrious.MvvmCross.ViewModels;
+using Common.Core.Services;
+using Soltanix.Mobile.Core;
+using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Enumerations;
+using Soltanix.Mobile.Core.Events;
+using Soltanix.Mobile.Core.Models;
+using Soltanix.Mobile.Core.Services.RateMyApp;
+using Soltanix.Mobile.Core.ViewModels;
+using Soltanix.Mobile.Core.ViewModels.Items;
+using Xunit;
+
+namespace Soltanix.Tests
+{
+    /// <summary>The feed and a composition (watch, detail, like, comment, share, report, delete) through the view models.</summary>
+    [Collection("Mvx")]
+    public class FeedAndCompositionTests
+    {
+        private class Dialogs : IUserInteraction
+        {
+            public readonly List<string> Shown = new List<string>();
+            public void Alert(string message, Action done = null, string title = "", string okButton = "OK") { Shown.Add(message); }
+            public Task AlertAsync(string message, string title = "", string okButton = "OK") { Shown.Add(message); return Task.CompletedTask; }
+            public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); answer(true); }
+            public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); return Task.FromResult(true); }
+        }
+
+        private class Shares : IMvxShareTask
+        {
+            public string Link;
+            public void ShareShort(string message) { }
+            public void ShareLink(string title, string message, string link) { Link = link; }
+        }
+
+        private class NoRating : AbstractRateMyAppService
+        {
+            public NoRating() : base(TestApp.Settings) { }
+            protected override Task<ThreeChoices> AskForRating() { return Task.FromResult(ThreeChoices.Later); }
+            protected override Task<KeyValuePair<ThreeChoices, string>> AskForReview() { return Task.FromResult(new KeyValuePair<ThreeChoices, string>(ThreeChoices.Later, null)); }
+        }
+
+        private readonly Dialogs _dialogs = new Dialogs();
+        private readonly Shares _shares = new Shares();
+
+        public FeedAndCompositionTests(ServerFixture server)
+        {
+            TestApp.Start(server.Url);
+            TestApp.Settings.StartCount = 1;
+            TestApp.Settings.IsPhone = true;
+            Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
+            Mvx.RegisterSingleton<IUserInteraction>(_dialogs);
+            Mvx.RegisterSingleton<IMvxShareTask>(_shares);
+            Mvx.RegisterSingleton<IMvxFileStore>(new MvxFileStore(System.IO.Path.GetTempPath()));
+            Mvx.RegisterSingleton<IRateMyAppService>(new NoRating());
+        }
+
+        private static async Task SignUp()
+        {
+            var name = Guid.NewGuid().ToString("N");
+            TestApp.Settings.Token = (await Mvx.Resolve<IAccountRepository>().Register(name + "@example.com", "secret-" + name, "New User")).AccessToken;
+        }
+
+        private static async Task SignIn(string name)
+        {
+            TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().Authenticate(name + "@example.com", name + "-secret");
+        }
+
+        private static Task<Composition> Post(string title)
+        {
+            return Mvx.Resolve<ICompositionRepository>().Post(new Composition { Title = title, Privacy = PrivacyType.Public, AppearInGallery = true });
+        }
+
+        private static async Task Until(Func<bool> done)
+        {
+            for (var i = 0; i < 100 && !done(); i++)
+                await Task.Delay(50);
+            Assert.True(done());
+        }
+
+        /// <summary>The active filter's list has come from the server and is what the screen shows.</summary>
+        private static bool Shown(FeedViewModel feed)
+        {
+            return feed.ActiveFilteredCompositionList.DataLoaded && feed.CurrentCompositionList.SequenceEqual(feed.ActiveFilteredCompositionList.Compositions);
+        }
+
+        private static async Task<MainViewModel> OpenMain()
+        {
+            var main = Mvx.IocConstruct<MainViewModel>();
+            await main.Init();
+            return main;
+        }
+
+        /// <summary>A card of the detail page as it is opened from the request a card (or notification, push) made.</summary>
+        private static async Task<CompositionDetailViewModel> OpenDetail(MvxViewModelRequest request)
+        {
+            Assert.Equal(typeof(CompositionDetailViewModel), request.ViewModelType);
+            var detail = Mvx.IocConstruct<CompositionDetailViewModel>();
+            ((IMvxViewModel)detail).Init(request.ParameterValues);
+            await Until(() => !detail.IsLoading && detail.Composition != null);
+            return detail;
+        }
+
+        private static async Task<CompositionViewModel> Card(int id)
+        {
+            await SignIn("anna");
+            var detail = await OpenDetail(new MvxViewModelRequest(typeof(CompositionDetailViewModel), MvxBundle.FromObject(new { id }), null, MvxRequestedBy.UserAction));
+            return detail.Composition;
+        }
+
+        private static async Task<CompositionViewModel> FeedCard(int id)
+        {
+            await SignIn("anna");
+            var feed = (await OpenMain()).Feed;
+            feed.ActiveFeedFilterType = FeedFilterType.Mostrecent;
+            await Until(() => Shown(feed));
+            return feed.CurrentCompositionList.First(c => c.Item.Id == id);
+        }
+
+        [Fact]
+        public async Task FeedLoadsFallsBackSwitchesFiltersRefreshesAndPages()
+        {
+            await SignUp();
+            var own = new List<Composition>();
+            for (var i = 0; i < 11; i++)
+                own.Add(await Post("Paging clip " + i));
+
+            var feed = (await OpenMain()).Feed;
+            Assert.True(feed.ActiveFilteredCompositionList.NoCompositionsFromFriends);
+            Assert.Equal(10, feed.CurrentCompositionList.Count);
+
+            foreach (var filter in new[] { FeedFilterType.TopRated, FeedFilterType.Popular, FeedFilterType.Mostrecent })
+            {
+                feed.ActiveFeedFilterType = filter;
+                await Until(() => Shown(feed));
+                Assert.Equal(10, feed.CurrentCompositionList.Count);
+            }
+            Assert.Equal("Paging clip 10", feed.CurrentCompositionList[0].Title);
+
+            var newest = await Post("Fresh clip");
+            feed.ReloadActiveListCommand.Execute(null);
+            await Until(() => feed.CurrentCompositionList.Count > 0 && feed.CurrentCompositionList[0].Title == "Fresh clip");
+
+            await feed.LoadMoreData();
+            Assert.False(feed.IsLoadingMoreItems);
+            Assert.True(feed.CurrentCompositionList.Count > 10);
+            Assert.Equal(feed.CurrentCompositionList.Count, feed.CurrentCompositionList.Select(c => c.Item.Id).Distinct().Count());
+
+            feed.ActiveFeedFilterType = FeedFilterType.Popular;
+            feed.ActiveFeedFilterType = FeedFilterType.Mostrecent;
+            await Until(() => feed.CurrentCompositionList.Count > 10);
+
+            foreach (var c in own.Concat(new[] { newest }))
+                await Mvx.Resolve<ICompositionRepository>().Delete(c);
+        }
+
+        [Fact]
+        public async Task PlayPublishesTheClipsStreamUrl()
+        {
+            var card = await Card(1);
+            PlayVideoMessage played = null;
+            var token = Mvx.Resolve<IMvxMessenger>().Subscribe<PlayVideoMessage>(m => played = m);
+            card.PlayCommand.Execute(null);
+            Assert.Equal(card.Title, played.VideoTitle);
+            Assert.StartsWith(AbstractRepository.BaseUrl + "/File/?id=1&", played.VideoUrl);
+        }
+
+        [Fact]
+        public async Task CommentButtonOpensTheDetailPageScrolledToTheComments()
+        {
+            var card = await Card(1);
+            card.CommentCommand.Execute(null);
+            var detail = await OpenDetail(TestApp.Dispatcher.Shown.Last());
+            Assert.Equal(1, detail.Composition.Item.Id);
+            Assert.True(detail.ScrollToComments);
+            Assert.Equal("Ben Stone", detail.User.Name);
+        }
+
+        [Fact]
+        public async Task LikeChangesCountAndLikedByMeOnServerAndScreen()
+        {
+            await SignIn("ben");
+            var clip = await Post("Like me");
+            var card = await Card(clip.Id);
+            LikeMessage liked = null;
+            var token = Mvx.Resolve<IMvxMessenger>().Subscribe<LikeMessage>(m => liked = m);
+
+            card.LikeUnlikeCommand.Execute(null);
+            await Until(() => card.LikedByMe && card.Likes.Count == 1 && !card.LikesLoading);
+            Assert.Equal(1, card.LikeCount);
+            Assert.Equal("Anna Berg", card.Likes[0].Name);
+            Assert.Same(card, liked.Composition);
+            var server = await Mvx.Resolve<ICompositionRepository>().Get(clip.Id);
+            Assert.True(server.LikedByMe);
+            Assert.Equal(1, server.LikeCount);
+        }
+
+        [Fact]
+        public async Task CommentIsPostedAndAllCommentsLoadOnce()
+        {
+            await SignIn("ben");
+            var clip = await Post("Comment me");
+            for (var i = 0; i < 6; i++)
+                await Mvx.Resolve<ICommentRepository>().Post(clip.Id, "Earlier " + i);
+            var card = await FeedCard(clip.Id);
+            Assert.Equal(5, card.Comments.Count);
+
+            card.CommentText = "Lovely";
+            card.SendCommentCommand.Execute(null);
+            await Until(() => card.CommentText == null);
+            Assert.Equal(7, card.CommentCount);
+            Assert.Equal("Lovely", card.Comments.Last().Text);
+            Assert.Equal(7, (await Mvx.Resolve<ICommentRepository>().Get(clip.Id)).CommentCount);
+
+            Assert.False(card.AllCommentsLoaded);
+            card.LoadAllCommentsCommand.Execute(null);
+            await Until(() => card.AllCommentsLoaded && !card.CommentsLoading);
+            Assert.Equal(new[] { "Earlier 0", "Earlier 1", "Earlier 2", "Earlier 3", "Earlier 4", "Earlier 5", "Lovely" }, card.Comments.Select(c => c.Text));
+        }
+
+        [Fact]
+        public async Task ShareHandsThePlayerLinkToTheShareTask()
+        {
+            var card = await Card(1);
+            card.ShareCommand.Execute(null);
+            Assert.Matches("^http://127.0.0.1:[0-9]+/.*player/1$", _shares.Link);
+        }
+
+        [Fact]
+        public async Task ReportAbuseIsPostedAndConfirmed()
+        {
+            await SignIn("anna");
+            var detail = await OpenDetail(new MvxViewModelRequest(typeof(CompositionDetailViewModel), MvxBundle.FromObject(new { id = 1 }), null, MvxRequestedBy.UserAction));
+            detail.ReportAbuseCommand.Execute(null);
+            await Until(() => detail.AbuseReported);
+            Assert.Equal(Soltanix.Mobile.Core.Resources.CoreResources.AbuseReportMessage, _dialogs.Shown.Last());
+        }
+
+        [Fact]
+        public async Task DeleteFromTheSettingsMenuRemovesTheClipFromServerAndFeed()
+        {
+            await SignIn("anna");
+            var clip = await Post("Delete me");
+            var card = await FeedCard(clip.Id);
+            CompositionSettingMessage menu = null;
+            var token = Mvx.Resolve<IMvxMessenger>().Subscribe<CompositionSettingMessage>(m => menu = m);
+            card.ShowSettingCommand.Execute(null);
+            Assert.Same(card, menu.Sender);
+
+            card.DeleteCommand.Execute(null);
+            await Until(() => TestApp.Dispatcher.Shown.Any(r => r.ViewModelType == typeof(MainViewModel)));
+            await Assert.ThrowsAsync<UnauthorizedAccessException>(() => Mvx.Resolve<ICompositionRepository>().Get(clip.Id));
+            var feed = (await OpenMain()).Feed;
+            feed.ActiveFeedFilterType = FeedFilterType.Mostrecent;
+            await Until(() => Shown(feed));
+            Assert.NotEmpty(feed.CurrentCompositionList);
+            Assert.DoesNotContain(feed.CurrentCompositionList, c => c.Item.Id == clip.Id);
+        }
+    }
+}
