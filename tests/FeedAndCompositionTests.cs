@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Chance.MvvmCross.Plugins.UserInteraction;
 using Cirrious.CrossCore;
@@ -14,6 +15,7 @@ using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Enumerations;
 using Soltanix.Mobile.Core.Events;
 using Soltanix.Mobile.Core.Models;
+using Soltanix.Mobile.Core.Resources;
 using Soltanix.Mobile.Core.Services.RateMyApp;
 using Soltanix.Mobile.Core.ViewModels;
 using Soltanix.Mobile.Core.ViewModels.Items;
@@ -48,11 +50,13 @@ namespace Soltanix.Tests
             protected override Task<KeyValuePair<ThreeChoices, string>> AskForReview() { return Task.FromResult(new KeyValuePair<ThreeChoices, string>(ThreeChoices.Later, null)); }
         }
 
+        private readonly ServerFixture _server;
         private readonly Dialogs _dialogs = new Dialogs();
         private readonly Shares _shares = new Shares();
 
         public FeedAndCompositionTests(ServerFixture server)
         {
+            _server = server;
             TestApp.Start(server.Url);
             TestApp.Settings.StartCount = 1;
             TestApp.Settings.IsPhone = true;
@@ -63,10 +67,12 @@ namespace Soltanix.Tests
             Mvx.RegisterSingleton<IRateMyAppService>(new NoRating());
         }
 
-        private static async Task SignUp()
+        /// <summary>A new user, signed in; returns the name of the mail address and password.</summary>
+        private static async Task<string> SignUp()
         {
             var name = Guid.NewGuid().ToString("N");
-            TestApp.Settings.Token = (await Mvx.Resolve<IAccountRepository>().Register(name + "@example.com", "secret-" + name, "New User")).AccessToken;
+            TestApp.Settings.Token = (await Mvx.Resolve<IAccountRepository>().Register(name + "@example.com", name + "-secret", "New User")).AccessToken;
+            return name;
         }
 
         private static async Task SignIn(string name)
@@ -263,6 +269,25 @@ namespace Soltanix.Tests
             await Until(() => Shown(feed));
             Assert.NotEmpty(feed.CurrentCompositionList);
             Assert.DoesNotContain(feed.CurrentCompositionList, c => c.Item.Id == clip.Id);
+        }
+
+        [Fact]
+        public async Task OnTheDeviceAVideoIsSharedAndDownloadedAndTheOwnClipDeletedFromItsMenu()
+        {
+            var name = await SignUp();
+            var video = await Mvx.Resolve<IUploadRepository>().Upload(MediaType.Video, new byte[2000], "Device video", "clip.mp4", CancellationToken.None, false);
+            var element = new CompositionElementModel { ContentItemId = video.Id, MediaType = MediaType.Video };
+            var clip = await Mvx.Resolve<ICompositionRepository>().PostTrackComposition(new UpdateTrackCompositionApiModel
+            {
+                Title = "Device clip", Privacy = "Public", Tracks = new List<TrackModel> { new TrackModel { Elements = new List<CompositionElementModel> { element } } }
+            });
+
+            var output = DeviceTests.Run(_server, "tap intro_login; type loginRegister_email " + name + "@example.com; type loginRegister_password " + name + "-secret; "
+                + "tap loginRegister_login; item feed_filter 3; tap itemComposition_layout; tap compositionDetail_shareVideo; "
+                + "tap composition_detail_view_download_button; dialog positive; back; tap itemComposition_settings; dialog Delete; dialog positive");
+            Assert.Contains("android.intent.action.SEND typ=video/mp4 android.intent.extra.STREAM=file://", output);
+            Assert.Contains("toast: \"" + CoreResources.DownloadClipSuccessMessage + "\"", output);
+            await Assert.ThrowsAsync<UnauthorizedAccessException>(() => Mvx.Resolve<ICompositionRepository>().Get(clip.Id));
         }
     }
 }

@@ -911,6 +911,14 @@ namespace Soltanix.Mobile.Droid
 			public static int wizardTemplateChooser_templates = 2131230979;
 			// aapt resource value: 0x7f080104
 			public static int oauth_account = 2131230980;
+			// aapt resource value: 0x7f080105
+			public static int itemComposition_settings = 2131230981;
+			// aapt resource value: 0x7f080106
+			public static int compositionDetail_shareVideo = 2131230982;
+			// aapt resource value: 0x7f080107
+			public static int compositionDetail_likes = 2131230983;
+			// aapt resource value: 0x7f080108
+			public static int compositionDetail_loadAllLikes = 2131230984;
 
 			static Id()
 			{

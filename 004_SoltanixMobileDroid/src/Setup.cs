@@ -81,6 +81,7 @@ namespace Soltanix.Mobile.Droid
 			Mvx.LazyConstructAndRegisterSingleton<IInAppPurchase, Soltanix.Mobile.Droid.Services.InAppPurchase>();
 			Mvx.LazyConstructAndRegisterSingleton<ISoundPreviewService, SoundPreviewService>();
 			Mvx.LazyConstructAndRegisterSingleton<IPushNotificationService, PushNotificationService>();
+			Mvx.LazyConstructAndRegisterSingleton<IShareVideoService, ShareVideoService>();
 
 			var rateMyAppService = new Soltanix.Mobile.Touch.Services.RateMyAppService(settings, ApplicationContext, false);
 			Mvx.RegisterSingleton<IRateMyAppService>(rateMyAppService);

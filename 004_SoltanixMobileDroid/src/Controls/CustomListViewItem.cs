@@ -95,10 +95,12 @@ namespace Soltanix.Mobile.Droid.Controls
                 foreach (var hashtag in DescriptionHashtags)
                 {
                     // Item1 is the start offset and Item2 the length; for example (5, 4) covers
-                    // characters 5 to 8. Ranges past the text end make SetSpan throw.
+                    // characters 5 to 8. A reused row gets its new text before its new hashtags, so
+                    // ranges past the text end are skipped; the hashtags setter redraws next.
                     int start = hashtag.Item1;
                     int end = start + hashtag.Item2;
                     string link = hashtag.Item3;
+                    if (end > DescriptionText.Length) continue;
 
                     // Each span sends its own search term to the row's GoToTagSearchCommand when
                     // tapped.

@@ -246,14 +246,14 @@ namespace Android.App
 		/// <summary>The buttons by which (-1 positive, -2 negative, -3 neutral) and text.</summary>
 		public IEnumerable<KeyValuePair<int, string>> ButtonTexts { get { return Buttons.Select(b => new KeyValuePair<int, string>(b.Key, b.Value.Item1)); } }
 
-		/// <summary>Taps a button (which &lt; 0) or an item (which &gt;= 0); the dialog closes.</summary>
+		/// <summary>Taps a button (which &lt; 0) or an item (which &gt;= 0); the dialog closes after the handler ran, as on Android.</summary>
 		public void Click(int which)
 		{
 			var handler = which >= 0 ? ItemHandler : Buttons.ContainsKey(which) ? Buttons[which].Item2 : null;
 			if (which >= 0 && (Items == null || which >= Items.Length)) throw new ArgumentOutOfRangeException(nameof(which));
 			if (which < 0 && !Buttons.ContainsKey(which)) throw new ArgumentException("No such button: " + which);
-			Dismiss();
 			handler?.Invoke(this, new DialogClickEventArgs(which));
+			Dismiss();
 		}
 
 		public class Builder

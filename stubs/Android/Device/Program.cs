@@ -301,6 +301,7 @@ namespace Android.Device
 			if (v is AdapterView a) s.Append(" items=").Append(a.Count);
 			if (v is ViewPager pager && pager.Adapter != null) s.Append(" page=").Append(pager.CurrentItem).Append('/').Append(pager.Adapter.Count);
 			if (v is SwipeRefreshLayout r && r.Refreshing) s.Append(" (refreshing)");
+			if (v is ScrollView sv && sv.ScrolledTo != null) s.Append(" scrolled=").Append(sv.ScrolledTo);
 			if (v is TabHost h) s.Append(" tabs: ").Append(string.Join(" ", h.Tabs.Select(x => x.Tag == h.CurrentTabTag ? "[" + x.Tag + "]" : x.Tag)));
 		}
 		#endregion
