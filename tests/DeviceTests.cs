@@ -68,5 +68,14 @@ namespace Soltanix.Tests
             Assert.Contains("[stack: MainView > SettingsView]", After(output, "tap mainView_settings"));
             Assert.Contains("== LoginRegisterView \"soltanix\"   [stack: LoginRegisterView]", After(output, "tap settings_logout"));
         }
+
+        [Fact]
+        public void ClosingATabbedScreenFromItsTabReturnsToTheScreenBefore()
+        {
+            var output = Run(_server, "tap intro_login; type loginRegister_email anna@example.com; type loginRegister_password anna-secret; "
+                + "tap loginRegister_login; tap mainView_search; type Search ben; tap search_go; tab users; item userList_users 0; tap userProfile_back");
+            Assert.Contains("[stack: MainView > SearchView > UserProfileView]", After(output, "item userList_users 0"));
+            Assert.Contains("== SearchView \"soltanix\"   [stack: MainView > SearchView]", After(output, "tap userProfile_back"));
+        }
     }
 }
