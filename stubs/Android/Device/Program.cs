@@ -18,7 +18,7 @@ namespace Android.Device
 	/// <summary>
 	/// Usage: Device [--tablet] [--data DIR] [--clear] [--app-dir DIR] [--app ASSEMBLY] [--pictures DIR] [--settle MS] [--log]
 	/// Commands (one a line): screen, tap ID, type ID TEXT (a trailing \n presses Enter), check ID, item ID N, tab TAG,
-	/// back, dialog BUTTON, push JSON, scroll ID, refresh ID, quit.
+	/// back, dialog BUTTON, push JSON, scroll ID, refresh ID, link ID TEXT, quit.
 	/// </summary>
 	public static class Program
 	{
@@ -127,6 +127,16 @@ namespace Android.Device
 						break;
 					}
 				case "check": (Find(arg) as ICheckable ?? throw new InvalidOperationException(arg + " cannot be checked")).Toggle(); break;
+				case "link":
+					{
+						// Taps the link (a clickable span) whose text is REST inside the text view ID.
+						var v = Find(arg) as TextView ?? throw new InvalidOperationException(arg + " is not a text view");
+						var text = v.TextFormatted as Android.Text.SpannableString ?? throw new InvalidOperationException(arg + " has no links");
+						var span = text.Spans.FirstOrDefault(x => x.Item1 is Android.Text.Style.ClickableSpan && text.ToString().Substring(x.Item2, x.Item3 - x.Item2) == rest)
+							?? throw new InvalidOperationException("No link " + rest);
+						((Android.Text.Style.ClickableSpan)span.Item1).OnClick(v);
+						break;
+					}
 				case "item":
 					{
 						var v = Find(arg);
