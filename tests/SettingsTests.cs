@@ -277,7 +277,6 @@ namespace Soltanix.Tests
             var rating = new Rating();
             Mvx.RegisterSingleton<IRateMyAppService>(rating);
             rating.RegisterRateMyApp();
-            await Mvx.Resolve<IAccountService>().Load();
             for (var start = 1; start <= 5; start++)
             {
                 Assert.Empty(_dialogs.Shown);
