@@ -124,9 +124,8 @@ namespace Soltanix.Mobile.Droid
 			{
 				_isStarting = true;
 
-				// PrepareVideoRecorder runs before RecordingAllowed is checked, so it also runs
-				// when recording is not allowed.
-				if(!IsRecording && PrepareVideoRecorder() && ViewModel.RecordingAllowed)
+				// The recorder is prepared only while the clip length still allows recording.
+				if(!IsRecording && ViewModel.RecordingAllowed && PrepareVideoRecorder())
 				{
 					// Camera is available and unlocked, MediaRecorder is prepared,
 					// now you can start recording
@@ -454,12 +453,13 @@ namespace Soltanix.Mobile.Droid
 
 		/// <summary>
 		/// Views, bindings and the preview are set up on each resume because OnPause releases the
-		/// camera, and earlier clips in the folder are cleared.
+		/// camera; earlier sessions' clips in the folder are cleared before the first capture, the
+		/// clips captured here are kept.
 		/// </summary>
 		protected override void OnResume ()
 		{
 			base.OnResume ();
-			GenerateOutputFileDir (true);
+			GenerateOutputFileDir (ViewModel.CapturedFiles.Count == 0);
 			SetupViews ();
 			SetupBindings ();
 			PreparePreview ();

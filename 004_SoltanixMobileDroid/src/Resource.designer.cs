@@ -962,6 +962,57 @@ namespace Soltanix.Mobile.Droid
 			// aapt resource value: 0x7f080112
 			public static int itemOAuthMembership_provider = 2131230994;
 
+			// aapt resource value: 0x7f080113
+			public static int mediathek_sources = 2131230995;
+
+			// aapt resource value: 0x7f080114
+			public static int mediathek_mediaTypes = 2131230996;
+
+			// aapt resource value: 0x7f080115
+			public static int mediathek_search = 2131230997;
+
+			// aapt resource value: 0x7f080116
+			public static int mediathek_searchTerm = 2131230998;
+
+			// aapt resource value: 0x7f080117
+			public static int mediathek_freeOnly = 2131230999;
+
+			// aapt resource value: 0x7f080118
+			public static int mediathek_hdOnly = 2131231000;
+
+			// aapt resource value: 0x7f080119
+			public static int mediathek_speechText = 2131231001;
+
+			// aapt resource value: 0x7f08011a
+			public static int mediathek_voices = 2131231002;
+
+			// aapt resource value: 0x7f08011b
+			public static int mediathek_speechPreview = 2131231003;
+
+			// aapt resource value: 0x7f08011c
+			public static int mediathek_speechAdd = 2131231004;
+
+			// aapt resource value: 0x7f08011d
+			public static int mediathek_back = 2131231005;
+
+			// aapt resource value: 0x7f08011e
+			public static int mediathek_items = 2131231006;
+
+			// aapt resource value: 0x7f08011f
+			public static int itemMediathek_thumb = 2131231007;
+
+			// aapt resource value: 0x7f080120
+			public static int itemMediathek_title = 2131231008;
+
+			// aapt resource value: 0x7f080121
+			public static int itemMediathek_duration = 2131231009;
+
+			// aapt resource value: 0x7f080122
+			public static int itemMediathek_add = 2131231010;
+
+			// aapt resource value: 0x7f080123
+			public static int itemRadioName_radio = 2131231011;
+
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1124,6 +1175,15 @@ namespace Soltanix.Mobile.Droid
 
 			// aapt resource value: 0x7f030031
 			public static int PremiumView = 2130903089;
+
+			// aapt resource value: 0x7f030032
+			public static int MediathekView = 2130903090;
+
+			// aapt resource value: 0x7f030033
+			public static int item_mediathek = 2130903091;
+
+			// aapt resource value: 0x7f030034
+			public static int item_radio_name = 2130903092;
 
 			static Layout()
 			{

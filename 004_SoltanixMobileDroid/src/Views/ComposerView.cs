@@ -16,5 +16,13 @@ namespace Soltanix.Mobile.Droid.Views
 	[Activity]
 	public class ComposerView : SoltanixBaseView<ComposerViewModel>
 	{
+		/// <summary>
+		/// What the media library added meanwhile shows when the composer comes back.
+		/// </summary>
+		protected override void OnResume()
+		{
+			base.OnResume();
+			ViewModel.TriggerReloadCompositionCommand.Execute(null);
+		}
 	}
 }

@@ -54,8 +54,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             }
 
             // The -1 and 0 are passed as given to AddElement; the size comes from whatever the
-            // view stored in ImageWidth and ImageHeight.
-            await this._composerService.AddElement(this.Item, this.MediaPool, -1, 0, this.ImageWidth, this.ImageHeight);
+            // view stored in ImageWidth and ImageHeight, else from the item's own size.
+            await this._composerService.AddElement(this.Item, this.MediaPool, -1, 0,
+                this.ImageWidth > 0 ? this.ImageWidth : this.Item.MaxWidth, this.ImageHeight > 0 ? this.ImageHeight : this.Item.MaxHeight);
         }
 
         public bool CanBeAddedToComposition
