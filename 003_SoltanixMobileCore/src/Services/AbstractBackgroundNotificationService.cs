@@ -40,7 +40,8 @@ namespace Soltanix.Mobile.Core.Services
         {
             try
             {
-                var result = await _notificationRepository.GetNotifications();
+                // A failed read (null) counts as no notifications.
+                var result = await _notificationRepository.GetNotifications() ?? new NotificationResult { Notifications = new List<Notification>() };
                 // Takes the count the server reports, not the number of notifications in the list.
                 NotificationCount = result.Count;
                 return result.Notifications;
@@ -117,6 +118,16 @@ namespace Soltanix.Mobile.Core.Services
                 NotificationCount = 0;
             }
             catch (System.Net.WebException)
+            {
+                NotificationCount = 0;
+            }
+            catch (System.Net.Http.HttpRequestException)
+            {
+                // An unreachable server surfaces here as HttpRequestException, a timeout as a
+                // cancelled task; both read as zero too, as this runs unobserved on the timer.
+                NotificationCount = 0;
+            }
+            catch (TaskCanceledException)
             {
                 NotificationCount = 0;
             }

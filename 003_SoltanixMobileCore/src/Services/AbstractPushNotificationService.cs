@@ -42,13 +42,13 @@ namespace Soltanix.Mobile.Core.Services
 
 		public virtual void OpenCompositionDetail (int compositionId)
 		{
-            // alert is passed as false, so the detail view opens without its alert.
-            ShowViewModel<CompositionDetailViewModel>(new { compositionId = compositionId, alert = false });
+            // scrollToComments is passed as false, so the detail view opens at its top.
+            ShowViewModel<CompositionDetailViewModel>(new { id = compositionId, scrollToComments = false });
 		}
 
 		public virtual void OpenUserDetail (int userId)
 		{
-            ShowViewModel<UserProfileViewModel>(new { userId = userId });
+            ShowViewModel<UserProfileViewModel>(new { profileId = userId });
 		}
 
         private readonly MvxSubscriptionToken _token;

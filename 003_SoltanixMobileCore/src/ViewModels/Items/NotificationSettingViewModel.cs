@@ -146,9 +146,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
                 try
                 {
-                    // The returned value of Post is not awaited; only exceptions thrown before it
-                    // returns reach these catch blocks. The same holds in the two setters below.
-                    this._notificationSettingRepository.Post(this.Item);
+                    // The post is waited for, so its failures reach these catch blocks. The same
+                    // holds in the two setters below.
+                    this._notificationSettingRepository.Post(this.Item).GetAwaiter().GetResult();
                 }
                 catch (UnauthorizedAccessException ex)
                 {
@@ -185,7 +185,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
                 try
                 {
-                    this._notificationSettingRepository.Post(this.Item);
+                    this._notificationSettingRepository.Post(this.Item).GetAwaiter().GetResult();
                 }
                 catch (UnauthorizedAccessException ex)
                 {
@@ -221,7 +221,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
                 try
                 {
-                    this._notificationSettingRepository.Post(this.Item);
+                    this._notificationSettingRepository.Post(this.Item).GetAwaiter().GetResult();
                 }
                 catch (UnauthorizedAccessException ex)
                 {
@@ -242,7 +242,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         protected override void NavigateTo(object parameters)
         {
             // Opens the detail page keyed by the notification type, not by a record id.
-            this.ShowViewModel<NotificationSettingPageViewModel>(new { id = this.Item.Type });
+            this.ShowViewModel<NotificationSettingPageViewModel>(new { type = this.Item.Type });
         }
 
         #endregion

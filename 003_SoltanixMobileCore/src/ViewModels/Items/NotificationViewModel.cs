@@ -92,11 +92,11 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             // opens instead.
             if (Item.CompositionId == 0)
             {
-                ShowViewModel<UserProfileViewModel>(new { UserId = Item.FromUser.Id });
+                ShowViewModel<UserProfileViewModel>(new { profileId = Item.FromUser.Id });
             }
             else
             {
-                ShowViewModel<CompositionDetailViewModel>(new { CompositionId = Item.CompositionId });
+                ShowViewModel<CompositionDetailViewModel>(new { id = Item.CompositionId });
             }
             // Marked read only after navigation has been requested; a failure here does not undo
             // the navigation.

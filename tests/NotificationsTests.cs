@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Cirrious.CrossCore;
+using Common.Core.Services;
+using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Enumerations;
+using Soltanix.Mobile.Core.Models;
+using Soltanix.Mobile.Core.Resources;
+using Soltanix.Mobile.Core.Services;
+using Soltanix.Mobile.Core.ViewModels;
+using Soltanix.Mobile.Core.ViewModels.Settings;
+using Xunit;
+
+namespace Soltanix.Tests
+{
+    /// <summary>Notifications inbox and badge, notification settings and push, against the backend stand-in.</summary>
+    [Collection("Mvx")]
+    public class NotificationsTests
+    {
+        /// <summary>Records what the push service is asked to do, in place of the GCM client.</summary>
+        private class RecordingPush : AbstractPushNotificationService
+        {
+            public int Registered, Unregistered;
+            public RecordingPush() : base(TestApp.Settings) { }
+            public override Task RegisterPushNotifications() { Registered++; return Task.CompletedTask; }
+            public override Task UnRegisterPushNotifications() { Unregistered++; return Task.CompletedTask; }
+        }
+
+        private class CountFails : NotificationRepository
+        {
+            public CountFails() : base(TestApp.Settings) { }
+            public int Reads;
+            public override Task<bool> MarkNotificationRead(int id) { return Task.FromResult(true); }
+            public override async Task<int> GetNotificationCount() { await Task.Yield(); if (Reads++ == 0) return 3; throw new HttpRequestException("down"); }
+        }
+
+        private readonly RecordingPush _push;
+
+        public NotificationsTests(ServerFixture server)
+        {
+            TestApp.Start(server.Url);
+            Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
+            _push = new RecordingPush();
+            Mvx.RegisterSingleton<IPushNotificationService>(_push);
+        }
+
+        /// <summary>Signs up a new user and leaves the app signed in as them; returns their id.</summary>
+        private static async Task<int> SignUp()
+        {
+            var name = "n" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            TestApp.Settings.Token = (await Mvx.Resolve<IAccountRepository>().Register(name + "@example.com", "secret-" + name, name)).AccessToken;
+            return (await Mvx.Resolve<IAccountRepository>().Get()).Id;
+        }
+
+        private static async Task Until(Func<Task<bool>> done)
+        {
+            for (var i = 0; i < 100 && !await done(); i++)
+                await Task.Delay(50);
+            Assert.True(await done());
+        }
+
+        /// <summary>A user with a clip that another user liked, and who follows them; returns (clip, follower).</summary>
+        private static async Task<(Composition, int)> LikedAndFollowed()
+        {
+            var owner = await SignUp();
+            var ownerToken = TestApp.Settings.Token;
+            var clip = await Mvx.Resolve<ICompositionRepository>().PostTrackComposition(new UpdateTrackCompositionApiModel { Title = "Mine", Privacy = "Public" });
+            var fan = await SignUp();
+            await Mvx.Resolve<IUserRepository>().PostRelation(owner);
+            await Mvx.Resolve<ILikeRepository>().Post(clip);
+            TestApp.Settings.Token = ownerToken;
+            return (clip, fan);
+        }
+
+        [Fact]
+        public async Task FeedBadgeShowsTheServersUnreadCount()
+        {
+            await LikedAndFollowed();
+            var feed = new FeedViewModel(Mvx.Resolve<IAnalytics>(), null, Mvx.Resolve<IBackgroundNotificationService>());
+            var raised = new List<string>();
+            feed.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            var inbox = Mvx.IocConstruct<NotificationsViewModel>();
+            await inbox.Init();
+            Assert.Equal(2, feed.NotificationCount);
+            Assert.False(feed.NotificationsBadgeHidden);
+
+            var first = (await Mvx.Resolve<INotificationRepository>().GetNotifications()).Notifications[0];
+            await Mvx.Resolve<IBackgroundNotificationService>().MarkNotificationRead(first.Id);
+            await Until(() => Task.FromResult(feed.NotificationCount == 1));
+            Assert.Contains("NotificationsBadgeHidden", raised);
+        }
+
+        [Fact]
+        public async Task FailedCountReadsAsZero()
+        {
+            var repository = new CountFails();
+            var service = new AbstractBackgroundNotificationService(repository);
+            await service.MarkNotificationRead(1);
+            await Until(() => Task.FromResult(repository.Reads == 1 && service.NotificationCount == 3));
+            await service.MarkNotificationRead(1);
+            await Until(() => Task.FromResult(repository.Reads == 2 && service.NotificationCount == 0));
+        }
+
+        [Fact]
+        public async Task InboxOpensClipOrUserMarksReadAndMarksAllRead()
+        {
+            var (clip, fan) = await LikedAndFollowed();
+            var inbox = Mvx.IocConstruct<NotificationsViewModel>();
+            await inbox.Init();
+            Assert.Equal(new[] { ModelResources.LikeNotification, ModelResources.FollowingNotification }, inbox.Notifications.Select(n => n.Message));
+            Assert.False(string.IsNullOrEmpty(inbox.Notifications[0].TimeAgo));
+
+            inbox.Notifications[0].NavigateToCommand.Execute(null);
+            var shown = TestApp.Dispatcher.Shown.Last();
+            Assert.Equal(typeof(CompositionDetailViewModel), shown.ViewModelType);
+            Assert.Equal(clip.Id.ToString(), shown.ParameterValues.Data["id"]);
+            var notifications = Mvx.Resolve<INotificationRepository>();
+            await Until(async () => await notifications.GetNotificationCount() == 1);
+
+            inbox.Notifications[1].NavigateToCommand.Execute(null);
+            shown = TestApp.Dispatcher.Shown.Last();
+            Assert.Equal(typeof(UserProfileViewModel), shown.ViewModelType);
+            Assert.Equal(fan.ToString(), shown.ParameterValues.Data["profileId"]);
+
+            await LikedAndFollowed();
+            await inbox.Init();
+            inbox.MarkAllNotificationsReadCommand.Execute(null);
+            await Until(async () => await notifications.GetNotificationCount() == 0);
+            await Until(() => Task.FromResult(inbox.NotificationCount == 0));
+        }
+
+        [Fact]
+        public async Task NotificationSettingsLoadSaveEachSwitchAndOpenTheirPage()
+        {
+            await SignUp();
+            var settings = Mvx.IocConstruct<NotificationSettingsViewModel>();
+            await settings.Init();
+            var like = settings.NotificationSettings.Single(s => s.Type == CoreResources.LikeNotification);
+            Assert.True(like.SendMail && like.SendPush && like.ShowNotification);
+
+            like.SendPush = false;
+            like.SendMail = false;
+            var saved = (await new NotificationSettingsRepository(TestApp.Settings).Get()).Single(s => s.Type == MailType.Like);
+            Assert.False(saved.SendPush || saved.SendMail);
+            Assert.True(saved.ShowNotification);
+
+            like.NavigateToCommand.Execute(null);
+            var request = TestApp.Dispatcher.Shown.Last();
+            var page = Mvx.IocConstruct<NotificationSettingPageViewModel>();
+            page.Init(request.ParameterValues);
+            await Until(() => Task.FromResult(page.DataLoaded));
+            Assert.Equal(CoreResources.LikeNotification, page.NotificationSettings.Type);
+            Assert.False(page.NotificationSettings.SendPush);
+        }
+
+        [Fact]
+        public async Task FailedSettingSaveSignsOutToTheLoginScreen()
+        {
+            await SignUp();
+            var settings = Mvx.IocConstruct<NotificationSettingsViewModel>();
+            await settings.Init();
+            TestApp.Settings.Token = "expired";
+
+            settings.NotificationSettings[0].ShowNotification = false;
+            Assert.Equal(typeof(LoginRegisterViewModel), TestApp.Dispatcher.Shown.Last().ViewModelType);
+            Assert.Equal("", TestApp.Settings.Token);
+            Assert.Equal(1, _push.Unregistered);
+        }
+
+        [Fact]
+        public async Task LikeRegistersPushAndPushOpensClipOrUser()
+        {
+            var (clip, fan) = await LikedAndFollowed();
+            Assert.Equal(1, _push.Registered);
+            Assert.Equal(1, TestApp.Settings.PushTrustActionCount);
+
+            _push.OpenCompositionDetail(clip.Id);
+            _push.OpenUserDetail(fan);
+            var shown = TestApp.Dispatcher.Shown.Skip(TestApp.Dispatcher.Shown.Count - 2).ToList();
+            Assert.Equal(typeof(CompositionDetailViewModel), shown[0].ViewModelType);
+            Assert.Equal(clip.Id.ToString(), shown[0].ParameterValues.Data["id"]);
+            Assert.Equal(typeof(UserProfileViewModel), shown[1].ViewModelType);
+            Assert.Equal(fan.ToString(), shown[1].ParameterValues.Data["profileId"]);
+        }
+    }
+}
