@@ -144,8 +144,8 @@ namespace Soltanix.Tests
 
             like.SendPush = false;
             like.SendMail = false;
-            var saved = (await new NotificationSettingsRepository(TestApp.Settings).Get()).Single(s => s.Type == MailType.Like);
-            Assert.False(saved.SendPush || saved.SendMail);
+            NotificationSetting saved = null;
+            await Until(async () => !(saved = (await new NotificationSettingsRepository(TestApp.Settings).Get()).Single(s => s.Type == MailType.Like)).SendPush && !saved.SendMail);
             Assert.True(saved.ShowNotification);
 
             like.NavigateToCommand.Execute(null);
@@ -166,7 +166,7 @@ namespace Soltanix.Tests
             TestApp.Settings.Token = "expired";
 
             settings.NotificationSettings[0].ShowNotification = false;
-            Assert.Equal(typeof(LoginRegisterViewModel), TestApp.Dispatcher.Shown.Last().ViewModelType);
+            await Until(() => Task.FromResult(TestApp.Dispatcher.Shown.LastOrDefault()?.ViewModelType == typeof(LoginRegisterViewModel)));
             Assert.Equal("", TestApp.Settings.Token);
             Assert.Equal(1, _push.Unregistered);
         }

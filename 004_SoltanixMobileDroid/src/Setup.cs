@@ -99,6 +99,8 @@ namespace Soltanix.Mobile.Droid
 			Mvx.RegisterSingleton(new PlayVideoMessengerClient(ApplicationContext));
 			Mvx.RegisterSingleton(new ToastMessengerClient(ApplicationContext));
 			Mvx.RegisterSingleton(new CompositionMessengerClient());
+			// The push service subscribes to trust actions (likes, comments) when it is built.
+			Mvx.Resolve<IPushNotificationService>();
 		}
 		#endregion
 

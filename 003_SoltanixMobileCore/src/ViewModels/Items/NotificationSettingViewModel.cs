@@ -144,11 +144,13 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 // the screen can show a state the server did not save.
                 this.Item.SendMail = value;
 
+                new Action(async () =>
+                {
                 try
                 {
-                    // The post is waited for, so its failures reach these catch blocks. The same
-                    // holds in the two setters below.
-                    this._notificationSettingRepository.Post(this.Item).GetAwaiter().GetResult();
+                    // The post is awaited in a handler run at once, so its failures reach these
+                    // catch blocks after it returns. The same holds in the two setters below.
+                    await this._notificationSettingRepository.Post(this.Item);
                 }
                 catch (UnauthorizedAccessException ex)
                 {
@@ -162,6 +164,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 {
                     this.HandleWebException(ex);
                 }
+                })();
 
                 this.RaisePropertyChanged(() => this.SendMail);
             }
@@ -183,9 +186,11 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
                 this.Item.SendPush = value;
 
+                new Action(async () =>
+                {
                 try
                 {
-                    this._notificationSettingRepository.Post(this.Item).GetAwaiter().GetResult();
+                    await this._notificationSettingRepository.Post(this.Item);
                 }
                 catch (UnauthorizedAccessException ex)
                 {
@@ -198,6 +203,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 {
                     this.HandleWebException(ex);
                 }
+                })();
 
                 this.RaisePropertyChanged(() => this.SendPush);
             }
@@ -219,9 +225,11 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
                 this.Item.ShowNotification = value;
 
+                new Action(async () =>
+                {
                 try
                 {
-                    this._notificationSettingRepository.Post(this.Item).GetAwaiter().GetResult();
+                    await this._notificationSettingRepository.Post(this.Item);
                 }
                 catch (UnauthorizedAccessException ex)
                 {
@@ -234,6 +242,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 {
                     this.HandleWebException(ex);
                 }
+                })();
 
                 this.RaisePropertyChanged(() => this.ShowNotification);
             }
