@@ -142,11 +142,14 @@ namespace Soltanix.Tests
             var like = settings.NotificationSettings.Single(s => s.Type == CoreResources.LikeNotification);
             Assert.True(like.SendMail && like.SendPush && like.ShowNotification);
 
-            like.SendPush = false;
-            like.SendMail = false;
+            // Each switch posts on its own, so the second waits for the first to land.
             NotificationSetting saved = null;
-            await Until(async () => !(saved = (await new NotificationSettingsRepository(TestApp.Settings).Get()).Single(s => s.Type == MailType.Like)).SendPush && !saved.SendMail);
-            Assert.True(saved.ShowNotification);
+            Func<Task<NotificationSetting>> server = async () => saved = (await new NotificationSettingsRepository(TestApp.Settings).Get()).Single(s => s.Type == MailType.Like);
+            like.SendPush = false;
+            await Until(async () => !(await server()).SendPush);
+            like.SendMail = false;
+            await Until(async () => !(await server()).SendMail);
+            Assert.True(saved.ShowNotification && !saved.SendPush);
 
             like.NavigateToCommand.Execute(null);
             var request = TestApp.Dispatcher.Shown.Last();

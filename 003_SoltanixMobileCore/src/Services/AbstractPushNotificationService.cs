@@ -42,7 +42,7 @@ namespace Soltanix.Mobile.Core.Services
 
 		public virtual void OpenCompositionDetail (int compositionId)
 		{
-            // scrollToComments is passed as false, so the detail view opens at its top.
+            // The detail view opens at its top, not scrolled to the comments.
             ShowViewModel<CompositionDetailViewModel>(new { id = compositionId, scrollToComments = false });
 		}
 
