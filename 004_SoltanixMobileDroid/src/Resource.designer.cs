@@ -920,17 +920,17 @@ namespace Soltanix.Mobile.Droid
 			// aapt resource value: 0x7f080108
 			public static int compositionDetail_loadAllLikes = 2131230984;
 
-			// aapt resource value: 0x7f080105
-			public static int premium_activeUntil = 2131230981;
+			// aapt resource value: 0x7f080124
+			public static int premium_activeUntil = 2131231012;
 
-			// aapt resource value: 0x7f080106
-			public static int premium_caption = 2131230982;
+			// aapt resource value: 0x7f080125
+			public static int premium_caption = 2131231013;
 
-			// aapt resource value: 0x7f080107
-			public static int premium_error = 2131230983;
+			// aapt resource value: 0x7f080126
+			public static int premium_error = 2131231014;
 
-			// aapt resource value: 0x7f080108
-			public static int premium_expiresAt = 2131230984;
+			// aapt resource value: 0x7f080127
+			public static int premium_expiresAt = 2131231015;
 
 			// aapt resource value: 0x7f080109
 			public static int premium_extend = 2131230985;
