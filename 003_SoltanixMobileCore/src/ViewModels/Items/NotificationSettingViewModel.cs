@@ -144,27 +144,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 // the screen can show a state the server did not save.
                 this.Item.SendMail = value;
 
-                new Action(async () =>
-                {
-                try
-                {
-                    // The post is awaited in a handler run at once, so its failures reach these
-                    // catch blocks after it returns. The same holds in the two setters below.
-                    await this._notificationSettingRepository.Post(this.Item);
-                }
-                catch (UnauthorizedAccessException ex)
-                {
-                    // The login screen opens only when the handler returns true.
-                    if (this.HandleUnauthorizedAccess(ex))
-                    {
-                        this.ShowViewModel<LoginRegisterViewModel>();
-                    }
-                }
-                catch (WebException ex)
-                {
-                    this.HandleWebException(ex);
-                }
-                })();
+                this.PostItem();
 
                 this.RaisePropertyChanged(() => this.SendMail);
             }
@@ -186,24 +166,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
                 this.Item.SendPush = value;
 
-                new Action(async () =>
-                {
-                try
-                {
-                    await this._notificationSettingRepository.Post(this.Item);
-                }
-                catch (UnauthorizedAccessException ex)
-                {
-                    if (this.HandleUnauthorizedAccess(ex))
-                    {
-                        this.ShowViewModel<LoginRegisterViewModel>();
-                    }
-                }
-                catch (WebException ex)
-                {
-                    this.HandleWebException(ex);
-                }
-                })();
+                this.PostItem();
 
                 this.RaisePropertyChanged(() => this.SendPush);
             }
@@ -225,26 +188,33 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
                 this.Item.ShowNotification = value;
 
-                new Action(async () =>
-                {
-                try
-                {
-                    await this._notificationSettingRepository.Post(this.Item);
-                }
-                catch (UnauthorizedAccessException ex)
-                {
-                    if (this.HandleUnauthorizedAccess(ex))
-                    {
-                        this.ShowViewModel<LoginRegisterViewModel>();
-                    }
-                }
-                catch (WebException ex)
-                {
-                    this.HandleWebException(ex);
-                }
-                })();
+                this.PostItem();
 
                 this.RaisePropertyChanged(() => this.ShowNotification);
+            }
+        }
+
+        /// <summary>
+        /// Saves the item; the post is awaited, so its failures reach these catch blocks after it
+        /// returns. The setters go on at the first await.
+        /// </summary>
+        private async void PostItem()
+        {
+            try
+            {
+                await this._notificationSettingRepository.Post(this.Item);
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                // The login screen opens only when the handler returns true.
+                if (this.HandleUnauthorizedAccess(ex))
+                {
+                    this.ShowViewModel<LoginRegisterViewModel>();
+                }
+            }
+            catch (WebException ex)
+            {
+                this.HandleWebException(ex);
             }
         }
 
