@@ -786,7 +786,6 @@ namespace Soltanix.Mobile.Core.Services
             // prepare backend
             #region videofile clipping
 
-            CompositionElementViewModel elementTmp = null;
 			List<CompositionElementViewModel> videoElements = templateTrackCompositionComposition.Tracks
 				.SelectMany(t => t.Elements).Where(e => e.MediaType == MediaType.Video 
 					&& e.ContentItemId == 0 && !(MediaPool.Instagram == e.MediaPool)).ToList ();
@@ -835,7 +834,6 @@ namespace Soltanix.Mobile.Core.Services
 							// is filled in place rather than added a second time.
 							sceneComposition.SetContentItem (result);
 							// advance enumerators
-							elementTmp = sceneComposition;
 							sceneComposition = (videoElementsEnumerator.MoveNext ()) ? videoElementsEnumerator.Current : null;
 
 
