@@ -27,15 +27,6 @@ namespace Soltanix.Tests
     [Collection("Mvx")]
     public class FeedAndCompositionTests
     {
-        private class Dialogs : IUserInteraction
-        {
-            public readonly List<string> Shown = new List<string>();
-            public void Alert(string message, Action done = null, string title = "", string okButton = "OK") { Shown.Add(message); }
-            public Task AlertAsync(string message, string title = "", string okButton = "OK") { Shown.Add(message); return Task.CompletedTask; }
-            public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); answer(true); }
-            public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); return Task.FromResult(true); }
-        }
-
         private class Shares : IMvxShareTask
         {
             public string Link;
@@ -43,15 +34,8 @@ namespace Soltanix.Tests
             public void ShareLink(string title, string message, string link) { Link = link; }
         }
 
-        private class NoRating : AbstractRateMyAppService
-        {
-            public NoRating() : base(TestApp.Settings) { }
-            protected override Task<ThreeChoices> AskForRating() { return Task.FromResult(ThreeChoices.Later); }
-            protected override Task<KeyValuePair<ThreeChoices, string>> AskForReview() { return Task.FromResult(new KeyValuePair<ThreeChoices, string>(ThreeChoices.Later, null)); }
-        }
-
         private readonly ServerFixture _server;
-        private readonly Dialogs _dialogs = new Dialogs();
+        private readonly TestApp.Dialogs _dialogs = new TestApp.Dialogs { Answer = true };
         private readonly Shares _shares = new Shares();
 
         public FeedAndCompositionTests(ServerFixture server)
@@ -64,7 +48,7 @@ namespace Soltanix.Tests
             Mvx.RegisterSingleton<IUserInteraction>(_dialogs);
             Mvx.RegisterSingleton<IMvxShareTask>(_shares);
             Mvx.RegisterSingleton<IMvxFileStore>(new MvxFileStore(System.IO.Path.GetTempPath()));
-            Mvx.RegisterSingleton<IRateMyAppService>(new NoRating());
+            Mvx.RegisterSingleton<IRateMyAppService>(new TestApp.NoRating());
         }
 
         /// <summary>A new user, signed in; returns the name of the mail address and password.</summary>

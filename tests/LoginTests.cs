@@ -23,7 +23,7 @@ namespace Soltanix.Tests
     {
         private readonly ServerFixture _server;
         private readonly FakeOAuthLogin _oAuth = new FakeOAuthLogin();
-        private readonly FakePush _push;
+        private readonly TestApp.RecordingPush _push;
 
         public LoginTests(ServerFixture server)
         {
@@ -32,8 +32,8 @@ namespace Soltanix.Tests
             TestApp.Settings.IsPhone = true;
             Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
             Mvx.RegisterSingleton<IOAuthLogin>(_oAuth);
-            Mvx.RegisterSingleton<IUserInteraction>(new SilentUserInteraction());
-            _push = new FakePush();
+            Mvx.RegisterSingleton<IUserInteraction>(new TestApp.Dialogs());
+            _push = new TestApp.RecordingPush();
             Mvx.RegisterSingleton<IPushNotificationService>(_push);
         }
 
@@ -163,20 +163,5 @@ namespace Soltanix.Tests
             public Task<bool> Disconnect(OAuthProvider authenticationProvider, string token) { return Task.FromResult(true); }
         }
 
-        private class FakePush : AbstractPushNotificationService
-        {
-            public int Unregistered;
-            public FakePush() : base(TestApp.Settings) { }
-            public override Task RegisterPushNotifications() { return Task.CompletedTask; }
-            public override Task UnRegisterPushNotifications() { Unregistered++; return Task.CompletedTask; }
-        }
-
-        private class SilentUserInteraction : IUserInteraction
-        {
-            public void Alert(string message, Action done = null, string title = "", string okButton = "OK") { }
-            public Task AlertAsync(string message, string title = "", string okButton = "OK") { return Task.CompletedTask; }
-            public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel") { }
-            public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") { return Task.FromResult(false); }
-        }
     }
 }

@@ -20,15 +20,6 @@ namespace Soltanix.Tests
     [Collection("Mvx")]
     public class NotificationsTests
     {
-        /// <summary>Records what the push service is asked to do, in place of the GCM client.</summary>
-        private class RecordingPush : AbstractPushNotificationService
-        {
-            public int Registered, Unregistered;
-            public RecordingPush() : base(TestApp.Settings) { }
-            public override Task RegisterPushNotifications() { Registered++; return Task.CompletedTask; }
-            public override Task UnRegisterPushNotifications() { Unregistered++; return Task.CompletedTask; }
-        }
-
         private class CountFails : NotificationRepository
         {
             public CountFails() : base(TestApp.Settings) { }
@@ -37,13 +28,13 @@ namespace Soltanix.Tests
             public override async Task<int> GetNotificationCount() { await Task.Yield(); if (Reads++ == 0) return 3; throw new HttpRequestException("down"); }
         }
 
-        private readonly RecordingPush _push;
+        private readonly TestApp.RecordingPush _push;
 
         public NotificationsTests(ServerFixture server)
         {
             TestApp.Start(server.Url);
             Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
-            _push = new RecordingPush();
+            _push = new TestApp.RecordingPush();
             Mvx.RegisterSingleton<IPushNotificationService>(_push);
         }
 

@@ -29,26 +29,11 @@ namespace Soltanix.Tests
             _server = server;
             TestApp.Start(server.Url);
             Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
-            Mvx.RegisterSingleton<IUserInteraction>(new NoDialogs());
+            Mvx.RegisterSingleton<IUserInteraction>(new TestApp.Dialogs());
             Mvx.RegisterSingleton<IMvxFileStore>(new MvxFileStore(System.IO.Path.GetTempPath()));
-            Mvx.RegisterSingleton<IRateMyAppService>(new NoRating(TestApp.Settings));
+            Mvx.RegisterSingleton<IRateMyAppService>(new TestApp.NoRating());
             TestApp.Settings.IsPhone = true;
             TestApp.Settings.StartCount = 1; // no rate prompt (and its 5 s wait) in MainViewModel.Init
-        }
-
-        private class NoDialogs : IUserInteraction
-        {
-            public void Alert(string message, Action done = null, string title = "", string okButton = "OK") { }
-            public Task AlertAsync(string message, string title = "", string okButton = "OK") { return Task.CompletedTask; }
-            public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel") { }
-            public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") { return Task.FromResult(false); }
-        }
-
-        private class NoRating : AbstractRateMyAppService
-        {
-            public NoRating(ISettings settings) : base(settings) { }
-            protected override Task<ThreeChoices> AskForRating() { return Task.FromResult(ThreeChoices.Later); }
-            protected override Task<System.Collections.Generic.KeyValuePair<ThreeChoices, string>> AskForReview() { return Task.FromResult(default(System.Collections.Generic.KeyValuePair<ThreeChoices, string>)); }
         }
 
         /// <summary>Counts the async void work a command starts, so a test can wait for it to end.</summary>

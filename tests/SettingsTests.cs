@@ -29,23 +29,6 @@ namespace Soltanix.Tests
     [Collection("Mvx")]
     public class SettingsTests
     {
-        private class Dialogs : IUserInteraction
-        {
-            public bool Answer;
-            public readonly List<string> Shown = new List<string>();
-            public void Alert(string message, Action done = null, string title = "", string okButton = "OK") { Shown.Add(message); }
-            public Task AlertAsync(string message, string title = "", string okButton = "OK") { Shown.Add(message); return Task.CompletedTask; }
-            public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); answer(Answer); }
-            public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); return Task.FromResult(Answer); }
-        }
-
-        private class NoPush : AbstractPushNotificationService
-        {
-            public NoPush() : base(Mvx.Resolve<ISettings>()) { }
-            public override Task RegisterPushNotifications() { return Task.CompletedTask; }
-            public override Task UnRegisterPushNotifications() { return Task.CompletedTask; }
-        }
-
         /// <summary>The billing stand-in's answer: unpaid; it counts the product look-ups.</summary>
         private class UnpaidStore : IInAppPurchase
         {
@@ -53,22 +36,6 @@ namespace Soltanix.Tests
             public bool CanMakePayments { get { return true; } }
             public Task<List<InAppProduct>> RequestProductData(List<string> productIds) { Asked++; return Task.FromResult(new List<InAppProduct>()); }
             public Task<InAppPurchase> PurchaseProduct(string appStoreProductId) { return Task.FromResult<InAppPurchase>(null); }
-        }
-
-        /// <summary>Signs in at the provider stand-in as the given e-mail (implicit grant), as the device's OAuthLogin does.</summary>
-        private class ProviderLogin : IOAuthLogin
-        {
-            public string Email;
-            public async Task<OAuthLoginModel> Login(OAuthProvider provider)
-            {
-                using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                {
-                    var answer = await client.GetAsync(AbstractRepository.BaseUrl + "oauth/" + provider + "/authorize?response_type=token&client_id=tests&redirect_uri=http://127.0.0.1/cb&login_hint=" + Email);
-                    var values = answer.Headers.Location.Fragment.TrimStart('#').Split('&').Select(p => p.Split('=')).ToDictionary(p => p[0], p => p[1]);
-                    return new OAuthLoginModel { Id = values["user_id"], Token = values["access_token"], Provider = provider, EMail = Email };
-                }
-            }
-            public Task<bool> Disconnect(OAuthProvider provider, string token) { return Task.FromResult(true); }
         }
 
         private class Rating : AbstractRateMyAppService
@@ -79,7 +46,7 @@ namespace Soltanix.Tests
         }
 
         private readonly ServerFixture _server;
-        private readonly Dialogs _dialogs = new Dialogs();
+        private readonly TestApp.Dialogs _dialogs = new TestApp.Dialogs();
         private readonly List<string> _toasts = new List<string>();
         private readonly MvxSubscriptionToken _toastToken;
         private readonly string _email = "u" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
@@ -91,9 +58,9 @@ namespace Soltanix.Tests
             TestApp.Settings.IsPhone = true;
             Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
             Mvx.RegisterSingleton<IUserInteraction>(_dialogs);
-            Mvx.RegisterSingleton<IPushNotificationService>(new NoPush());
+            Mvx.RegisterSingleton<IPushNotificationService>(new TestApp.RecordingPush());
             Mvx.RegisterSingleton<IInAppPurchase>(new UnpaidStore());
-            Mvx.RegisterSingleton<IOAuthLogin>(new ProviderLogin());
+            Mvx.RegisterSingleton<IOAuthLogin>(new TestApp.ProviderLogin());
             _toastToken = Mvx.Resolve<IMvxMessenger>().Subscribe<ToastMessage>(m => { lock (_toasts) _toasts.Add(m.Message); });
             TestApp.Settings.Token = Mvx.Resolve<IAccountRepository>().Register(_email, "first-secret", "Dora Test").Result.AccessToken;
         }
@@ -181,7 +148,7 @@ namespace Soltanix.Tests
         [Fact]
         public async Task FacebookConnectsAndDisconnectsAndAnAccountLinkedElsewhereShowsTheConflict()
         {
-            var login = (ProviderLogin)Mvx.Resolve<IOAuthLogin>();
+            var login = (TestApp.ProviderLogin)Mvx.Resolve<IOAuthLogin>();
             login.Email = "fb-" + _email;
             var social = await Shown<SocialMediaViewModel>();
             var facebook = social.OAuthMembershipViewModelList.Single();
@@ -208,7 +175,7 @@ namespace Soltanix.Tests
         [Fact]
         public async Task TheOnlySignInOfAnAccountWithoutPasswordStaysConnected()
         {
-            var login = (ProviderLogin)Mvx.Resolve<IOAuthLogin>();
+            var login = (TestApp.ProviderLogin)Mvx.Resolve<IOAuthLogin>();
             login.Email = "fb-only-" + _email;
             TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().AuthenticateExternal(await login.Login(OAuthProvider.Facebook));
             var facebook = (await Shown<SocialMediaViewModel>()).OAuthMembershipViewModelList.Single();
