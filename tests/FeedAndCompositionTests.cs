@@ -16,6 +16,7 @@ using Soltanix.Mobile.Core.Enumerations;
 using Soltanix.Mobile.Core.Events;
 using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Resources;
+using Soltanix.Mobile.Core.Services;
 using Soltanix.Mobile.Core.Services.RateMyApp;
 using Soltanix.Mobile.Core.ViewModels;
 using Soltanix.Mobile.Core.ViewModels.Items;
@@ -116,6 +117,16 @@ namespace Soltanix.Tests
         }
 
         [Fact]
+        public async Task MainWithAnExpiredSessionShowsLogin()
+        {
+            Mvx.RegisterSingleton<IPushNotificationService>(new TestApp.RecordingPush());
+            TestApp.Settings.Token = "expired-token";
+            await OpenMain();
+            Assert.Equal("", TestApp.Settings.Token);
+            Assert.Equal(typeof(LoginRegisterViewModel), TestApp.Dispatcher.Shown.Last().ViewModelType);
+        }
+
+        [Fact]
         public async Task FeedLoadsFallsBackSwitchesFiltersRefreshesAndPages()
         {
             await SignUp();
@@ -175,22 +186,37 @@ namespace Soltanix.Tests
         }
 
         [Fact]
-        public async Task LikeChangesCountAndLikedByMeOnServerAndScreen()
+        public async Task LikeAndUnlikeChangeCountLikersAndLikedByMeOnServerAndScreen()
         {
             await SignIn("ben");
             var clip = await Post("Like me");
+            for (var i = 0; i < 5; i++)
+            {
+                await SignUp();
+                await Mvx.Resolve<ILikeRepository>().Post(clip);
+            }
             var card = await Card(clip.Id);
+            bool? more = null;
+            card.PropertyChanged += (s, e) => { if (e.PropertyName == "ShowMoreLikesButton") more = card.ShowMoreLikesButton; };
             LikeMessage liked = null;
             var token = Mvx.Resolve<IMvxMessenger>().Subscribe<LikeMessage>(m => liked = m);
 
             card.LikeUnlikeCommand.Execute(null);
-            await Until(() => card.LikedByMe && card.Likes.Count == 1 && !card.LikesLoading);
-            Assert.Equal(1, card.LikeCount);
-            Assert.Equal("Anna Berg", card.Likes[0].Name);
+            await Until(() => card.LikedByMe && card.Likes.Count == 6 && !card.LikesLoading && more == false);
+            Assert.Equal(6, card.LikeCount);
+            Assert.Equal("Anna Berg", card.Likes[5].Name);
             Assert.Same(card, liked.Composition);
             var server = await Mvx.Resolve<ICompositionRepository>().Get(clip.Id);
             Assert.True(server.LikedByMe);
-            Assert.Equal(1, server.LikeCount);
+            Assert.Equal(6, server.LikeCount);
+
+            card.LikeUnlikeCommand.Execute(null);
+            await Until(() => !card.LikedByMe && card.Likes.Count == 5 && !card.LikesLoading);
+            Assert.Equal(5, card.LikeCount);
+            Assert.Equal("unlike", liked.Action);
+            server = await Mvx.Resolve<ICompositionRepository>().Get(clip.Id);
+            Assert.False(server.LikedByMe);
+            Assert.Equal(5, server.LikeCount);
         }
 
         [Fact]
@@ -267,8 +293,10 @@ namespace Soltanix.Tests
             });
 
             var output = DeviceTests.Run(_server, "tap intro_login; type loginRegister_email " + name + "@example.com; type loginRegister_password " + name + "-secret; "
-                + "tap loginRegister_login; item feed_filter 3; tap itemComposition_layout; tap compositionDetail_shareVideo; "
+                + "tap loginRegister_login; item feed_filter 3; tap itemComposition_like; tap itemComposition_layout; tap compositionDetail_shareVideo; "
                 + "tap composition_detail_view_download_button; dialog positive; back; tap itemComposition_settings; dialog Delete; dialog positive");
+            Assert.Contains("Button #itemComposition_like \"1 like\" (selected)", output);
+            Assert.Contains("Button #compositionDetail_like \"1 like\" (selected)", output);
             Assert.Contains("android.intent.action.SEND typ=video/mp4 android.intent.extra.STREAM=file://", output);
             Assert.Contains("toast: \"" + CoreResources.DownloadClipSuccessMessage + "\"", output);
             await Assert.ThrowsAsync<UnauthorizedAccessException>(() => Mvx.Resolve<ICompositionRepository>().Get(clip.Id));

@@ -77,7 +77,8 @@ namespace Soltanix.Tests
             await Run(vm.SendCommand, () => !vm.IsLoading && vm.ValidationResult.Errors.Count > 0);
             Assert.Equal(CoreResources.ForgotPasswordViewModel_UnknownEmail, vm.ValidationResult.Errors.Single().ErrorMessage);
 
-            vm.Email = "cleo@example.com";
+            await Mvx.Resolve<Soltanix.Mobile.Core.Data.IAccountRepository>().Register("eve+clips@example.com", "eve-secret", "Eve");
+            vm.Email = "eve+clips@example.com";
             await Run(vm.SendCommand, () => vm.WasSent);
         }
 

@@ -73,6 +73,7 @@ namespace Soltanix.Tests
             var feed = new FeedViewModel(Mvx.Resolve<IAnalytics>(), null, Mvx.Resolve<IBackgroundNotificationService>());
             var raised = new List<string>();
             feed.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+            await Until(() => Task.FromResult(feed.NotificationCount == 2));
 
             var inbox = Mvx.IocConstruct<NotificationsViewModel>();
             await inbox.Init();

@@ -119,7 +119,7 @@ namespace Soltanix.Mobile.Core.Data
         {
             // A false result covers any non-success status, so callers cannot tell an unknown
             // address from a server error.
-            var response = await GetRequest ("Authenticate?email={0}", email);
+            var response = await GetRequest ("Authenticate?email={0}", Uri.EscapeDataString(email));
 
             return response.IsSuccessStatusCode;
         }

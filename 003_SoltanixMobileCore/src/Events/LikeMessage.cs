@@ -4,7 +4,7 @@ using Soltanix.Mobile.Core.ViewModels.Items;
 namespace Soltanix.Mobile.Core.Events
 {
     /// <summary>
-    /// Published when a composition was liked; Action names what happened ("like").
+    /// Published when a composition was liked or unliked; Action names what happened ("like" or "unlike").
     /// </summary>
     public class LikeMessage : MvxMessage
     {

@@ -24,10 +24,9 @@ namespace Soltanix.Mobile.Core.Services
         private int _totalUploads;
         private TimeSpan _updateIntervall = new TimeSpan(0, 2, 0);
         /// <summary>
-        /// Starts ten seconds ahead, so the first unforced refresh waits past the interval plus
-        /// that margin. Built at 12:00:00, unforced reads skip the fetch until after 12:02:10.
+        /// Starts unset, so the first read fetches the count.
         /// </summary>
-        private DateTime _lastCountRefresh = DateTime.Now.AddSeconds(10);
+        private DateTime _lastCountRefresh;
 
         public AbstractBackgroundNotificationService(INotificationRepository notificationRepository)
         {

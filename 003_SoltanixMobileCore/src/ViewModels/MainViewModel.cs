@@ -172,8 +172,19 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 	    public async Task Init()
         {
-            await LoadAccount();
-            await LoadData();
+            try
+            {
+                await LoadAccount();
+                await LoadData();
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                if (this.HandleUnauthorizedAccess(ex)) ShowViewModel<LoginRegisterViewModel>();
+            }
+            catch (System.Net.WebException ex)
+            {
+                this.HandleWebException(ex);
+            }
             return;
         }
 

@@ -324,6 +324,7 @@ namespace Android.Device
 				else if (!string.IsNullOrEmpty(t.Hint)) s.Append(" hint=").Append(Text(t.Hint));
 			}
 			if (v is ICheckable c) s.Append(c.Checked ? " [x]" : " [ ]");
+			if (v.Selected) s.Append(" (selected)");
 			if (!v.Enabled) s.Append(" (disabled)");
 			var url = v.GetType().GetProperty("ImageUrl");
 			if (url != null && url.GetValue(v) != null) s.Append(" url=").Append(url.GetValue(v));

@@ -362,7 +362,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
         private async void LikeUnlike()
         {
-            // Acts only when the clip is not yet liked by this user; a second tap does nothing.
+            // A first tap likes the clip, a second tap takes the like back.
             if (!LikedByMe)
             {
                 Like like = await _likeRepository.Post(Item);
@@ -377,6 +377,15 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 _messenger.Publish(new LikeMessage(this, "like", this));
                 _analytics.TrackEvent(AnalyticValues.EventCategoryCompositionLiked, AnalyticValues.EventActionDo, CoreResources.LikeClip, Item.Id);
             }
+            else
+            {
+                Like like = await _likeRepository.Delete(Item);
+                LikeCount--;
+                Item.Likes.Remove(Item.Likes.FirstOrDefault(u => u.Id == like.User.Id));
+                LoadAllLikes();
+                LikedByMe = false;
+                _messenger.Publish(new LikeMessage(this, "unlike", this));
+            }
         }
 
         /// <summary>
@@ -386,7 +395,6 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         {
             LikesLoading = true;
             List<User> users = await _likeRepository.Get(Item.Id);
-            LikesLoading = false;
             // The list is cleared only after the request returns, so the old entries stay visible
             // while loading.
             Likes.Clear();
@@ -395,6 +403,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 var u = new UserViewModel(user, _userRepository);
                 Likes.Add(u);
             }
+            // Cleared after the list is filled, so ShowMoreLikesButton is raised with the full list.
+            LikesLoading = false;
         }
 
         private async void LoadAllComments()
