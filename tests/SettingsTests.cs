@@ -238,6 +238,18 @@ namespace Soltanix.Tests
         }
 
         [Fact]
+        public async Task OnATabletTheChosenPageShowsBesideTheLinksAndSaves()
+        {
+            var output = DeviceTests.Run(_server, "tap intro_login; type loginRegister_email " + _email + "; type loginRegister_password first-secret; "
+                + "tap loginRegister_login; tap mainView_settings; item settings_links 3; item settings_links 7; item settings_links 1; type profile_firstName Tabea; tap profile_save", "--tablet");
+            Assert.Contains("TextView #itemOAuthMembership_provider \"Twitter\"", output.Substring(output.IndexOf("> item settings_links 3", StringComparison.Ordinal)));
+            Assert.Contains("WebView #webView html=\" <h1>Privacy</h1>", output.Substring(output.IndexOf("> item settings_links 7", StringComparison.Ordinal)));
+            Assert.Contains("EditText #profile_firstName \"Dora\"", output.Substring(output.IndexOf("> item settings_links 1", StringComparison.Ordinal)));
+            await Mvx.Resolve<IAccountService>().Load();
+            Assert.Equal("Tabea", Mvx.Resolve<IAccountService>().Account.FirstName);
+        }
+
+        [Fact]
         public async Task FifthStartAsksForARatingAndANoSendsTheFeedback()
         {
             Mvx.RegisterSingleton<IMvxFileStore>(new MvxFileStore(System.IO.Path.GetTempPath()));

@@ -1013,6 +1013,9 @@ namespace Soltanix.Mobile.Droid
 			// aapt resource value: 0x7f080123
 			public static int itemRadioName_radio = 2131231011;
 
+			// aapt resource value: 0x7f080128
+			public static int settings_page = 2131231016;
+
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

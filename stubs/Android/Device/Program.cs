@@ -17,7 +17,7 @@ namespace Android.Device
 {
 	/// <summary>
 	/// Usage: Device [--tablet] [--data DIR] [--clear] [--app-dir DIR] [--app ASSEMBLY] [--pictures DIR] [--settle MS] [--log]
-	/// Commands (one a line): screen, tap ID, type ID TEXT (a trailing \n presses Enter), check ID, item ID N, tab TAG,
+	/// Commands (one a line): screen, tap ID, type ID TEXT (a trailing \n presses Enter), check ID [N], item ID N, tab TAG,
 	/// back, dialog BUTTON, push JSON, scroll ID, refresh ID, link ID TEXT, pick [EMAIL|FILE], quit.
 	/// </summary>
 	public static class Program
@@ -126,7 +126,7 @@ namespace Android.Device
 						if (enter) v.DispatchKey(Keycode.Enter);
 						break;
 					}
-				case "check": (Find(arg) as ICheckable ?? throw new InvalidOperationException(arg + " cannot be checked")).Toggle(); break;
+				case "check": (Find(arg, rest == null ? 0 : int.Parse(rest)) as ICheckable ?? throw new InvalidOperationException(arg + " cannot be checked")).Toggle(); break;
 				case "link":
 					{
 						// Taps the link (a clickable span) whose text is REST inside the text view ID.
@@ -158,7 +158,7 @@ namespace Android.Device
 				case "pick": Pick(line.Substring(4).Trim()); break;
 				case "scroll": (Find(arg) as AbsListView ?? throw new InvalidOperationException(arg + " is not a list")).Scroll(); break;
 				case "refresh": (Find(arg) as SwipeRefreshLayout ?? throw new InvalidOperationException(arg + " is not a refresh layout")).PullToRefresh(); break;
-				default: throw new InvalidOperationException("commands: screen, tap ID, type ID TEXT, check ID, item ID N, tab TAG, back, dialog BUTTON, push JSON, scroll ID, refresh ID, link ID TEXT, pick [EMAIL|FILE], quit");
+				default: throw new InvalidOperationException("commands: screen, tap ID, type ID TEXT, check ID [N], item ID N, tab TAG, back, dialog BUTTON, push JSON, scroll ID, refresh ID, link ID TEXT, pick [EMAIL|FILE], quit");
 			}
 		}
 
@@ -198,8 +198,8 @@ namespace Android.Device
 			d.Click(which);
 		}
 
-		/// <summary>The first shown view with this id (a name or a number): in the top dialog first, then on the screen.</summary>
-		static View Find(string id)
+		/// <summary>The first (or Nth) shown view with this id (a name or a number): in the top dialog first, then on the screen.</summary>
+		static View Find(string id, int nth = 0)
 		{
 			if (id == null) throw new InvalidOperationException("Which view?");
 			var roots = new List<View>();
@@ -208,7 +208,7 @@ namespace Android.Device
 			if (ActivityHost.Top != null) roots.Add(ActivityHost.Top.Decor);
 			foreach (var root in roots)
 			{
-				var v = All(root).FirstOrDefault(x => (ActivityHost.IdName(x.Id) == id || x.Id.ToString() == id) && Shown(x, root));
+				var v = All(root).Where(x => (ActivityHost.IdName(x.Id) == id || x.Id.ToString() == id) && Shown(x, root)).ElementAtOrDefault(nth);
 				if (v != null) return v;
 			}
 			throw new InvalidOperationException("No view " + id + " on the screen");
