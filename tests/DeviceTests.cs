@@ -42,9 +42,13 @@ namespace Soltanix.Tests
             }
         }
 
-        private static string After(string output, string command)
+        /// <summary>What was printed from the command on (from its skip+1st run, when it ran more than once).</summary>
+        public static string After(string output, string command, int skip = 0)
         {
-            return output.Substring(output.IndexOf("> " + command, StringComparison.Ordinal));
+            var at = -1;
+            for (var i = 0; i <= skip; i++)
+                at = output.IndexOf("> " + command, at + 1, StringComparison.Ordinal);
+            return output.Substring(at);
         }
 
         [Fact]

@@ -118,17 +118,8 @@ namespace Soltanix.Mobile.Core
 
 		void Add ()
 		{
-			// Only type, title and duration are copied; the item is always added as private.
-			var item = new ContentItem () {
-				MediaType = MediaType,
-				Title = Title,
-				Duration = Duration,
-				IsPrivate = true
-			};
-
-			// The -1 and the zero are passed through as given; their meaning is defined by
-			// AddElement. A picture needs its size to be placed.
-			_composerService.AddElement (item, MediaPool.Facebook, -1, 0, ImageWidth, ImageHeight);
+			// Added as an Instagram item is: by its MediaUrl, with its size to place a picture.
+			InstagramMediathekItem.Add (this, _composerService);
 		}
 
 		#endregion

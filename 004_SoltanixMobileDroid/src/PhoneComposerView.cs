@@ -117,11 +117,15 @@ namespace Soltanix.Mobile.Droid
         if (_isPlaying == value)
           return;
 
-        // The early return means value differs from _isPlaying here, so this branch runs only when
-        // switching to true. Setting false never stops the video.
+        // The early return means value differs from _isPlaying here: true starts the video, false
+        // pauses it.
         if (!_isPlaying)
         {
           _videoView.Start();
+        }
+        else
+        {
+          _videoView.Pause();
         }
 
         _isPlaying = value;

@@ -1013,6 +1013,33 @@ namespace Soltanix.Mobile.Droid
 			// aapt resource value: 0x7f080123
 			public static int itemRadioName_radio = 2131231011;
 
+			// aapt resource value: 0x7f080128
+			public static int phoneComposer_voicePitch = 2131231016;
+
+			// aapt resource value: 0x7f080129
+			public static int phoneComposer_voiceRate = 2131231017;
+
+			// aapt resource value: 0x7f08012a
+			public static int composer_descriptionError = 2131231018;
+
+			// aapt resource value: 0x7f08012b
+			public static int composer_tracks = 2131231019;
+
+			// aapt resource value: 0x7f08012c
+			public static int composer_tracksError = 2131231020;
+
+			// aapt resource value: 0x7f08012d
+			public static int itemTrack_elements = 2131231021;
+
+			// aapt resource value: 0x7f08012e
+			public static int itemTrack_clear = 2131231022;
+
+			// aapt resource value: 0x7f08012f
+			public static int itemTrackElement_title = 2131231023;
+
+			// aapt resource value: 0x7f080130
+			public static int itemTrackElement_duration = 2131231024;
+
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1184,6 +1211,12 @@ namespace Soltanix.Mobile.Droid
 
 			// aapt resource value: 0x7f030034
 			public static int item_radio_name = 2130903092;
+
+			// aapt resource value: 0x7f030035
+			public static int item_track = 2130903093;
+
+			// aapt resource value: 0x7f030036
+			public static int item_track_element = 2130903094;
 
 			static Layout()
 			{

@@ -26,6 +26,8 @@ namespace Soltanix.Mobile.Core.Models
 
 		public override bool Validate()
 		{
+			// Each run starts afresh, so an error of an earlier run does not stay.
+			ValidationResult = null;
 			base.Validate();
 
 			// Tracks and each track's Elements must be non-null here.

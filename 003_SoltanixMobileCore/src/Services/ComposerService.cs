@@ -858,7 +858,7 @@ namespace Soltanix.Mobile.Core.Services
 			var imageCancellationTokenSource = new CancellationTokenSource (TimeSpan.FromMinutes (AbstractRepository.VideoUploadTimeoutMinutes));
 			CancellationTokenSources.Add (imageCancellationTokenSource);
 			foreach (var image in templateTrackCompositionComposition.Tracks.SelectMany(t => t.Elements)
-				.Where(e => e.MediaType == MediaType.Picture && e.ContentItemId == 0 && !(MediaPool.Instagram == e.MediaPool)).ToList ())
+				.Where(e => e.MediaType == MediaType.Picture && e.ContentItemId == 0 && !(MediaPool.Instagram == e.MediaPool || MediaPool.Facebook == e.MediaPool)).ToList ())
 			{
 				var uploaded = await UploadImageFile (image.Url, image.Title, imageCancellationTokenSource.Token);
 				if (null != uploaded)

@@ -93,30 +93,38 @@ namespace Soltanix.Mobile.Core.Services
 
 		private void Add ()
 		{
+			Add (this, _composerService);
+		}
+
+		/// <summary>
+		/// Adds a remote item (Instagram, Facebook) by its MediaUrl.
+		/// </summary>
+		internal static void Add (IMediathekItem item, IComposerService composerService)
+		{
 			var contentItem = new ContentItem () {
-				                  MediaType = MediaType,
-				                  Title = Title,
-				                  Duration = Duration,
+				                  MediaType = item.MediaType,
+				                  Title = item.Title,
+				                  Duration = item.Duration,
 				                  IsPrivate = true,
-				FileExtension = Path.GetExtension(MediaUrl)
+				FileExtension = Path.GetExtension(item.MediaUrl)
 			};
 			// Both Url and ExternalUrl point at the remote media, since nothing has been
 			// downloaded at this point.
 			var element = new CompositionElementModel (contentItem, 0) {
-				                           Url = MediaUrl,
+				                           Url = item.MediaUrl,
 				                           IsNewlyAdded = true,
-				                           ExternalUrl = MediaUrl,
-				                           MediaPool = MediaPool
+				                           ExternalUrl = item.MediaUrl,
+				                           MediaPool = item.MediaPool
 			                           };
 			var compElementModel = new CompositionElementViewModel (element) {
-				                                   ImageWidth = ImageWidth,
-				                                   ImageHeight = ImageHeight,
-				                                   ThumbUrl = ThumbUrl,
-				                                   Url = MediaUrl
+				                                   ImageWidth = item.ImageWidth,
+				                                   ImageHeight = item.ImageHeight,
+				                                   ThumbUrl = item.ThumbUrl,
+				                                   Url = item.MediaUrl
 			                                   };
 			
 			// Passing -1 as the position leaves the placement to the composer service.
-			_composerService.AddElement (compElementModel, -1);
+			composerService.AddElement (compElementModel, -1);
 		}
 	}
 }

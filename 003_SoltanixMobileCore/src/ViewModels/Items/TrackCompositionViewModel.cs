@@ -49,6 +49,17 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 		}
 
 		/// <summary>
+		/// Runs the model's rule on the current tracks, written back to the model first.
+		/// </summary>
+		public override bool Validate ()
+		{
+			GetApiTrackModels ();
+			Item.Validate ();
+			ValidationResult = Item.ValidationResult;
+			return IsValid;
+		}
+
+		/// <summary>
 		/// Matches by Layer, not by position; an unknown layer is ignored.
 		/// </summary>
 		public void ClearTrack (int trackIndex)
