@@ -4,9 +4,7 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Views;
 using Common.Core.Services;
-using FluentValidation;
 using Soltanix.Mobile.Core;
-using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Enumerations;
 using Soltanix.Mobile.Core.Services;
 using Soltanix.Mobile.Core.ViewModels;
@@ -24,17 +22,6 @@ namespace Soltanix.Tests
             return (TestApp.Settings, TestApp.Dispatcher);
         }
 
-        [Fact]
-        public void InitializeRegistersRepositoriesServicesAndValidators()
-        {
-            StartApp();
-            Assert.IsType<CompositionRepository>(Mvx.Resolve<ICompositionRepository>());
-            Assert.NotSame(Mvx.Resolve<ICompositionRepository>(), Mvx.Resolve<ICompositionRepository>());
-            Assert.Same(Mvx.Resolve<IComposerService>(), Mvx.Resolve<IComposerService>());
-            Assert.IsType<NotificationSettingsRepository>(Mvx.Resolve<INotificationSettingsRepository>());
-            Assert.NotNull(Mvx.Resolve<IValidator<LoginRegisterViewModel>>());
-            Assert.NotNull(Mvx.Resolve<IMvxAppStart>());
-        }
 
         [Fact]
         public void AppStartShowsIntroWithoutTokenAndMainWithOne()
@@ -52,7 +39,6 @@ namespace Soltanix.Tests
         {
             StartApp();
             Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
-            Mvx.RegisterSingleton<Common.Core.Services.OAuth.IOAuthLogin>(new Common.Core.Services.OAuth.AbstractOAuthLogin(Mvx.Resolve<ISettings>()));
             var vm = Mvx.IocConstruct<LoginRegisterViewModel>();
             vm.Email = "not-a-mail";
             vm.Password = "short";

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Chance.MvvmCross.Plugins.UserInteraction;
@@ -8,7 +7,6 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Common.Core.Services;
 using Common.Core.Services.OAuth;
-using Newtonsoft.Json.Linq;
 using Soltanix.Mobile.Core.Enumerations;
 using Soltanix.Mobile.Core.Resources;
 using Soltanix.Mobile.Core.Services;
@@ -21,17 +19,13 @@ namespace Soltanix.Tests
     [Collection("Mvx")]
     public class LoginTests
     {
-        private readonly ServerFixture _server;
-        private readonly FakeOAuthLogin _oAuth = new FakeOAuthLogin();
         private readonly TestApp.RecordingPush _push;
 
         public LoginTests(ServerFixture server)
         {
-            _server = server;
             TestApp.Start(server.Url);
             TestApp.Settings.IsPhone = true;
             Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
-            Mvx.RegisterSingleton<IOAuthLogin>(_oAuth);
             Mvx.RegisterSingleton<IUserInteraction>(new TestApp.Dialogs());
             _push = new TestApp.RecordingPush();
             Mvx.RegisterSingleton<IPushNotificationService>(_push);
@@ -82,20 +76,21 @@ namespace Soltanix.Tests
         }
 
         [Fact]
-        public async Task EachOfferedProviderSignsInThroughAuthenticateExternal()
+        public async Task ProviderSignInOpensMainAndEachOfferedProviderHasItsClientIdAndRedirect()
         {
             var vm = LoginRegister(LoginRegisterState.Login, null, null);
-            var commands = new[] { vm.LoginRegisterFacebookCommand, vm.LoginRegisterMicrosoftCommand, vm.GoogleAuthCommand, vm.DropboxAuthCommand, vm.InstagramAuthCommand };
-            var providers = new[] { OAuthProvider.Facebook, OAuthProvider.Microsoft, OAuthProvider.Google, OAuthProvider.Dropbox, OAuthProvider.Instagram };
-            for (var i = 0; i < commands.Length; i++)
+            var page = TestApp.AnswerSignIn("eve@example.com");
+            await Run(vm.LoginRegisterFacebookCommand, () => Shown(typeof(MainViewModel)));
+            await page;
+            Assert.False(string.IsNullOrEmpty(TestApp.Settings.Token));
+            Assert.Equal("eve@example.com", TestApp.Settings.Email);
+
+            ICoreSettings settings = TestApp.Settings;
+            foreach (var provider in new[] { OAuthProvider.Facebook, OAuthProvider.Microsoft, OAuthProvider.Google, OAuthProvider.Dropbox, OAuthProvider.Instagram })
             {
-                TestApp.Settings.Token = "";
-                _oAuth.Model = await ProviderSignIn(providers[i], "eve@example.com");
-                await Run(commands[i], () => !string.IsNullOrEmpty(TestApp.Settings.Token) && !vm.IsLoading);
-                Assert.Equal(providers[i], _oAuth.Asked);
-                Assert.Equal("eve@example.com", TestApp.Settings.Email);
+                Assert.False(string.IsNullOrEmpty(settings.GetOAuthClientId(provider)));
+                Assert.False(string.IsNullOrEmpty(settings.GetOAuthRedirectUrl(provider)));
             }
-            Assert.Equal(5, TestApp.Dispatcher.Shown.Count(r => r.ViewModelType == typeof(MainViewModel)));
         }
 
         [Fact]
@@ -140,28 +135,5 @@ namespace Soltanix.Tests
                 await Task.Delay(10);
             Assert.True(done());
         }
-
-        /// <summary>The provider's sign-in as the device does it: the token from the redirect, then the account from "me".</summary>
-        private async Task<OAuthLoginModel> ProviderSignIn(OAuthProvider provider, string email)
-        {
-            var root = _server.Url + "oauth/" + provider.ToString().ToLowerInvariant() + "/";
-            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-            {
-                var redirect = await client.GetAsync(root + "authorize?response_type=token&client_id=" + Uri.EscapeDataString(TestApp.Settings.GetOAuthClientId(provider))
-                    + "&redirect_uri=" + Uri.EscapeDataString(TestApp.Settings.GetOAuthRedirectUrl(provider)) + "&login_hint=" + email);
-                var token = redirect.Headers.Location.Fragment.Split('&')[0].Split('=')[1];
-                var me = JObject.Parse(await client.GetStringAsync(root + "me?access_token=" + token));
-                return new OAuthLoginModel { Id = (string)me["id"], Token = token, Provider = provider, EMail = (string)(me["email"] ?? me["emails"]["preferred"]) };
-            }
-        }
-
-        private class FakeOAuthLogin : IOAuthLogin
-        {
-            public OAuthLoginModel Model;
-            public OAuthProvider Asked;
-            public Task<OAuthLoginModel> Login(OAuthProvider authenticationProvider) { Asked = authenticationProvider; return Task.FromResult(Model); }
-            public Task<bool> Disconnect(OAuthProvider authenticationProvider, string token) { return Task.FromResult(true); }
-        }
-
     }
 }

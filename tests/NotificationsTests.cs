@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Cirrious.CrossCore;
 using Common.Core.Services;
@@ -20,18 +19,12 @@ namespace Soltanix.Tests
     [Collection("Mvx")]
     public class NotificationsTests
     {
-        private class CountFails : NotificationRepository
-        {
-            public CountFails() : base(TestApp.Settings) { }
-            public int Reads;
-            public override Task<bool> MarkNotificationRead(int id) { return Task.FromResult(true); }
-            public override async Task<int> GetNotificationCount() { await Task.Yield(); if (Reads++ == 0) return 3; throw new HttpRequestException("down"); }
-        }
-
+        private readonly ServerFixture _server;
         private readonly TestApp.RecordingPush _push;
 
         public NotificationsTests(ServerFixture server)
         {
+            _server = server;
             TestApp.Start(server.Url);
             Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
             _push = new TestApp.RecordingPush();
@@ -88,12 +81,14 @@ namespace Soltanix.Tests
         [Fact]
         public async Task FailedCountReadsAsZero()
         {
-            var repository = new CountFails();
-            var service = new AbstractBackgroundNotificationService(repository);
+            await LikedAndFollowed();
+            var service = Mvx.Resolve<IBackgroundNotificationService>();
+            await service.GetNotifications();
+            Assert.Equal(2, service.NotificationCount);
+
+            AbstractRepository.BaseUrl = _server.Url + "nowhere/";
             await service.MarkNotificationRead(1);
-            await Until(() => Task.FromResult(repository.Reads == 1 && service.NotificationCount == 3));
-            await service.MarkNotificationRead(1);
-            await Until(() => Task.FromResult(repository.Reads == 2 && service.NotificationCount == 0));
+            await Until(() => Task.FromResult(service.NotificationCount == 0));
         }
 
         [Fact]

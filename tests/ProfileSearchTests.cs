@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Chance.MvvmCross.Plugins.UserInteraction;
@@ -72,15 +71,11 @@ namespace Soltanix.Tests
         }
 
         /// <summary>Signs in (a new user on first use) with the Facebook stand-in's account for this e-mail.</summary>
-        private async Task FacebookSignIn(string email)
+        private static async Task FacebookSignIn(string email)
         {
-            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-            {
-                var reply = await http.GetAsync(_server.Url + "oauth/facebook/authorize?response_type=token&client_id=tests&redirect_uri=app%3A%2F%2Fcb&login_hint=" + Uri.EscapeDataString(email));
-                var answer = System.Web.HttpUtility.ParseQueryString(reply.Headers.Location.OriginalString.Split('#')[1]);
-                var login = new OAuthLoginModel { Id = answer["user_id"], Token = answer["access_token"], Provider = OAuthProvider.Facebook, EMail = email };
-                TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().AuthenticateExternal(login);
-            }
+            var login = Mvx.Resolve<IOAuthLogin>().Login(OAuthProvider.Facebook);
+            await TestApp.AnswerSignIn(email);
+            TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().AuthenticateExternal(await login);
         }
 
         [Fact]

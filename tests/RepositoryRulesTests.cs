@@ -31,13 +31,10 @@ namespace Soltanix.Tests
         }
 
         [Fact]
-        public async Task MissingProfileReadsAsNullAndFailedNotificationCountAsZero()
+        public async Task MissingProfileReadsAsNull()
         {
             TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().Authenticate("anna@example.com", "anna-secret");
             Assert.Null(await Mvx.Resolve<IUserRepository>().GetProfile(987654));
-
-            AbstractRepository.BaseUrl = _server.Url + "nowhere/";
-            Assert.Equal(0, await Mvx.Resolve<INotificationRepository>().GetNotificationCount());
         }
     }
 }

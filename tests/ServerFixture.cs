@@ -46,7 +46,7 @@ namespace Soltanix.Tests
 
         public string Url { get; private set; }
 
-        /// <summary>The server's console lines: one for each mail, contact, abuse, share or receipt it records.</summary>
+        /// <summary>The server's console lines: one for each mail, contact, abuse or share it records.</summary>
         public readonly ConcurrentQueue<string> Output = new ConcurrentQueue<string>();
 
         public void Dispose()

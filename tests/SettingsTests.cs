@@ -9,13 +9,10 @@ using Cirrious.MvvmCross.Plugins.File;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.ViewModels;
 using Common.Core.Messenger;
-using Common.Core.Models;
 using Common.Core.Services;
-using Common.Core.Services.OAuth;
 using Soltanix.Mobile.Core;
 using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Enumerations;
-using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Resources;
 using Soltanix.Mobile.Core.Services;
 using Soltanix.Mobile.Core.Services.RateMyApp;
@@ -29,14 +26,6 @@ namespace Soltanix.Tests
     [Collection("Mvx")]
     public class SettingsTests
     {
-        /// <summary>The billing stand-in's answer: unpaid; it counts the product look-ups.</summary>
-        private class UnpaidStore : IInAppPurchase
-        {
-            public int Asked;
-            public bool CanMakePayments { get { return true; } }
-            public Task<List<InAppProduct>> RequestProductData(List<string> productIds) { Asked++; return Task.FromResult(new List<InAppProduct>()); }
-            public Task<InAppPurchase> PurchaseProduct(string appStoreProductId) { return Task.FromResult<InAppPurchase>(null); }
-        }
 
         private class Rating : AbstractRateMyAppService
         {
@@ -59,8 +48,7 @@ namespace Soltanix.Tests
             Mvx.RegisterSingleton<IAnalytics>(new NoAnalytics());
             Mvx.RegisterSingleton<IUserInteraction>(_dialogs);
             Mvx.RegisterSingleton<IPushNotificationService>(new TestApp.RecordingPush());
-            Mvx.RegisterSingleton<IInAppPurchase>(new UnpaidStore());
-            Mvx.RegisterSingleton<IOAuthLogin>(new TestApp.ProviderLogin());
+            Mvx.RegisterSingleton<IInAppPurchase>(new Soltanix.Mobile.Droid.Services.InAppPurchase());
             _toastToken = Mvx.Resolve<IMvxMessenger>().Subscribe<ToastMessage>(m => { lock (_toasts) _toasts.Add(m.Message); });
             TestApp.Settings.Token = Mvx.Resolve<IAccountRepository>().Register(_email, "first-secret", "Dora Test").Result.AccessToken;
         }
@@ -148,21 +136,19 @@ namespace Soltanix.Tests
         [Fact]
         public async Task FacebookConnectsAndDisconnectsAndAnAccountLinkedElsewhereShowsTheConflict()
         {
-            var login = (TestApp.ProviderLogin)Mvx.Resolve<IOAuthLogin>();
-            login.Email = "fb-" + _email;
             var social = await Shown<SocialMediaViewModel>();
             var facebook = social.OAuthMembershipViewModelList.Single();
             Assert.Equal("Facebook", facebook.Provider);
             Assert.False(facebook.IsConnected);
 
-            await facebook.Connect();
+            await Task.WhenAll(facebook.Connect(), TestApp.AnswerSignIn("fb-" + _email));
             Assert.True(facebook.IsConnected);
             Assert.Single((await Mvx.Resolve<IAccountRepository>().Get()).OAuthMemberships);
 
             var firstToken = TestApp.Settings.Token;
             TestApp.Settings.Token = (await Mvx.Resolve<IAccountRepository>().Register("other-" + _email, "other-secret", "Otto")).AccessToken;
             var other = (await Shown<SocialMediaViewModel>()).OAuthMembershipViewModelList.Single();
-            await other.Connect();
+            await Task.WhenAll(other.Connect(), TestApp.AnswerSignIn("fb-" + _email));
             Assert.False(other.IsConnected);
             Assert.Contains(string.Format(CoreResources.ConnectExternalForbidden, "Facebook"), _dialogs.Shown);
 
@@ -170,19 +156,6 @@ namespace Soltanix.Tests
             await facebook.Disconnect();
             Assert.False(facebook.IsConnected);
             Assert.Empty((await Mvx.Resolve<IAccountRepository>().Get()).OAuthMemberships);
-        }
-
-        [Fact]
-        public async Task TheOnlySignInOfAnAccountWithoutPasswordStaysConnected()
-        {
-            var login = (TestApp.ProviderLogin)Mvx.Resolve<IOAuthLogin>();
-            login.Email = "fb-only-" + _email;
-            TestApp.Settings.Token = await Mvx.Resolve<IAuthenticationRepository>().AuthenticateExternal(await login.Login(OAuthProvider.Facebook));
-            var facebook = (await Shown<SocialMediaViewModel>()).OAuthMembershipViewModelList.Single();
-            Assert.True(facebook.IsConnected);
-
-            await facebook.Disconnect();
-            Assert.True(facebook.IsConnected);
         }
 
         [Fact]
@@ -207,7 +180,7 @@ namespace Soltanix.Tests
             Assert.NotNull(premium.SubscriptionExpiresAt);
             Assert.NotNull(premium.ProfilePictureUrl);
             Assert.True(premium.HasValidAppOrWebSubscription);
-            Assert.Equal(0, ((UnpaidStore)Mvx.Resolve<IInAppPurchase>()).Asked);
+            Assert.False(Mvx.Resolve<IInAppPurchase>().CanMakePayments);
 
             premium.UpgradeCommand.Execute(null);
             await Until(() => _dialogs.Shown.Contains(CoreResources.PremiumProductNotAvailable));

@@ -1,24 +1,33 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
+using Android.App;
+using Android.Widget;
 using Chance.MvvmCross.Plugins.UserInteraction;
 using Cirrious.CrossCore;
+using Cirrious.CrossCore.Droid.Platform;
 using Cirrious.CrossCore.Platform;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Views;
 using Common.Core.Services.OAuth;
+using Common.Droid.Services.OAuth;
 using Soltanix.Mobile.Core;
-using Soltanix.Mobile.Core.Data;
 using Soltanix.Mobile.Core.Services;
 using Soltanix.Mobile.Core.Services.RateMyApp;
+using Xunit;
 
 namespace Soltanix.Tests
 {
-    /// <summary>The portable core joined by App, on in-memory settings, without the Android host.</summary>
+    /// <summary>The portable core joined by App, on in-memory settings, with the app's provider sign-in on the Android stand-in.</summary>
     public static class TestApp
     {
+        /// <summary>The device's main thread, where the Android stand-in runs what the app posts to it.</summary>
+        static TestApp()
+        {
+            new Thread(() => ActivityHost.Pump(Timeout.Infinite)) { IsBackground = true }.Start();
+        }
         public class MemorySettings : AbstractSettings
         {
             private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
@@ -38,7 +47,6 @@ namespace Soltanix.Tests
 
         private class NoTrace : IMvxTrace
         {
-            public void Trace(MvxTraceLevel level, string tag, Func<string> message) { }
             public void Trace(MvxTraceLevel level, string tag, string message) { }
             public void Trace(MvxTraceLevel level, string tag, string message, params object[] args) { }
         }
@@ -50,7 +58,6 @@ namespace Soltanix.Tests
             public readonly List<string> Shown = new List<string>();
             public void Alert(string message, Action done = null, string title = "", string okButton = "OK") { Shown.Add(message); }
             public Task AlertAsync(string message, string title = "", string okButton = "OK") { Shown.Add(message); return Task.CompletedTask; }
-            public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); answer(Answer); }
             public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel") { Shown.Add(message); return Task.FromResult(Answer); }
         }
 
@@ -71,20 +78,19 @@ namespace Soltanix.Tests
             protected override Task<KeyValuePair<ThreeChoices, string>> AskForReview() { return Task.FromResult(new KeyValuePair<ThreeChoices, string>(ThreeChoices.Later, null)); }
         }
 
-        /// <summary>Signs in at the provider stand-in as Email (implicit grant), as the device's OAuthLogin does.</summary>
-        public class ProviderLogin : IOAuthLogin
+        private class TopActivity : IMvxAndroidCurrentTopActivity
         {
-            public string Email = "anna@example.com";
-            public async Task<OAuthLoginModel> Login(OAuthProvider provider)
-            {
-                using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-                {
-                    var answer = await client.GetAsync(AbstractRepository.BaseUrl + "oauth/" + provider + "/authorize?response_type=token&client_id=tests&redirect_uri=http://127.0.0.1/cb&login_hint=" + Email);
-                    var values = answer.Headers.Location.Fragment.TrimStart('#').Split('&').Select(p => p.Split('=')).ToDictionary(p => p[0], p => p[1]);
-                    return new OAuthLoginModel { Id = values["user_id"], Token = values["access_token"], Provider = provider, EMail = Email };
-                }
-            }
-            public Task<bool> Disconnect(OAuthProvider provider, string token) { return Task.FromResult(true); }
+            public Activity Activity { get; } = new Activity();
+        }
+
+        /// <summary>Answers the provider's sign-in page of the app's OAuthLogin with the account's e-mail, once the page shows.</summary>
+        public static async Task AnswerSignIn(string email)
+        {
+            AlertDialog page = null;
+            for (var i = 0; i < 500 && (page = ActivityHost.Dialogs.OfType<AlertDialog>().LastOrDefault()) == null; i++)
+                await Task.Delay(10);
+            Assert.NotNull(page);
+            ActivityHost.Post(() => { ((EditText)page.View).Text = email; page.Click(AlertDialog.ButtonPositive); });
         }
 
         public static MemorySettings Settings { get; private set; }
@@ -93,12 +99,16 @@ namespace Soltanix.Tests
         public static void Start(string apiUrl = null)
         {
             Mvx.Reset();
+            ActivityHost.Dialogs.Clear();
             Environment.SetEnvironmentVariable("SOLTANIX_API_URL", apiUrl);
+            Environment.SetEnvironmentVariable("SOLTANIX_OAUTH_URL", apiUrl == null ? null : apiUrl + "oauth/");
             Settings = new MemorySettings();
             Dispatcher = new RecordingDispatcher();
             Mvx.RegisterSingleton<ISettings>(Settings);
             Mvx.RegisterSingleton<IMvxViewDispatcher>(Dispatcher);
             Mvx.RegisterSingleton<IMvxTrace>(new NoTrace());
+            Mvx.RegisterSingleton<IMvxAndroidCurrentTopActivity>(new TopActivity());
+            Mvx.RegisterSingleton<IOAuthLogin>(new OAuthLogin(Settings));
             Cirrious.MvvmCross.Plugins.Messenger.PluginLoader.Instance.EnsureLoaded();
             new App().Initialize();
         }

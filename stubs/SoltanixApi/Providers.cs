@@ -10,48 +10,21 @@ namespace SoltanixApi
 {
 	public static class Providers
 	{
-		private class Code
-		{
-			public ProviderAccount Account;
-			public string ClientId, Redirect;
-		}
-
-		private static readonly Dictionary<string, Code> Codes = new Dictionary<string, Code>();
-
 		public static void Map(WebApplication app, Store s)
 		{
-			// OAuth: authorize signs in the provider account named by login_hint (no form here) and redirects with a code or a token.
+			// OAuth: authorize signs in the provider account named by login_hint (no form here) and redirects with a token.
 			app.MapGet("/oauth/{provider}/authorize", (HttpContext c, string provider) =>
 			{
 				var q = c.Request.Query;
-				string clientId = q["client_id"], redirect = q["redirect_uri"], email = q["login_hint"], state = q["state"];
+				string clientId = q["client_id"], redirect = q["redirect_uri"], email = q["login_hint"];
 				if (!Enum.TryParse<OAuthProvider>(provider, true, out var p))
 					return Err(c, 404);
 				if (string.IsNullOrWhiteSpace(clientId) || string.IsNullOrWhiteSpace(redirect) || string.IsNullOrWhiteSpace(email) || !email.Contains('@'))
 					return Json(new { error = "invalid_request" }, 400);
-				var tail = string.IsNullOrEmpty(state) ? "" : "&state=" + Uri.EscapeDataString(state);
 				lock (s)
 				{
 					var account = s.Account(p, email.Trim());
-					if (q["response_type"] == "token")
-						return Results.Redirect(redirect + "#access_token=" + Issue(s, account) + "&token_type=bearer&expires_in=3600&user_id=" + account.Id + tail);
-					var code = Store.NewToken();
-					Codes[code] = new Code { Account = account, ClientId = clientId, Redirect = redirect };
-					return Results.Redirect(redirect + (redirect.Contains('?') ? "&" : "?") + "code=" + code + tail);
-				}
-			});
-			app.MapPost("/oauth/{provider}/token", async (HttpContext c, string provider) =>
-			{
-				var form = c.Request.HasFormContentType ? await c.Request.ReadFormAsync() : null;
-				string Get(string key) => form != null && form.ContainsKey(key) ? form[key].ToString() : c.Request.Query[key].ToString();
-				lock (s)
-				{
-					var code = Get("code");
-					if (!Enum.TryParse<OAuthProvider>(provider, true, out var p) || string.IsNullOrEmpty(code) || !Codes.TryGetValue(code, out var x)
-						|| x.Account.Provider != p || x.ClientId != Get("client_id") || Get("redirect_uri").Length > 0 && x.Redirect != Get("redirect_uri"))
-						return Json(new { error = "invalid_grant" }, 400);
-					Codes.Remove(code);
-					return Json(new { access_token = Issue(s, x.Account), token_type = "bearer", expires_in = 3600, user_id = x.Account.Id });
+					return Results.Redirect(redirect + "#access_token=" + Issue(s, account));
 				}
 			});
 			app.MapGet("/oauth/{provider}/me", (HttpContext c, string provider) =>
@@ -64,7 +37,7 @@ namespace SoltanixApi
 					return p == OAuthProvider.Microsoft ? Json(new { id = a.Id, emails = new { preferred = a.Email } }) : Json(new { id = a.Id, email = a.Email });
 				}
 			});
-			app.MapMethods("/oauth/{provider}/revoke", new[] { "GET", "POST", "DELETE" }, (HttpContext c, string provider) =>
+			app.MapPost("/oauth/{provider}/revoke", (HttpContext c, string provider) =>
 			{
 				lock (s)
 				{
@@ -74,7 +47,6 @@ namespace SoltanixApi
 			});
 
 			// Facebook media (graph-like): albums, an album's photos ("me" for all), videos.
-			app.MapGet("/facebook/me", (HttpContext c) => Facebook(c, s, a => new { id = a.Id, email = a.Email }));
 			app.MapGet("/facebook/me/albums", (HttpContext c) => Facebook(c, s, a => new
 			{
 				data = a.Media.Where(m => m.Kind == "image" && m.Album != null).GroupBy(m => m.Album)

@@ -77,7 +77,6 @@ namespace SoltanixApi
 					return u == null || u.Password == null || u.Password != m.Password ? Err(c, 401) : Json(new { AccessToken = s.Login(u), NewUser = false });
 				}
 			});
-			app.MapDelete("/Authenticate", (HttpContext c) => Auth(c, s, me => Json(s.Tokens.Remove(c.Request.Headers["accessToken"].ToString()))));
 			app.MapGet("/Authenticate", (HttpContext c) =>
 			{
 				lock (s)
@@ -122,9 +121,6 @@ namespace SoltanixApi
 			{
 				if (!Enum.TryParse<OAuthProvider>(provider, true, out var p))
 					return Err(c, 404);
-				// The last sign-in of an account without a password stays, or nobody could sign in to it.
-				if (me.Password == null && me.Memberships.Count == 1 && me.Memberships[0].Provider == p)
-					return Err(c, 403);
 				return me.Memberships.RemoveAll(x => x.Provider == p) > 0 ? Json(true) : Err(c, 404);
 			}));
 
@@ -151,7 +147,6 @@ namespace SoltanixApi
 					CompositionList = new object[0], IsCurrentUser = me.Id == id, CanFollow = me.Id != id
 				});
 			}));
-			app.MapGet("/UserComposition/{userId:int}", (HttpContext c, int userId) => UserComps(c, s, userId));
 			app.MapGet("/UserComposition", (HttpContext c) => int.TryParse(c.Request.Query["userId"], out var u) ? UserComps(c, s, u) : Err(c, 400));
 			app.MapPost("/UserRelation/{id:int}", (HttpContext c, int id) => Relation(c, s, id, true));
 			app.MapDelete("/UserRelation/{id:int}", (HttpContext c, int id) => Relation(c, s, id, false));
@@ -332,20 +327,8 @@ namespace SoltanixApi
 					s.Record("Contact", new { UserId = Me(c, s)?.Id, m.Name, m.Email, m.Reason, m.Message, Date = DateTime.UtcNow });
 				return Json(true);
 			});
-			app.MapPost("/InAppPurchase", Send<Receipt>(s, (c, me, m) =>
-			{
-				if (string.IsNullOrWhiteSpace(m.InAppProductId) || string.IsNullOrWhiteSpace(m.TransactionId))
-					return Err(c, 400);
-				m.UserId = me.Id;
-				s.Logged("InAppPurchase").RemoveAll(r => ((Receipt)r).TransactionId == m.TransactionId);
-				s.Record("InAppPurchase", m);
-				return Json(true);
-			}));
-			app.MapGet("/InAppPurchase/{id}", (HttpContext c, string id) => Auth(c, s, me =>
-			{
-				var r = s.Logged("InAppPurchase").Cast<Receipt>().LastOrDefault(x => x.UserId == me.Id && (x.TransactionId == id || x.InAppProductId == id));
-				return r == null ? Err(c, 404) : Json(new { r.InAppProductId, r.TransactionId, r.PurchaseDate, r.ExpirationDate, r.Price, r.Currency });
-			}));
+			// A store receipt cannot be checked here, so every one is refused and no request makes an account paid.
+			app.MapPost("/InAppPurchase", (HttpContext c) => Auth(c, s, me => Err(c, 400)));
 			app.MapGet("/StaticContent/{name}", (HttpContext c, string name) =>
 				Texts.TryGetValue(name.ToLowerInvariant() + "." + c.Request.Query["lang"].ToString().ToLowerInvariant(), out var html) || Texts.TryGetValue(name.ToLowerInvariant() + ".en", out html) ? Json(html) : Err(c, 404));
 			app.MapPut("/StaticContent/{name}", (HttpContext c, string name) => Auth(c, s, me =>
@@ -513,8 +496,6 @@ namespace SoltanixApi
 			{
 				var q = c.Request.Query;
 				var list = s.Visible(me).Where(x => x.OwnerId == userId).OrderByDescending(x => x.Created).ToList();
-				if (int.TryParse(q["id"], out var id))
-					return list.FirstOrDefault(x => x.Id == id) is CompRec one ? Json(s.CompJson(one, me, Base(c), true)) : Err(c, 404);
 				var offset = int.TryParse(q["offset"], out var o) && o > 0 ? o : 0;
 				var count = int.TryParse(q["count"], out var n) && n > 0 ? n : int.MaxValue;
 				return Json(list.Skip(offset).Take(count).Select(x => s.CompJson(x, me, Base(c))).ToList());

@@ -343,19 +343,10 @@ namespace Android.App
 			act.PerformDestroy();
 			BackStack.Remove(act);
 			if (act.RequestCode >= 0 && act.Caller != null && BackStack.Contains(act.Caller))
-				act.Caller.PerformActivityResult(act.RequestCode, act.ResultCode, act.ResultData);
+				act.Caller.PerformActivityResult(act.RequestCode, Result.Canceled, null);
 			if (wasTop && resumeNext && Top != null) { Top.PerformStart(); Top.PerformResume(); }
 		}
 
-		/// <summary>Ends every activity and forgets what was shown (for a fresh start in the same process).</summary>
-		public static void Reset()
-		{
-			foreach (var a in BackStack.AsEnumerable().Reverse().ToList()) a.PerformDestroy();
-			BackStack.Clear();
-			Action ignored;
-			while (_queue.TryTake(out ignored)) { }
-			ExternalIntents.Clear(); Broadcasts.Clear(); Toasts.Clear(); Dialogs.Clear(); Errors.Clear();
-		}
 
 		/// <summary>The back key: cancels the top dialog, else goes to the top activity.</summary>
 		public static void Back()

@@ -18,12 +18,9 @@ namespace Android.App
 	{
 		public string Label { get; set; }
 		public string Icon { get; set; }
-		public string Name { get; set; }
-		public string Theme { get; set; }
 		public bool MainLauncher { get; set; }
 		public bool NoHistory { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
-		public LaunchMode LaunchMode { get; set; }
 	}
 
 	public class Application : ContextWrapper
@@ -35,9 +32,7 @@ namespace Android.App
 
 	public class ActionBar : Java.Lang.Object
 	{
-		public bool IsShowing { get; private set; } = true;
-		public void Hide() { IsShowing = false; }
-		public void Show() { IsShowing = true; }
+		public void Hide() { }
 	}
 
 	/// <summary>An activity: content view, lifecycle (run by ActivityHost), results.</summary>
@@ -56,14 +51,11 @@ namespace Android.App
 		internal readonly List<Activity> Children = new List<Activity>();
 		internal Activity Caller;
 		internal int RequestCode = -1;
-		internal Result ResultCode = Result.Canceled;
-		internal Intent ResultData;
 		/// <summary>The window's content frame; the layout set by SetContentView is its only child.</summary>
 		public FrameLayout Decor { get; }
 		public View ContentView { get { return Decor.ChildCount > 0 ? Decor.GetChildAt(0) : null; } }
 		public bool IsFinishing { get; private set; }
 		public bool IsDestroyed { get { return _state == State.Destroyed; } }
-		public bool IsResumed { get { return _state == State.Resumed; } }
 		/// <summary>The child activity whose content shows now (tabs).</summary>
 		public Activity CurrentChild { get; internal set; }
 		public ActivityAttribute Attribute { get { return (ActivityAttribute)System.Attribute.GetCustomAttribute(GetType(), typeof(ActivityAttribute)); } }
@@ -90,11 +82,8 @@ namespace Android.App
 		}
 
 		public T FindViewById<T>(int id) where T : View { return Decor.FindViewById<T>(id); }
-		public View FindViewById(int id) { return Decor.FindViewById(id); }
 
 		public virtual void Finish() { IsFinishing = true; ActivityHost.Finish(this); }
-		public void SetResult(Result resultCode) { SetResult(resultCode, null); }
-		public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 
 		public override void StartActivity(Intent intent) { ActivityHost.StartActivity(Parent ?? this, intent, -1); }
 		public virtual void StartActivityForResult(Intent intent, int requestCode) { ActivityHost.StartActivity(this, intent, requestCode); }
@@ -111,7 +100,6 @@ namespace Android.App
 		protected virtual void OnPause() { }
 		protected virtual void OnStop() { }
 		protected virtual void OnDestroy() { }
-		protected virtual void OnNewIntent(Intent intent) { }
 		protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 		/// <summary>The back key; by default finishes the activity.</summary>
 		public virtual void OnBackPressed() { Finish(); }
@@ -184,26 +172,6 @@ namespace Android.App
 			if (child == null) return;
 			if (_state == State.Resumed) child.PerformResume();
 			else if (_state == State.Started || _state == State.Paused) child.PerformStart();
-		}
-	}
-
-	public class ActivityGroup : Activity { }
-
-	/// <summary>An activity around a TabHost (android:id/tabhost in its layout, or one of its own).</summary>
-	public class TabActivity : ActivityGroup
-	{
-		public TabHost TabHost
-		{
-			get
-			{
-				var host = FindViewById<TabHost>(ActivityHost.ResolveId("@android:id/tabhost"));
-				if (host == null)
-				{
-					host = new TabHost(this) { Id = ActivityHost.ResolveId("@android:id/tabhost") };
-					SetContentView(host);
-				}
-				return host;
-			}
 		}
 	}
 

@@ -60,8 +60,7 @@ namespace Android.Content
 
 	public class ContextWrapper : Context
 	{
-		public ContextWrapper(Context @base) { BaseContext = @base; }
-		public Context BaseContext { get; }
+		public ContextWrapper(Context @base) { }
 	}
 
 	public class DialogClickEventArgs : EventArgs
@@ -70,13 +69,11 @@ namespace Android.Content
 		public int Which { get; }
 	}
 
-	public interface IDialogInterface { void Dismiss(); void Cancel(); }
-	public static class DialogInterface { public const int ButtonPositive = -1, ButtonNegative = -2, ButtonNeutral = -3; }
+	public static class DialogInterface { }
 
 	public class ComponentName : Java.Lang.Object
 	{
-		public ComponentName(string packageName, string className) { PackageName = packageName; ClassName = className; }
-		public string PackageName { get; }
+		public ComponentName(string className) { ClassName = className; }
 		public string ClassName { get; }
 	}
 
@@ -93,7 +90,6 @@ namespace Android.Content
 		public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
 		public const string ActionMediaMounted = "android.intent.action.MEDIA_MOUNTED";
 		public const string CategoryOpenable = "android.intent.category.OPENABLE";
-		public const string CategoryLauncher = "android.intent.category.LAUNCHER";
 		public const string ExtraText = "android.intent.extra.TEXT";
 		public const string ExtraSubject = "android.intent.extra.SUBJECT";
 		public const string ExtraStream = "android.intent.extra.STREAM";
@@ -106,7 +102,7 @@ namespace Android.Content
 		public Intent(Context packageContext, Type type)
 		{
 			ActivityType = type;
-			Component = new ComponentName(ActivityHost.PackageName, type.FullName);
+			Component = new ComponentName(type.FullName);
 		}
 
 		public string Action { get; private set; }
@@ -124,19 +120,12 @@ namespace Android.Content
 		public Intent SetAction(string action) { Action = action; return this; }
 		public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 		public Intent SetType(string type) { Type = type; return this; }
-		public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
 		public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 		public Intent AddCategory(string category) { Categories.Add(category); return this; }
 		public Intent PutExtra(string name, string value) { Extras[name] = value; return this; }
-		public Intent PutExtra(string name, int value) { Extras[name] = value; return this; }
-		public Intent PutExtra(string name, long value) { Extras[name] = value; return this; }
-		public Intent PutExtra(string name, bool value) { Extras[name] = value; return this; }
 		public Intent PutExtra(string name, Android.Net.Uri value) { Extras[name] = value; return this; }
 		public Intent PutExtra(string name, Intent value) { Extras[name] = value; return this; }
-		public bool HasExtra(string name) { return Extras.ContainsKey(name); }
 		public string GetStringExtra(string name) { object v; return Extras.TryGetValue(name, out v) ? v as string : null; }
-		public int GetIntExtra(string name, int defaultValue) { object v; return Extras.TryGetValue(name, out v) && v is int i ? i : defaultValue; }
-		public bool GetBooleanExtra(string name, bool defaultValue) { object v; return Extras.TryGetValue(name, out v) && v is bool b ? b : defaultValue; }
 
 		public static Intent CreateChooser(Intent target, string title)
 		{
@@ -158,18 +147,13 @@ namespace Android.Content
 	public interface ISharedPreferencesEditor
 	{
 		ISharedPreferencesEditor PutString(string key, string value);
-		ISharedPreferencesEditor PutBoolean(string key, bool value);
 		ISharedPreferencesEditor Remove(string key);
-		ISharedPreferencesEditor Clear();
 		bool Commit();
-		void Apply();
 	}
 
 	public interface ISharedPreferences
 	{
 		string GetString(string key, string defValue);
-		bool GetBoolean(string key, bool defValue);
-		bool Contains(string key);
 		ISharedPreferencesEditor Edit();
 	}
 
@@ -187,26 +171,20 @@ namespace Android.Content
 		}
 
 		public string GetString(string key, string defValue) { string v; return Load().TryGetValue(key, out v) ? v : defValue; }
-		public bool GetBoolean(string key, bool defValue) { string v; return Load().TryGetValue(key, out v) ? v == "true" : defValue; }
-		public bool Contains(string key) { return Load().ContainsKey(key); }
 		public ISharedPreferencesEditor Edit() { return new Editor(this); }
 
 		class Editor : ISharedPreferencesEditor
 		{
 			readonly SharedPreferences _p;
 			readonly Dictionary<string, string> _set = new Dictionary<string, string>();
-			bool _clear;
 			public Editor(SharedPreferences p) { _p = p; }
 			public ISharedPreferencesEditor PutString(string key, string value) { _set[key] = value; return this; }
-			public ISharedPreferencesEditor PutBoolean(string key, bool value) { _set[key] = value ? "true" : "false"; return this; }
 			public ISharedPreferencesEditor Remove(string key) { _set[key] = null; return this; }
-			public ISharedPreferencesEditor Clear() { _clear = true; return this; }
-			public void Apply() { Commit(); }
 			public bool Commit()
 			{
 				lock (typeof(SharedPreferences))
 				{
-					var all = _clear ? new Dictionary<string, string>() : _p.Load();
+					var all = _p.Load();
 					foreach (var kv in _set) if (kv.Value == null) all.Remove(kv.Key); else all[kv.Key] = kv.Value;
 					Directory.CreateDirectory(Path.GetDirectoryName(_p._file));
 					new XDocument(new XElement("map", all.Select(kv => new XElement("string", new XAttribute("name", kv.Key), kv.Value)))).Save(_p._file);
@@ -264,19 +242,17 @@ namespace Android.Content
 namespace Android.Content.PM
 {
 	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4 }
-	public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
 	[Flags] public enum PackageInfoFlags { Activities = 1, MetaData = 128 }
 
 	public class PackageInfo : Java.Lang.Object
 	{
-		public string PackageName;
 		public string VersionName;
 		public int VersionCode;
 	}
 
-	public class ResolveInfo : Java.Lang.Object { public string Name; }
+	public class ResolveInfo : Java.Lang.Object { }
 
-	/// <summary>Knows the app (from its manifest) and a browser for http(s) links; no store app, no others.</summary>
+	/// <summary>Knows the app (from its manifest), a browser for http(s) links and a store for market links; no others.</summary>
 	public class PackageManager : Java.Lang.Object
 	{
 		internal static readonly PackageManager Instance = new PackageManager();
@@ -286,7 +262,6 @@ namespace Android.Content.PM
 			int code;
 			return new PackageInfo
 			{
-				PackageName = packageName,
 				VersionName = ActivityHost.Manifest("versionName") ?? "1.0",
 				VersionCode = int.TryParse(ActivityHost.Manifest("versionCode"), out code) ? code : 1
 			};
@@ -295,9 +270,7 @@ namespace Android.Content.PM
 		public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
 		{
 			var list = new List<ResolveInfo>();
-			if (intent.ActivityType != null) list.Add(new ResolveInfo { Name = intent.ActivityType.FullName });
-			else if (intent.Data != null && (intent.Data.Scheme == "http" || intent.Data.Scheme == "https")) list.Add(new ResolveInfo { Name = "browser" });
-			else if (intent.Data != null && intent.Data.Scheme == "market") list.Add(new ResolveInfo { Name = "store" });
+			if (intent.ActivityType != null || intent.Data != null && (intent.Data.Scheme == "http" || intent.Data.Scheme == "https" || intent.Data.Scheme == "market")) list.Add(new ResolveInfo());
 			return list;
 		}
 	}
@@ -312,10 +285,7 @@ namespace Android.Content.Res
 
 		public class NotFoundException : Java.Lang.RuntimeException { public NotFoundException(string message) : base(message) { } }
 
-		public string GetString(int id) { return ActivityHost.GetValue(id); }
 		public Android.Graphics.Color GetColor(int id) { return Android.Graphics.Color.ParseColor(ActivityHost.GetValue(id)); }
-		public bool GetBoolean(int id) { return ActivityHost.GetValue(id).Trim() == "true"; }
-		public int GetInteger(int id) { return int.Parse(ActivityHost.GetValue(id), CultureInfo.InvariantCulture); }
 	}
 
 	/// <summary>The values of a styleable's attributes, found by attribute name in the layout's attributes.</summary>
@@ -325,7 +295,6 @@ namespace Android.Content.Res
 		readonly int[] _attrs;
 		internal TypedArray(IAttributeSet set, int[] attrs) { _set = set; _attrs = attrs ?? new int[0]; }
 
-		public int Length() { return _attrs.Length; }
 
 		public string GetString(int index)
 		{
@@ -336,12 +305,8 @@ namespace Android.Content.Res
 			if (v != null && v.StartsWith("@string/")) v = ActivityHost.GetValue("string", v.Substring(8)) ?? v;
 			return v;
 		}
-		public bool HasValue(int index) { return GetString(index) != null; }
 		public int GetInteger(int index, int defValue) { int i; return int.TryParse(GetString(index), NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : defValue; }
-		public int GetInt(int index, int defValue) { return GetInteger(index, defValue); }
 		public float GetFloat(int index, float defValue) { float f; return float.TryParse(GetString(index), NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : defValue; }
-		public bool GetBoolean(int index, bool defValue) { var s = GetString(index); return s == null ? defValue : s == "true"; }
-		public int GetResourceId(int index, int defValue) { var id = ActivityHost.ResolveReference(GetString(index)); return id == 0 ? defValue : id; }
 		public void Recycle() { }
 	}
 
@@ -350,18 +315,11 @@ namespace Android.Content.Res
 	{
 		internal static readonly AssetManager Instance = new AssetManager();
 		public string PathOf(string name) { return ActivityHost.AssetsPath == null || name == null ? null : Path.Combine(ActivityHost.AssetsPath, name); }
-		public Stream Open(string name)
-		{
-			var p = PathOf(name);
-			if (p == null || !File.Exists(p)) throw new Java.IO.FileNotFoundException(name);
-			return File.OpenRead(p);
-		}
 	}
 
 	public class AssetFileDescriptor : Java.Lang.Object
 	{
 		public AssetFileDescriptor(Java.IO.FileDescriptor fd) { FileDescriptor = fd; }
 		public Java.IO.FileDescriptor FileDescriptor { get; }
-		public void Close() { }
 	}
 }

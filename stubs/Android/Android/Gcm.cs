@@ -10,19 +10,13 @@ namespace Gcm
 	/// <summary>The app's push service: GCM tells it registrations and messages.</summary>
 	public abstract class GcmServiceBase : Java.Lang.Object
 	{
-		protected GcmServiceBase(params string[] senderIds) { SenderIds = senderIds; }
-		public string[] SenderIds { get; }
+		protected GcmServiceBase(params string[] senderIds) { }
 		protected internal abstract void OnRegistered(Context context, string registrationId);
 		protected internal abstract void OnUnRegistered(Context context, string registrationId);
 		protected internal abstract void OnMessage(Context context, Intent intent);
 		protected internal abstract void OnError(Context context, string errorId);
 	}
 
-	/// <summary>Names the app's push service (as its manifest receiver would).</summary>
-	public abstract class GcmBroadcastReceiverBase<TService> : BroadcastReceiver where TService : GcmServiceBase
-	{
-		public override void OnReceive(Context context, Intent intent) { }
-	}
 
 	/// <summary>Registration ids are kept in the "gcm" preferences; the device delivers pushes through DeliverMessage.</summary>
 	public static class GcmClient
@@ -64,33 +58,11 @@ namespace Gcm
 			get
 			{
 				if (_service != null) return _service;
-				var types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(ActivityHost.SafeTypes).ToList();
-				var type = types.Select(t => t.BaseType).FirstOrDefault(b => b != null && b.IsGenericType && b.GetGenericTypeDefinition() == typeof(GcmBroadcastReceiverBase<>))?.GetGenericArguments()[0]
-					?? types.SingleOrDefault(t => typeof(GcmServiceBase).IsAssignableFrom(t) && !t.IsAbstract);
+				var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(ActivityHost.SafeTypes)
+					.SingleOrDefault(t => typeof(GcmServiceBase).IsAssignableFrom(t) && !t.IsAbstract);
 				if (type == null) throw new InvalidOperationException("No GcmServiceBase in the app");
 				return _service = (GcmServiceBase)Activator.CreateInstance(type, true);
 			}
 		}
-	}
-}
-
-namespace Android.Content
-{
-	public abstract class BroadcastReceiver : Java.Lang.Object
-	{
-		public abstract void OnReceive(Context context, Intent intent);
-	}
-}
-
-namespace Android.App
-{
-	[AttributeUsage(AttributeTargets.Class)] public class ServiceAttribute : Attribute { public string Name { get; set; } }
-	[AttributeUsage(AttributeTargets.Class)] public class BroadcastReceiverAttribute : Attribute { public string Permission { get; set; } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class IntentFilterAttribute : Attribute
-	{
-		public IntentFilterAttribute(string[] actions) { Actions = actions; }
-		public string[] Actions { get; }
-		public string[] Categories { get; set; }
 	}
 }

@@ -15,21 +15,18 @@ namespace Android.Graphics
 	public class Typeface : Java.Lang.Object
 	{
 		public TypefaceStyle Style { get; private set; }
-		public string Asset { get; private set; }
 		/// <summary>Needs the font file in the app's Assets folder.</summary>
 		public static Typeface CreateFromAsset(AssetManager mgr, string path)
 		{
 			var file = mgr.PathOf(path);
 			if (file == null || !File.Exists(file)) throw new Java.Lang.RuntimeException("native typeface cannot be made");
-			return new Typeface { Asset = path };
+			return new Typeface();
 		}
 	}
 
 	public struct Color
 	{
-		public Color(int argb) { A = (byte)(argb >> 24); R = (byte)(argb >> 16); G = (byte)(argb >> 8); B = (byte)argb; }
-		public byte A, R, G, B;
-		public int ToArgb() { return (A << 24) | (R << 16) | (G << 8) | B; }
+		/// <summary>Checks the colour string; the colour itself is not kept, as nothing is drawn.</summary>
 		public static Color ParseColor(string colorString)
 		{
 			var s = (colorString ?? "").Trim().TrimStart('#');
@@ -37,9 +34,8 @@ namespace Android.Graphics
 			if (s.Length == 6) s = "ff" + s;
 			uint v;
 			if (s.Length != 8 || !uint.TryParse(s, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out v)) throw new ArgumentException("Unknown color: " + colorString);
-			return new Color((int)v);
+			return new Color();
 		}
-		public override string ToString() { return "#" + ToArgb().ToString("x8"); }
 	}
 
 	/// <summary>A bitmap keeps its size only; Compress writes a blank PNG of that size.</summary>
@@ -48,8 +44,6 @@ namespace Android.Graphics
 		public int Width { get; private set; }
 		public int Height { get; private set; }
 		public int ByteCount { get { return Width * Height * 4; } }
-		public bool IsRecycled { get; private set; }
-		public void Recycle() { IsRecycled = true; }
 
 		public static Bitmap CreateBitmap(int width, int height, Config config)
 		{
@@ -97,8 +91,8 @@ namespace Android.Graphics
 			s.Write(buf, 0, buf.Length);
 		}
 
-		public class Config : Java.Lang.Object { public static readonly Config Argb8888 = new Config(), Rgb565 = new Config(); }
-		public class CompressFormat : Java.Lang.Object { public static readonly CompressFormat Png = new CompressFormat(), Jpeg = new CompressFormat(); }
+		public class Config : Java.Lang.Object { public static readonly Config Argb8888 = new Config(); }
+		public class CompressFormat : Java.Lang.Object { public static readonly CompressFormat Png = new CompressFormat(); }
 	}
 
 	/// <summary>Reads the size of a PNG or JPEG file.</summary>
@@ -112,7 +106,6 @@ namespace Android.Graphics
 			public int OutHeight { get; set; }
 		}
 
-		public static Bitmap DecodeFile(string pathName, Options opts = null) { return Decode(pathName, opts); }
 		public static Bitmap DecodeFileDescriptor(Java.IO.FileDescriptor fd, Rect outPadding, Options opts) { return Decode(fd.FilePath, opts); }
 		public static Task<Bitmap> DecodeFileDescriptorAsync(Java.IO.FileDescriptor fd, Rect outPadding, Options opts) { return Task.Run(() => Decode(fd.FilePath, opts)); }
 
@@ -149,19 +142,17 @@ namespace Android.Graphics
 
 	public class Rect : Java.Lang.Object
 	{
-		public Rect(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-		public int Left, Top, Right, Bottom;
+		public Rect(int left, int top, int right, int bottom) { }
 	}
 
 	public class Matrix : Java.Lang.Object
 	{
-		public float ScaleX = 1, ScaleY = 1;
-		public void SetScale(float sx, float sy) { ScaleX = sx; ScaleY = sy; }
+		public void SetScale(float sx, float sy) { }
 	}
 
 	public class Xfermode : Java.Lang.Object { }
 	public class PorterDuff : Java.Lang.Object { public enum Mode { Clear, Src, Dst, SrcOver, DstOver, SrcIn, DstIn } }
-	public class PorterDuffXfermode : Xfermode { public PorterDuffXfermode(PorterDuff.Mode mode) { Mode = mode; } public PorterDuff.Mode Mode { get; } }
+	public class PorterDuffXfermode : Xfermode { public PorterDuffXfermode(PorterDuff.Mode mode) { } }
 
 	public class Paint : Java.Lang.Object
 	{
@@ -169,8 +160,7 @@ namespace Android.Graphics
 		public bool FilterBitmap { get; set; }
 		public bool Dither { get; set; }
 		public Color Color { get; set; }
-		public Xfermode Xfermode { get; private set; }
-		public Xfermode SetXfermode(Xfermode xfermode) { Xfermode = xfermode; return xfermode; }
+		public Xfermode SetXfermode(Xfermode xfermode) { return xfermode; }
 	}
 
 	/// <summary>Draws nothing.</summary>
@@ -192,16 +182,10 @@ namespace Android.Graphics.Drawables
 {
 	public class Drawable : Java.Lang.Object
 	{
-		public Rect Bounds { get; private set; }
-		public void SetBounds(int left, int top, int right, int bottom) { Bounds = new Rect(left, top, right, bottom); }
+		public void SetBounds(int left, int top, int right, int bottom) { }
 		public virtual void Draw(Canvas canvas) { }
 	}
 
-	public class BitmapDrawable : Drawable
-	{
-		public BitmapDrawable(Bitmap bitmap) { Bitmap = bitmap; }
-		public Bitmap Bitmap { get; }
-	}
 }
 
 namespace Android.Text
@@ -219,10 +203,7 @@ namespace Android.Text
 		public bool UnderlineText { get; set; }
 	}
 
-	public static class TextUtils
-	{
-		public static bool IsEmpty(string s) { return string.IsNullOrEmpty(s); }
-	}
+	public static class TextUtils { }
 
 	public class SpannableString : Java.Lang.Object, Java.Lang.ICharSequence
 	{
@@ -251,8 +232,7 @@ namespace Android.Text.Style
 
 	public class ForegroundColorSpan : CharacterStyle
 	{
-		public ForegroundColorSpan(Android.Graphics.Color color) { Color = color; }
-		public Android.Graphics.Color Color { get; }
+		public ForegroundColorSpan(Android.Graphics.Color color) { }
 	}
 }
 

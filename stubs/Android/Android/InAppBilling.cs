@@ -1,27 +1,20 @@
-// Stands in for the Xamarin.InAppBilling component: a store that sells nothing unless a test sets it up.
-using System;
+// Stands in for the Xamarin.InAppBilling component: a store that sells nothing.
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 
 namespace Xamarin.InAppBilling
 {
-	public static class ItemType { public const string Product = "inapp", Subscription = "subs"; }
+	public static class ItemType { public const string Product = "inapp"; }
 
-	public static class BillingResult
-	{
-		public const int OK = 0, UserCanceled = 1, BillingUnavailable = 3, ItemUnavailable = 4, DeveloperError = 5, Error = 6, ItemAlreadyOwned = 7;
-	}
+	public static class BillingResult { public const int BillingUnavailable = 3; }
 
 	public class Product
 	{
 		public string ProductId { get; set; }
-		public string Type { get; set; } = ItemType.Product;
 		public string Title { get; set; }
 		public string Description { get; set; }
-		public string Price { get; set; }
 		public long Price_Amount_Micros { get; set; }
 		public string Price_Currency_Code { get; set; }
 	}
@@ -29,22 +22,8 @@ namespace Xamarin.InAppBilling
 	public class Purchase
 	{
 		public string OrderId { get; set; }
-		public string PackageName { get; set; }
 		public string ProductId { get; set; }
 		public long PurchaseTime { get; set; }
-		public int PurchaseState { get; set; }
-		public string PurchaseToken { get; set; }
-		public string DeveloperPayload { get; set; }
-	}
-
-	/// <summary>The store as the device sees it: nothing for sale, nothing bought. Only a test's own call adds either.</summary>
-	public static class TestStore
-	{
-		internal static readonly List<Product> Products = new List<Product>();
-		internal static readonly List<Purchase> Purchases = new List<Purchase>();
-		public static void AddProduct(Product product) { lock (Products) Products.Add(product); }
-		public static void AddPurchase(Purchase purchase) { lock (Purchases) Purchases.Add(purchase); }
-		public static void Clear() { lock (Products) Products.Clear(); lock (Purchases) Purchases.Clear(); }
 	}
 
 	public delegate void OnConnectedDelegate();
@@ -53,17 +32,8 @@ namespace Xamarin.InAppBilling
 
 	public class InAppBillingHandler
 	{
-		/// <summary>The products of the test store that have the given ids.</summary>
-		public Task<IList<Product>> QueryInventory(IList<string> skuList, string itemType)
-		{
-			lock (TestStore.Products)
-				return Task.FromResult<IList<Product>>(TestStore.Products.Where(p => skuList.Contains(p.ProductId) && p.Type == itemType).ToList());
-		}
-
-		public IList<Purchase> GetPurchases(string itemType)
-		{
-			lock (TestStore.Purchases) return TestStore.Purchases.ToList();
-		}
+		/// <summary>Nothing is for sale on this device.</summary>
+		public Task<IList<Product>> QueryInventory(IList<string> skuList, string itemType) { return Task.FromResult<IList<Product>>(new List<Product>()); }
 
 		/// <summary>No purchase goes through on this device: the buy fails as billing unavailable.</summary>
 		public void BuyProduct(Product product)
@@ -72,18 +42,13 @@ namespace Xamarin.InAppBilling
 			ActivityHost.Post(() => { if (h != null) h(BillingResult.BillingUnavailable, product.ProductId); });
 		}
 
-		public bool ConsumePurchase(Purchase purchase) { lock (TestStore.Purchases) return TestStore.Purchases.Remove(purchase); }
-
 		public event OnProductPurchasedDelegate OnProductPurchased;
 		public event OnPurchaseFailedDelegate OnPurchaseFailed;
-		internal void Unused() { OnProductPurchased?.Invoke(0, null, null, null); }
 	}
 
 	public class InAppBillingServiceConnection
 	{
-		public InAppBillingServiceConnection(Context activity, string publicKey) { Activity = activity; PublicKey = publicKey; }
-		public Context Activity { get; }
-		public string PublicKey { get; }
+		public InAppBillingServiceConnection(Context activity, string publicKey) { }
 		public bool Connected { get; private set; }
 		public InAppBillingHandler BillingHandler { get; private set; }
 		public event OnConnectedDelegate OnConnected;
@@ -97,7 +62,5 @@ namespace Xamarin.InAppBilling
 				OnConnected?.Invoke();
 			});
 		}
-
-		public void Disconnect() { Connected = false; BillingHandler = null; }
 	}
 }

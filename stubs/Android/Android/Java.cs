@@ -12,12 +12,8 @@ namespace Java.Lang
 	{
 		object _value;
 		public Object() { }
-		public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
-		public IntPtr Handle { get { return IntPtr.Zero; } }
-		public bool IsDisposed { get; private set; }
-		public void Dispose() { Dispose(true); IsDisposed = true; }
+		public void Dispose() { Dispose(true); }
 		protected virtual void Dispose(bool disposing) { }
-		public object Value { get { return _value; } }
 		public override string ToString() { return _value != null ? _value.ToString() : base.ToString(); }
 		public override bool Equals(object obj) { return _value != null ? obj is Object o && Equals(_value, o._value) : base.Equals(obj); }
 		public override int GetHashCode() { return _value != null ? _value.GetHashCode() : base.GetHashCode(); }
@@ -39,19 +35,8 @@ namespace Java.Lang
 		public override int GetHashCode() { return _s == null ? 0 : _s.GetHashCode(); }
 	}
 
-	public class Long : Object
-	{
-		public Long(long value) { LongValue = value; }
-		public long LongValue { get; }
-		public override string ToString() { return LongValue.ToString(); }
-	}
-
-	public class Double : Object
-	{
-		public Double(double value) { DoubleValue = value; }
-		public double DoubleValue { get; }
-		public override string ToString() { return DoubleValue.ToString(System.Globalization.CultureInfo.InvariantCulture); }
-	}
+	public class Long : Object { public Long(long value) { } }
+	public class Double : Object { public Double(double value) { } }
 
 	public class Exception : System.Exception
 	{
@@ -76,11 +61,8 @@ namespace Java.IO
 		public File(string parent, string child) : this(System.IO.Path.Combine(parent, child)) { }
 		public string Path { get; }
 		public string AbsolutePath { get { return System.IO.Path.GetFullPath(Path); } }
-		public string Name { get { return System.IO.Path.GetFileName(Path); } }
-		public bool IsDirectory { get { return Directory.Exists(Path); } }
 		public bool Exists() { return System.IO.File.Exists(Path) || Directory.Exists(Path); }
 		public bool Mkdirs() { if (Exists()) return false; Directory.CreateDirectory(Path); return true; }
-		public long Length() { return System.IO.File.Exists(Path) ? new FileInfo(Path).Length : 0; }
 		public bool Delete()
 		{
 			if (System.IO.File.Exists(Path)) { System.IO.File.Delete(Path); return true; }
@@ -116,10 +98,7 @@ namespace Java.Interop
 
 namespace Java.Net
 {
-	public class URLEncoder
-	{
-		public static string Encode(string s, string enc) { return Uri.EscapeDataString(s ?? ""); }
-	}
+	public class URLEncoder { }
 }
 
 namespace Javax.Microedition.Khronos.Opengles

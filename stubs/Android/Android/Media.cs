@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Android.App;
 using Android.Graphics;
 using Android.Hardware;
@@ -16,27 +15,20 @@ namespace Android.Media
 	public enum VideoSource { Default = 0, Camera = 1 }
 	public enum CamcorderQuality { Low = 0, High = 1 }
 
-	/// <summary>Plays nothing; prepares on the main thread; a test may call Complete().</summary>
+	/// <summary>Plays nothing; prepares on the main thread.</summary>
 	public class MediaPlayer : Java.Lang.Object
 	{
-		public string DataSource { get; private set; }
 		public bool IsPlaying { get; private set; }
-		public float LeftVolume { get; private set; } = 1;
-		public float RightVolume { get; private set; } = 1;
 		public bool IsReleased { get; private set; }
 		public event EventHandler Prepared;
 		public event EventHandler Completion;
 
-		public void SetDataSource(string path) { DataSource = path; }
-		public void Prepare() { }
+		public void SetDataSource(string path) { }
 		public void PrepareAsync() { ActivityHost.Post(() => { if (!IsReleased) Prepared?.Invoke(this, EventArgs.Empty); }); }
 		public void Start() { IsPlaying = true; }
 		public void Pause() { IsPlaying = false; }
-		public void Stop() { IsPlaying = false; }
-		public void Reset() { IsPlaying = false; DataSource = null; }
 		public void Release() { IsPlaying = false; IsReleased = true; }
-		public void SetVolume(float left, float right) { LeftVolume = left; RightVolume = right; }
-		public void Complete() { IsPlaying = false; Completion?.Invoke(this, EventArgs.Empty); }
+		public void SetVolume(float left, float right) { }
 
 		public interface IOnErrorListener { bool OnError(MediaPlayer mp, MediaError what, int extra); }
 		public interface IOnPreparedListener { void OnPrepared(MediaPlayer mp); }
@@ -44,7 +36,6 @@ namespace Android.Media
 
 	public class CamcorderProfile : Java.Lang.Object
 	{
-		public int VideoFrameWidth = 1280, VideoFrameHeight = 720;
 		public static CamcorderProfile Get(CamcorderQuality quality) { return new CamcorderProfile(); }
 		public static CamcorderProfile Get(int cameraId, CamcorderQuality quality) { return new CamcorderProfile(); }
 	}
@@ -99,7 +90,6 @@ namespace Android.Media.Effect
 	{
 		public static EffectContext CreateWithCurrentGlContext() { return new EffectContext(); }
 		public EffectFactory Factory { get; } = new EffectFactory();
-		public void Release() { }
 	}
 
 	public class EffectFactory : Java.Lang.Object
@@ -107,13 +97,11 @@ namespace Android.Media.Effect
 		public Effect CreateEffect(string effectName) { return new Effect(effectName); }
 	}
 
-	/// <summary>Keeps its name and parameters; applies nothing.</summary>
+	/// <summary>Applies nothing.</summary>
 	public class Effect : Java.Lang.Object
 	{
-		public Effect(string name) { Name = name; }
-		public string Name { get; }
-		public IDictionary<string, Java.Lang.Object> Parameters { get; } = new Dictionary<string, Java.Lang.Object>();
-		public void SetParameter(string parameterKey, Java.Lang.Object value) { Parameters[parameterKey] = value; }
+		public Effect(string name) { }
+		public void SetParameter(string parameterKey, Java.Lang.Object value) { }
 		public void Apply(int inputTexId, int width, int height, int outputTexId) { }
 		public void Release() { }
 	}
@@ -136,15 +124,14 @@ namespace Android.Hardware
 			return new Camera();
 		}
 		public static void GetCameraInfo(int cameraId, CameraInfo info) { info.Facing = CameraFacing.Back; }
-		public bool Previewing { get; private set; }
 		public void Unlock() { }
 		public void Lock() { }
-		public void StartPreview() { Previewing = true; }
-		public void StopPreview() { Previewing = false; }
-		public void Release() { Previewing = false; }
+		public void StartPreview() { }
+		public void StopPreview() { }
+		public void Release() { }
 		public void SetPreviewDisplay(ISurfaceHolder holder) { }
 
-		public class CameraInfo : Java.Lang.Object { public CameraFacing Facing; public int Orientation; }
+		public class CameraInfo : Java.Lang.Object { public CameraFacing Facing; }
 	}
 }
 
@@ -155,14 +142,11 @@ namespace Android.Opengl
 	/// <summary>No GL surface on this device: the renderer is kept but never called.</summary>
 	public class GLSurfaceView : SurfaceView
 	{
-		public GLSurfaceView(Android.Content.Context context) : base(context) { }
 		public GLSurfaceView(Android.Content.Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-		public IRenderer Renderer { get; private set; }
 		public Rendermode RenderMode { get; set; }
-		public int RenderRequests { get; private set; }
 		public void SetEGLContextClientVersion(int version) { }
-		public void SetRenderer(IRenderer renderer) { Renderer = renderer; }
-		public void RequestRender() { RenderRequests++; }
+		public void SetRenderer(IRenderer renderer) { }
+		public void RequestRender() { }
 
 		public interface IRenderer
 		{
@@ -195,34 +179,19 @@ namespace Android.OS
 		public static class VERSION
 		{
 			public static BuildVersionCodes SdkInt { get { return BuildVersionCodes.Lollipop; } }
-			public static string Release { get { return "5.0"; } }
 		}
-		public static string Model { get { return "Console Device"; } }
 	}
 
 	public interface IBinder { }
 	public class Binder : Java.Lang.Object, IBinder { }
 
-	public class Bundle : Java.Lang.Object
-	{
-		readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-		public void PutString(string key, string value) { _values[key] = value; }
-		public string GetString(string key) { object v; return _values.TryGetValue(key, out v) ? v as string : null; }
-		public bool ContainsKey(string key) { return _values.ContainsKey(key); }
-	}
-
-	/// <summary>Posts to the main thread.</summary>
-	public class Handler : Java.Lang.Object
-	{
-		public bool Post(Action action) { ActivityHost.Post(action); return true; }
-		public bool PostDelayed(Action action, long delayMillis) { Task.Delay((int)delayMillis).ContinueWith(t => ActivityHost.Post(action)); return true; }
-	}
+	public class Bundle : Java.Lang.Object { }
 
 	/// <summary>External storage is DataDir/sdcard, always mounted.</summary>
 	public static class Environment
 	{
 		public const string MediaMounted = "mounted";
-		public static readonly string DirectoryMovies = "Movies", DirectoryPictures = "Pictures", DirectoryMusic = "Music", DirectoryDownloads = "Download", DirectoryDcim = "DCIM";
+		public static readonly string DirectoryMovies = "Movies";
 		public static string ExternalStorageState { get { return MediaMounted; } }
 		public static Java.IO.File ExternalStorageDirectory
 		{
@@ -246,7 +215,6 @@ namespace Android.Net
 		string Rest { get { var r = Scheme == null ? _s : _s.Substring(Scheme.Length + 1); int q = r.IndexOfAny(new[] { '?', '#' }); return q >= 0 ? r.Substring(0, q) : r; } }
 		public string Authority { get { var r = Rest; if (!r.StartsWith("//")) return null; r = r.Substring(2); int i = r.IndexOf('/'); return i >= 0 ? r.Substring(0, i) : r; } }
 		public string Path { get { var r = Rest; if (!r.StartsWith("//")) return Scheme == null || Scheme == "file" ? System.Uri.UnescapeDataString(r) : null; r = r.Substring(2); int i = r.IndexOf('/'); return i >= 0 ? System.Uri.UnescapeDataString(r.Substring(i)) : ""; } }
-		public string Query { get { int q = _s.IndexOf('?'); if (q < 0) return null; var r = _s.Substring(q + 1); int h = r.IndexOf('#'); return h >= 0 ? r.Substring(0, h) : r; } }
 		public string LastPathSegment { get { var p = Path; return p == null ? null : p.Split('/').LastOrDefault(s => s.Length > 0); } }
 		public override string ToString() { return _s; }
 		public override bool Equals(object obj) { return obj is Uri u && u._s == _s; }
@@ -297,7 +265,6 @@ namespace Android.Database
 {
 	public interface ICursor : IDisposable
 	{
-		int Count { get; }
 		bool MoveToFirst();
 		bool MoveToNext();
 		int GetColumnIndex(string columnName);
@@ -314,7 +281,6 @@ namespace Android.Database
 		int _pos = -1;
 		public MatrixCursor(string[] columnNames) { _columns = columnNames; }
 		public void AddRow(object[] columnValues) { _rows.Add(columnValues); }
-		public int Count { get { return _rows.Count; } }
 		public bool MoveToFirst() { _pos = 0; return _rows.Count > 0; }
 		public bool MoveToNext() { if (_pos < _rows.Count) _pos++; return _pos < _rows.Count; }
 		public int GetColumnIndex(string columnName) { return Array.IndexOf(_columns, columnName); }

@@ -13,7 +13,6 @@ namespace Android.Runtime
 	{
 		public RegisterAttribute(string name) { Name = name; }
 		public string Name { get; }
-		public bool DoNotGenerateAcw { get; set; }
 	}
 
 	/// <summary>Marks the app's generated Resource class.</summary>

@@ -13,8 +13,6 @@ namespace Android.Support.V4.View
 		public abstract bool IsViewFromObject(Android.Views.View view, Java.Lang.Object @object);
 		public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position) { throw new NotSupportedException("Required method instantiateItem was not overridden"); }
 		public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object) { throw new NotSupportedException("Required method destroyItem was not overridden"); }
-		public event EventHandler DataSetChanged;
-		public void NotifyDataSetChanged() { DataSetChanged?.Invoke(this, EventArgs.Empty); }
 	}
 
 	/// <summary>Pages side by side: every page is made when the adapter is set; CurrentItem picks the one on screen.</summary>
@@ -24,7 +22,6 @@ namespace Android.Support.V4.View
 		readonly List<Java.Lang.Object> _pages = new List<Java.Lang.Object>();
 		int _current;
 
-		public ViewPager(Context context) : base(context) { }
 		public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public PagerAdapter Adapter
@@ -65,11 +62,9 @@ namespace Android.Support.V4.Widget
 {
 	public class SwipeRefreshLayout : ViewGroup
 	{
-		public SwipeRefreshLayout(Context context) : base(context) { }
 		public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public bool Refreshing { get; set; }
-		public int[] ColorScheme { get; private set; }
-		public void SetColorScheme(int colorRes1, int colorRes2, int colorRes3, int colorRes4) { ColorScheme = new[] { colorRes1, colorRes2, colorRes3, colorRes4 }; }
+		public void SetColorScheme(int colorRes1, int colorRes2, int colorRes3, int colorRes4) { }
 		public event EventHandler Refresh;
 		/// <summary>A pull down by the user.</summary>
 		public void PullToRefresh()

@@ -31,9 +31,8 @@ namespace Android.Views
 
 	public class KeyEvent : Java.Lang.Object
 	{
-		public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
+		public KeyEvent(KeyEventActions action) { Action = action; }
 		public KeyEventActions Action { get; }
-		public Keycode KeyCode { get; }
 	}
 
 	public class ContextThemeWrapper : ContextWrapper
@@ -44,7 +43,6 @@ namespace Android.Views
 	/// <summary>A plain view: id, tag, visibility, enabled, click and touch/key listeners.</summary>
 	public class View : Java.Lang.Object
 	{
-		int _measuredWidth, _measuredHeight;
 		IOnTouchListener _touch;
 		IOnKeyListener _key;
 
@@ -83,10 +81,7 @@ namespace Android.Views
 		public ViewGroup Parent { get; internal set; }
 		public int Width { get; set; }
 		public int Height { get; set; }
-		public int MeasuredWidth { get { return _measuredWidth; } }
-		public int MeasuredHeight { get { return _measuredHeight; } }
 		public IBinder WindowToken { get { return new Android.OS.Binder(); } }
-		public bool IsShown { get { for (View v = this; v != null; v = v.Parent) if (v.Visibility != ViewStates.Visible) return false; return true; } }
 
 		public event EventHandler Click;
 
@@ -94,11 +89,9 @@ namespace Android.Views
 		public void SetOnTouchListener(IOnTouchListener l) { _touch = l; }
 		public void SetOnKeyListener(IOnKeyListener l) { _key = l; }
 		public void RequestLayout() { }
-		public void Invalidate() { }
 		public bool Post(Action action) { ActivityHost.Post(action); return true; }
-		public void Measure(int widthMeasureSpec, int heightMeasureSpec) { OnMeasure(widthMeasureSpec, heightMeasureSpec); }
-		protected void SetMeasuredDimension(int measuredWidth, int measuredHeight) { _measuredWidth = measuredWidth; _measuredHeight = measuredHeight; }
-		protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) { SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec)); }
+		protected void SetMeasuredDimension(int measuredWidth, int measuredHeight) { }
+		protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) { }
 		protected virtual void OnDraw(Canvas canvas) { }
 		public virtual bool OnTouchEvent(MotionEvent e) { return false; }
 
@@ -133,8 +126,8 @@ namespace Android.Views
 		public bool DispatchKey(Keycode code)
 		{
 			if (_key == null) return false;
-			bool handled = _key.OnKey(this, code, new KeyEvent(KeyEventActions.Down, code));
-			_key.OnKey(this, code, new KeyEvent(KeyEventActions.Up, code));
+			bool handled = _key.OnKey(this, code, new KeyEvent(KeyEventActions.Down));
+			_key.OnKey(this, code, new KeyEvent(KeyEventActions.Up));
 			return handled;
 		}
 
@@ -144,13 +137,11 @@ namespace Android.Views
 
 		public interface IOnTouchListener { bool OnTouch(View v, MotionEvent e); }
 		public interface IOnKeyListener { bool OnKey(View v, Keycode keyCode, KeyEvent e); }
-		public interface IOnClickListener { void OnClick(View v); }
 
 		public static class MeasureSpec
 		{
 			public static int MakeMeasureSpec(int size, MeasureSpecMode mode) { return (size & 0x3fffffff) | (int)mode; }
 			public static int GetSize(int measureSpec) { return measureSpec & 0x3fffffff; }
-			public static MeasureSpecMode GetMode(int measureSpec) { return (MeasureSpecMode)(measureSpec & unchecked((int)0xc0000000)); }
 		}
 	}
 
@@ -158,14 +149,11 @@ namespace Android.Views
 	public class ViewGroup : View
 	{
 		readonly List<View> _children = new List<View>();
-		protected ViewGroup(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 		public ViewGroup(Context context) : base(context) { }
 		public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public ViewGroup(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
 		public int ChildCount { get { return _children.Count; } }
 		public View GetChildAt(int index) { return index >= 0 && index < _children.Count ? _children[index] : null; }
-		public int IndexOfChild(View child) { return _children.IndexOf(child); }
 		public IEnumerable<View> Children { get { return _children.ToList(); } }
 
 		public virtual void AddView(View child) { AddView(child, -1); }
@@ -175,7 +163,6 @@ namespace Android.Views
 			child.Parent = this;
 			if (index < 0 || index > _children.Count) _children.Add(child); else _children.Insert(index, child);
 		}
-		public virtual void AddView(View child, LayoutParams lp) { child.LayoutParameters = lp; AddView(child); }
 		public virtual void RemoveView(View child) { if (_children.Remove(child)) child.Parent = null; }
 		public virtual void RemoveAllViews() { foreach (var c in _children.ToList()) RemoveView(c); }
 
@@ -192,7 +179,7 @@ namespace Android.Views
 
 		public class LayoutParams : Java.Lang.Object
 		{
-			public const int MatchParent = -1, FillParent = -1, WrapContent = -2;
+			public const int MatchParent = -1, WrapContent = -2;
 			public LayoutParams(int width, int height) { Width = width; Height = height; }
 			public int Width { get; set; }
 			public int Height { get; set; }
@@ -339,27 +326,19 @@ namespace Android.Views
 	{
 		void SetType(SurfaceType type);
 		void AddCallback(ISurfaceHolderCallback callback);
-		void RemoveCallback(ISurfaceHolderCallback callback);
 	}
 
 	/// <summary>A surface that is created (callbacks told on the main thread) once a callback is added.</summary>
 	public class SurfaceView : View
 	{
-		public SurfaceView(Context context) : base(context) { }
 		public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public ISurfaceHolder Holder { get { return _holder ?? (_holder = new SurfaceHolder()); } }
 		SurfaceHolder _holder;
 
 		class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
 		{
-			readonly List<ISurfaceHolderCallback> _callbacks = new List<ISurfaceHolderCallback>();
 			public void SetType(SurfaceType type) { }
-			public void AddCallback(ISurfaceHolderCallback callback)
-			{
-				_callbacks.Add(callback);
-				ActivityHost.Post(() => { if (_callbacks.Contains(callback)) callback.SurfaceCreated(this); });
-			}
-			public void RemoveCallback(ISurfaceHolderCallback callback) { _callbacks.Remove(callback); }
+			public void AddCallback(ISurfaceHolderCallback callback) { ActivityHost.Post(() => callback.SurfaceCreated(this)); }
 		}
 	}
 }
@@ -381,9 +360,6 @@ namespace Android.Util
 	/// <summary>The attributes of a layout element: android: ones by local name ("id", "text"), others with their prefix ("local:MvxBind").</summary>
 	public interface IAttributeSet
 	{
-		int AttributeCount { get; }
-		string GetAttributeName(int index);
-		string GetAttributeValue(int index);
 		/// <summary>By exact name, else by the name after the prefix.</summary>
 		string GetAttributeValue(string name);
 	}
@@ -393,7 +369,6 @@ namespace Android.Util
 		readonly List<KeyValuePair<string, string>> _attrs = new List<KeyValuePair<string, string>>();
 		const string AndroidNs = "http://schemas.android.com/apk/res/android";
 
-		public AttributeSet(IEnumerable<KeyValuePair<string, string>> attrs) { _attrs.AddRange(attrs); }
 		public AttributeSet(XElement e)
 		{
 			foreach (var a in e.Attributes().Where(a => !a.IsNamespaceDeclaration))
@@ -404,9 +379,6 @@ namespace Android.Util
 			}
 		}
 
-		public int AttributeCount { get { return _attrs.Count; } }
-		public string GetAttributeName(int index) { return _attrs[index].Key; }
-		public string GetAttributeValue(int index) { return _attrs[index].Value; }
 		public string GetAttributeValue(string name)
 		{
 			foreach (var kv in _attrs) if (kv.Key == name) return kv.Value;
@@ -421,8 +393,6 @@ namespace Android.Util
 		public static System.IO.TextWriter Writer { get; set; }
 		static int Write(string level, string tag, string msg) { var w = Writer; if (w != null) w.WriteLine(level + "/" + tag + ": " + msg); return 0; }
 		public static int Error(string tag, string msg) { return Write("E", tag, msg); }
-		public static int Warn(string tag, string msg) { return Write("W", tag, msg); }
 		public static int Info(string tag, string msg) { return Write("I", tag, msg); }
-		public static int Debug(string tag, string msg) { return Write("D", tag, msg); }
 	}
 }

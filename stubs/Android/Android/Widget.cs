@@ -19,11 +19,8 @@ namespace Android.Widget
 
 	public class Toast : Java.Lang.Object
 	{
-		public Context Context { get; private set; }
 		public string Text { get; private set; }
-		public ToastLength Duration { get; private set; }
-		public static Toast MakeText(Context context, string text, ToastLength duration) { return new Toast { Context = context, Text = text, Duration = duration }; }
-		public static Toast MakeText(Context context, int resId, ToastLength duration) { return MakeText(context, context.GetString(resId), duration); }
+		public static Toast MakeText(Context context, string text, ToastLength duration) { return new Toast { Text = text }; }
 		public void Show() { ActivityHost.Toasts.Add(this); }
 	}
 
@@ -67,15 +64,12 @@ namespace Android.Widget
 		public IMovementMethod MovementMethod { get; set; }
 		public Typeface Typeface { get; private set; }
 		public void SetTypeface(Typeface tf, TypefaceStyle style) { Typeface = tf; }
-		public void SetText(string text, BufferType type) { Text = text; }
 		public event EventHandler<TextChangedEventArgs> TextChanged;
-		public enum BufferType { Normal, Spannable, Editable }
 	}
 
 	public class Button : TextView
 	{
 		protected Button(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-		public Button(Context context) : this(context, null) { }
 		public Button(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
 		public Button(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 	}
@@ -87,14 +81,9 @@ namespace Android.Widget
 		public EditText(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 	}
 
-	public class AutoCompleteTextView : EditText
-	{
-		public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
 
 	public class CheckedTextView : TextView, ICheckable
 	{
-		public CheckedTextView(Context context) : this(context, null) { }
 		public CheckedTextView(Context context, IAttributeSet attrs) : base(context, attrs) { Checked = attrs != null && attrs.GetAttributeValue("checked") == "true"; }
 		public bool Checked { get; set; }
 		public void Toggle() { Checked = !Checked; }
@@ -109,7 +98,6 @@ namespace Android.Widget
 	public class CompoundButton : Button, ICheckable
 	{
 		bool _checked;
-		public CompoundButton(Context context) : this(context, null) { }
 		public CompoundButton(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
 		public CompoundButton(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
 		{
@@ -123,42 +111,34 @@ namespace Android.Widget
 			{
 				if (_checked == value) return;
 				_checked = value;
-				CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+				CheckedChange?.Invoke(this, new CheckedChangeEventArgs());
 			}
 		}
 		public virtual void Toggle() { Checked = !Checked; }
 		public override bool PerformClick() { if (!Enabled) return false; Toggle(); CallClick(); return true; }
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
-		public class CheckedChangeEventArgs : EventArgs
-		{
-			public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-			public bool IsChecked { get; }
-		}
+		public class CheckedChangeEventArgs : EventArgs { }
 	}
 
 	public class CheckBox : CompoundButton
 	{
-		public CheckBox(Context context) : base(context) { }
 		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class Switch : CompoundButton
 	{
-		public Switch(Context context) : base(context) { }
 		public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class ToggleButton : CompoundButton
 	{
-		public ToggleButton(Context context) : base(context) { }
 		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	/// <summary>Checked only by a tap; checking one unchecks the others of its RadioGroup.</summary>
 	public class RadioButton : CompoundButton
 	{
-		public RadioButton(Context context) : base(context) { }
 		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public override void Toggle() { if (!Checked) Checked = true; }
 		public override bool Checked
@@ -183,18 +163,10 @@ namespace Android.Widget
 		}
 		/// <summary>The drawable resource shown, 0 if none.</summary>
 		public int ImageResource { get; private set; }
-		public Bitmap ImageBitmap { get; private set; }
 		public Drawable Drawable { get; private set; }
-		public void SetImageResource(int resId) { ImageResource = resId; ImageBitmap = null; Drawable = resId == 0 ? null : new Drawable(); }
-		public virtual void SetImageBitmap(Bitmap bm) { ImageBitmap = bm; ImageResource = 0; Drawable = bm == null ? null : new BitmapDrawable(bm); }
-		public void SetImageDrawable(Drawable drawable) { Drawable = drawable; }
+		public void SetImageResource(int resId) { ImageResource = resId; Drawable = resId == 0 ? null : new Drawable(); }
 	}
 
-	public class ImageButton : ImageView
-	{
-		public ImageButton(Context context) : base(context) { }
-		public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
 
 	public class ProgressBar : View
 	{
@@ -239,30 +211,22 @@ namespace Android.Widget
 	{
 		public FrameLayout(Context context) : base(context) { }
 		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public FrameLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 	}
 
 	public class LinearLayout : ViewGroup
 	{
 		public LinearLayout(Context context) : base(context) { }
 		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public LinearLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 	}
 
 	public class RelativeLayout : ViewGroup
 	{
-		public RelativeLayout(Context context) : base(context) { }
 		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public RelativeLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 	}
 
-	public class TableLayout : LinearLayout { public TableLayout(Context context, IAttributeSet attrs) : base(context, attrs) { } }
-	public class TableRow : LinearLayout { public TableRow(Context context, IAttributeSet attrs) : base(context, attrs) { } }
-	public class Space : View { public Space(Context context, IAttributeSet attrs) : base(context, attrs) { } }
 
 	public class ScrollView : FrameLayout
 	{
-		public ScrollView(Context context) : base(context) { }
 		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public FocusSearchDirection? ScrolledTo { get; private set; }
 		public bool FullScroll(FocusSearchDirection direction) { ScrolledTo = direction; return true; }
@@ -270,27 +234,20 @@ namespace Android.Widget
 
 	public class HorizontalScrollView : FrameLayout
 	{
-		public HorizontalScrollView(Context context) : base(context) { }
 		public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class RadioGroup : LinearLayout
 	{
-		public RadioGroup(Context context) : base(context) { }
 		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public int CheckedRadioButtonId { get { var r = Children.OfType<RadioButton>().FirstOrDefault(b => b.Checked); return r == null ? -1 : r.Id; } }
-		public void Check(int id) { var r = FindViewById<RadioButton>(id); if (r != null) r.Checked = true; }
 	}
 
 	#region Adapters and lists
 	public interface IAdapter
 	{
 		int Count { get; }
-		Java.Lang.Object GetItem(int position);
-		long GetItemId(int position);
 		View GetView(int position, View convertView, ViewGroup parent);
 		int GetItemViewType(int position);
-		int ViewTypeCount { get; }
 	}
 
 	public interface IListAdapter : IAdapter { }
@@ -306,12 +263,9 @@ namespace Android.Widget
 	{
 		protected BaseAdapter() { }
 		public abstract int Count { get; }
-		public abstract Java.Lang.Object GetItem(int position);
-		public abstract long GetItemId(int position);
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
 		public virtual int GetItemViewType(int position) { return 0; }
 		public virtual int ViewTypeCount { get { return 1; } }
-		public virtual bool HasStableIds { get { return false; } }
 		public event EventHandler DataSetChanged;
 		public virtual void NotifyDataSetChanged() { DataSetChanged?.Invoke(this, EventArgs.Empty); }
 	}
@@ -325,8 +279,6 @@ namespace Android.Widget
 
 		public virtual IListAdapter Adapter { get { return _adapter; } set { _adapter = value; _itemViews.Clear(); } }
 		public int Count { get { return Adapter == null ? 0 : Adapter.Count; } }
-		public int SelectedItemPosition { get; protected set; } = -1;
-		public Java.Lang.Object GetItemAtPosition(int position) { return Adapter == null ? null : Adapter.GetItem(position); }
 
 		/// <summary>The view of item N (made through the adapter, reusing the view it made before for N).</summary>
 		public View GetItemView(int position)
@@ -348,18 +300,11 @@ namespace Android.Widget
 		{
 			var h = ItemClick;
 			if (h == null) return false;
-			h(this, new ItemClickEventArgs(this, view, position, id));
+			h(this, new ItemClickEventArgs());
 			return true;
 		}
 
-		public class ItemClickEventArgs : EventArgs
-		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-			public AdapterView Parent { get; }
-			public View View { get; }
-			public int Position { get; }
-			public long Id { get; }
-		}
+		public class ItemClickEventArgs : EventArgs { }
 	}
 
 	public abstract class AbsListView : AdapterView
@@ -388,17 +333,10 @@ namespace Android.Widget
 
 	public class ListView : AbsListView
 	{
-		public ListView(Context context) : this(context, null) { }
 		public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public virtual void SetSelection(int position) { SelectedItemPosition = position; }
+		public virtual void SetSelection(int position) { }
 	}
 
-	public class GridView : AbsListView
-	{
-		public GridView(Context context) : this(context, null) { }
-		public GridView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public int NumColumns { get; set; } = 1;
-	}
 	#endregion
 
 	#region Tabs
@@ -420,9 +358,7 @@ namespace Android.Widget
 		public TabWidget TabWidget { get { return Find<TabWidget>("tabs", () => new TabWidget(Context)); } }
 		public FrameLayout TabContentView { get { return Find<FrameLayout>("tabcontent", () => new FrameLayout(Context)); } }
 		public IList<TabSpec> Tabs { get { return _tabs.AsReadOnly(); } }
-		public int CurrentTab { get { return _current; } set { SetCurrentTab(value); } }
 		public string CurrentTabTag { get { return _current >= 0 ? _tabs[_current].Tag : null; } }
-		public View CurrentView { get { return _current >= 0 ? _tabs[_current].ContentView : null; } }
 		public event EventHandler<TabChangeEventArgs> TabChanged;
 
 		T Find<T>(string id, Func<T> make) where T : View
@@ -512,18 +448,14 @@ namespace Android.Widget
 	public class MediaController : FrameLayout
 	{
 		public MediaController(Context context) : base(context) { }
-		public View Anchor { get; private set; }
-		public void SetAnchorView(View view) { Anchor = view; }
-		public void Show() { }
-		public void Hide() { }
+		public void SetAnchorView(View view) { }
 	}
 
-	/// <summary>Plays nothing: a set video is "prepared" on the main thread; Complete() ends it as if played through.</summary>
+	/// <summary>Plays nothing: a set video is "prepared" on the main thread.</summary>
 	public class VideoView : SurfaceView
 	{
 		MediaPlayer.IOnErrorListener _error;
 		MediaPlayer.IOnPreparedListener _prepared;
-		public VideoView(Context context) : base(context) { }
 		public VideoView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public string VideoPath { get; private set; }
@@ -551,12 +483,9 @@ namespace Android.Widget
 		public void SeekTo(int msec) { CurrentPosition = msec; }
 		public void Start() { IsPlaying = VideoPath != null; }
 		public void Pause() { IsPlaying = false; }
-		public void StopPlayback() { IsPlaying = false; }
 		public void SetMediaController(MediaController controller) { MediaController = controller; }
 		public void SetOnErrorListener(MediaPlayer.IOnErrorListener l) { _error = l; }
 		public void SetOnPreparedListener(MediaPlayer.IOnPreparedListener l) { _prepared = l; }
-		/// <summary>The video played to its end.</summary>
-		public void Complete() { IsPlaying = false; Completion?.Invoke(this, EventArgs.Empty); }
 	}
 	#endregion
 }
@@ -565,11 +494,9 @@ namespace Android.Webkit
 {
 	public class WebView : Android.Views.View
 	{
-		public WebView(Context context) : base(context) { }
 		public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public string Data { get; private set; }
 		public string Url { get; private set; }
 		public void LoadData(string data, string mimeType, string encoding) { Data = data; Url = null; }
-		public void LoadUrl(string url) { Url = url; Data = null; }
 	}
 }

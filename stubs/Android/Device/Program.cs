@@ -39,7 +39,7 @@ namespace Android.Device
 					case "--clear": clear = true; break;
 					case "--app-dir": appDir = args[++i]; break;
 					case "--app": appName = args[++i]; break;
-					case "--pictures": Cirrious.MvvmCross.Plugins.PictureChooser.MvxPictureChooserTask.PictureFolder = args[++i]; break;
+					case "--pictures": _pictureFolder = args[++i]; break;
 					case "--settle": _settle = int.Parse(args[++i]); break;
 					case "--log": Android.Util.Log.Writer = Console.Error; break;
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
@@ -162,6 +162,7 @@ namespace Android.Device
 			}
 		}
 
+		static string _pictureFolder;
 		static int _pictures;
 
 		/// <summary>Answers the open picker as the picking app would: a contact pick with a contact of that e-mail, a picture
@@ -177,8 +178,7 @@ namespace Android.Device
 			}
 			else
 			{
-				var folder = Cirrious.MvvmCross.Plugins.PictureChooser.MvxPictureChooserTask.PictureFolder;
-				var files = folder != null && Directory.Exists(folder) ? Directory.GetFiles(folder).OrderBy(f => f).ToArray() : new string[0];
+				var files = _pictureFolder != null && Directory.Exists(_pictureFolder) ? Directory.GetFiles(_pictureFolder).OrderBy(f => f).ToArray() : new string[0];
 				var file = value.Length > 0 ? value : files.Length > 0 ? files[_pictures++ % files.Length] : throw new InvalidOperationException("No picture: name a file or start with --pictures DIR");
 				picked = Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(file)));
 			}

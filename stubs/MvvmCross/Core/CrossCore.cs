@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using Cirrious.CrossCore.IoC;
-using Cirrious.CrossCore.Platform;
 
 namespace Cirrious.CrossCore
 {
@@ -55,11 +53,6 @@ namespace Cirrious.CrossCore
 			Registry[typeof(TInterface)] = () => instance;
 		}
 
-		public static void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class
-		{
-			var lazy = new Lazy<object>(() => constructor());
-			Registry[typeof(TInterface)] = () => lazy.Value;
-		}
 
 		// One lazily built instance may stand behind several interfaces.
 		internal static void RegisterLazy(Type service, Lazy<object> lazy)
@@ -67,10 +60,6 @@ namespace Cirrious.CrossCore
 			Registry[service] = () => lazy.Value;
 		}
 
-		public static void RegisterSingleton(Type type, object instance)
-		{
-			Registry[type] = () => instance;
-		}
 
 		public static void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface
 		{
@@ -93,10 +82,6 @@ namespace Cirrious.CrossCore
 			Registry[service] = () => lazy.Value;
 		}
 
-		public static void ConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface
-		{
-			RegisterSingleton(typeof(TInterface), IocConstruct(typeof(TType)));
-		}
 
 		public static T IocConstruct<T>()
 		{
@@ -113,21 +98,6 @@ namespace Cirrious.CrossCore
 					return ctor.Invoke(parameters.Select(p => Registry.ContainsKey(p.ParameterType) ? Resolve(p.ParameterType) : p.DefaultValue).ToArray());
 			}
 			throw new InvalidOperationException("Failed to construct " + type.FullName + ": a constructor parameter cannot be resolved");
-		}
-
-		public static void Trace(string message, params object[] args)
-		{
-			MvxTrace.Trace(MvxTraceLevel.Diagnostic, message, args);
-		}
-
-		public static void Warning(string message, params object[] args)
-		{
-			MvxTrace.Trace(MvxTraceLevel.Warning, message, args);
-		}
-
-		public static void Error(string message, params object[] args)
-		{
-			MvxTrace.Trace(MvxTraceLevel.Error, message, args);
 		}
 	}
 }
@@ -194,7 +164,6 @@ namespace Cirrious.CrossCore.Platform
 
 	public interface IMvxTrace
 	{
-		void Trace(MvxTraceLevel level, string tag, Func<string> message);
 		void Trace(MvxTraceLevel level, string tag, string message);
 		void Trace(MvxTraceLevel level, string tag, string message, params object[] args);
 	}
@@ -208,10 +177,6 @@ namespace Cirrious.CrossCore.Platform
 				trace.Trace(level, "mvx", message, args);
 		}
 
-		public static void Trace(string message, params object[] args)
-		{
-			Trace(MvxTraceLevel.Diagnostic, message, args);
-		}
 	}
 }
 
@@ -338,9 +303,5 @@ namespace Cirrious.CrossCore.Core
 
 namespace Cirrious.CrossCore.Exceptions
 {
-	public class MvxException : Exception
-	{
-		public MvxException(string message) : base(message) { }
-		public MvxException(Exception inner, string message) : base(message, inner) { }
-	}
+	public class MvxException : Exception { }
 }

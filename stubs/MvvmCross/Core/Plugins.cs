@@ -146,9 +146,6 @@ namespace Cirrious.MvvmCross.Plugins.File
 	public interface IMvxFileStore
 	{
 		bool TryReadBinaryFile(string path, out byte[] contents);
-		bool TryReadTextFile(string path, out string contents);
-		void WriteFile(string path, byte[] contents);
-		bool Exists(string path);
 		void DeleteFile(string path);
 	}
 
@@ -173,18 +170,6 @@ namespace Cirrious.MvvmCross.Plugins.File
 			return contents != null;
 		}
 
-		public bool TryReadTextFile(string path, out string contents)
-		{
-			contents = Exists(path) ? System.IO.File.ReadAllText(FullPath(path)) : null;
-			return contents != null;
-		}
-
-		public void WriteFile(string path, byte[] contents)
-		{
-			var fullPath = FullPath(path);
-			Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
-			System.IO.File.WriteAllBytes(fullPath, contents);
-		}
 
 		public bool Exists(string path)
 		{
@@ -202,18 +187,13 @@ namespace Cirrious.MvvmCross.Plugins.Share
 {
 	public interface IMvxShareTask
 	{
-		void ShareShort(string message);
 		void ShareLink(string title, string message, string link);
 	}
 }
 
 namespace Cirrious.MvvmCross.Plugins.PictureChooser
 {
-	public interface IMvxPictureChooserTask
-	{
-		void ChoosePictureFromLibrary(int maxPixelDimension, int percentQuality, Action<Stream> pictureAvailable, Action assumeCancelled);
-		void TakePicture(int maxPixelDimension, int percentQuality, Action<Stream> pictureAvailable, Action assumeCancelled);
-	}
+	public interface IMvxPictureChooserTask { }
 }
 
 namespace Chance.MvvmCross.Plugins.UserInteraction
@@ -222,7 +202,6 @@ namespace Chance.MvvmCross.Plugins.UserInteraction
 	{
 		void Alert(string message, Action done = null, string title = "", string okButton = "OK");
 		Task AlertAsync(string message, string title = "", string okButton = "OK");
-		void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel");
 		Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel");
 	}
 }

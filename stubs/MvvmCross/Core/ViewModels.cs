@@ -125,14 +125,10 @@ namespace Cirrious.MvvmCross.ViewModels
 		{
 			ViewModelType = viewModelType;
 			ParameterValues = parameterValues ?? new MvxBundle();
-			PresentationValues = presentationValues;
-			RequestedBy = requestedBy;
 		}
 
 		public Type ViewModelType { get; set; }
 		public IMvxBundle ParameterValues { get; set; }
-		public IMvxBundle PresentationValues { get; set; }
-		public MvxRequestedBy RequestedBy { get; set; }
 	}
 
 	public interface IMvxViewModel
@@ -148,10 +144,6 @@ namespace Cirrious.MvvmCross.ViewModels
 			return ShowViewModel(typeof(TViewModel), parameterValuesObject, presentationBundle, requestedBy);
 		}
 
-		protected bool ShowViewModel<TViewModel>(IMvxBundle parameterBundle, IMvxBundle presentationBundle = null, MvxRequestedBy requestedBy = MvxRequestedBy.UserAction) where TViewModel : IMvxViewModel
-		{
-			return ShowViewModel(typeof(TViewModel), parameterBundle, presentationBundle, requestedBy);
-		}
 
 		protected bool ShowViewModel(Type viewModelType, object parameterValuesObject = null, IMvxBundle presentationBundle = null, MvxRequestedBy requestedBy = MvxRequestedBy.UserAction)
 		{
@@ -171,7 +163,6 @@ namespace Cirrious.MvvmCross.ViewModels
 
 	public abstract class MvxViewModel : MvxNavigatingObject, IMvxViewModel
 	{
-		public MvxRequestedBy RequestedBy { get; set; }
 
 		/// <summary>Called once the view model is built: the bundle's values go to every public Init by parameter name, then InitFromBundle.</summary>
 		public void Init(IMvxBundle parameters)
@@ -242,29 +233,14 @@ namespace Cirrious.MvvmCross.ViewModels
 			return GetType().Assembly.CreatableTypes();
 		}
 
-		protected IEnumerable<Type> CreatableTypes(Assembly assembly)
-		{
-			return assembly.CreatableTypes();
-		}
 
 		protected void RegisterAppStart(IMvxAppStart appStart)
 		{
 			Mvx.RegisterSingleton(appStart);
 		}
 
-		protected void RegisterAppStart<TViewModel>() where TViewModel : IMvxViewModel
-		{
-			RegisterAppStart(new MvxAppStart<TViewModel>());
-		}
 	}
 
-	public class MvxAppStart<TViewModel> : MvxNavigatingObject, IMvxAppStart where TViewModel : IMvxViewModel
-	{
-		public void Start(object hint = null)
-		{
-			ShowViewModel<TViewModel>();
-		}
-	}
 
 	public class MvxCommand : ICommand
 	{
@@ -290,17 +266,6 @@ namespace Cirrious.MvvmCross.ViewModels
 				_execute();
 		}
 
-		public void Execute()
-		{
-			Execute(null);
-		}
-
-		public void RaiseCanExecuteChanged()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-				handler(this, EventArgs.Empty);
-		}
 	}
 
 	public class MvxCommand<T> : ICommand
@@ -327,12 +292,6 @@ namespace Cirrious.MvvmCross.ViewModels
 				_execute(parameter is T ? (T)parameter : default(T));
 		}
 
-		public void RaiseCanExecuteChanged()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-				handler(this, EventArgs.Empty);
-		}
 	}
 }
 
@@ -372,9 +331,5 @@ namespace Cirrious.MvvmCross.Localization
 		string GetText(string namespaceKey, string typeKey, string name, params object[] formatArgs);
 	}
 
-	public interface IMvxLanguageBinder
-	{
-		string GetText(string entryKey);
-		string GetText(string entryKey, params object[] args);
-	}
+	public interface IMvxLanguageBinder { }
 }

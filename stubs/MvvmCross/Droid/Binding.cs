@@ -18,7 +18,6 @@ using Cirrious.MvvmCross.Binding.Droid.Views;
 
 namespace Cirrious.MvvmCross.Binding
 {
-	public enum MvxBindingMode { Default, TwoWay, OneWay, OneTime, OneWayToSource }
 
 	/// <summary>One binding of a target property to a source path of the binding context's data context.</summary>
 	public class MvxBindingDescription
@@ -26,11 +25,9 @@ namespace Cirrious.MvvmCross.Binding
 		public string TargetName { get; set; }
 		public string SourcePath { get; set; }
 		public string ConverterName { get; set; }
-		public IMvxValueConverter Converter { get; set; }
 		public object ConverterParameter { get; set; }
 		public object FallbackValue { get; set; }
 		public bool HasFallback { get; set; }
-		public MvxBindingMode Mode { get; set; }
 	}
 }
 
@@ -43,7 +40,7 @@ namespace Cirrious.MvvmCross.Binding.Attributes
 
 namespace Cirrious.MvvmCross.Binding.Binders
 {
-	/// <summary>Reads "Text Email; Visibility X, Converter=Visibility, ConverterParameter='p', FallbackValue=0, Mode=TwoWay".</summary>
+	/// <summary>Reads "Text Email; Visibility X, Converter=Visibility, ConverterParameter='p'".</summary>
 	public static class MvxBindingDescriptionParser
 	{
 		public static IList<MvxBindingDescription> Parse(string text)
@@ -71,8 +68,6 @@ namespace Cirrious.MvvmCross.Binding.Binders
 					{
 						case "Converter": d.ConverterName = value; break;
 						case "ConverterParameter": d.ConverterParameter = value; break;
-						case "FallbackValue": d.FallbackValue = value; d.HasFallback = true; break;
-						case "Mode": d.Mode = (MvxBindingMode)Enum.Parse(typeof(MvxBindingMode), value, true); break;
 					}
 				}
 				list.Add(d);
@@ -281,18 +276,15 @@ namespace Cirrious.MvvmCross.Binding.Binders
 			_d = d;
 			_context = context;
 			_target = MvxTargetBinding.Create(target, d.TargetName);
-			_converter = d.Converter;
-			if (_converter == null && d.ConverterName != null)
+			if (d.ConverterName != null)
 			{
 				IMvxValueConverterLookup lookup;
 				if (Mvx.TryResolve(out lookup)) _converter = lookup.Find(d.ConverterName);
 				if (_converter == null) MvxTrace.Trace(MvxTraceLevel.Warning, "Converter {0} not found", d.ConverterName);
 			}
 			if (_target == null) return;
-			var mode = d.Mode == MvxBindingMode.Default ? (_target.CanNotify ? MvxBindingMode.TwoWay : MvxBindingMode.OneWay) : d.Mode;
-			if (mode != MvxBindingMode.OneTime && mode != MvxBindingMode.OneWayToSource) _source = new MvxPathObserver(d.SourcePath, () => ActivityHost.RunOnUiThread(UpdateTarget));
-			else _source = new MvxPathObserver(d.SourcePath, () => { });
-			if (mode == MvxBindingMode.TwoWay || mode == MvxBindingMode.OneWayToSource) _target.ValueChanged += UpdateSource;
+			_source = new MvxPathObserver(d.SourcePath, () => ActivityHost.RunOnUiThread(UpdateTarget));
+			if (_target.CanNotify) _target.ValueChanged += UpdateSource;
 			context.DataContextChanged += OnDataContextChanged;
 			OnDataContextChanged(null, null);
 		}
@@ -300,7 +292,7 @@ namespace Cirrious.MvvmCross.Binding.Binders
 		void OnDataContextChanged(object sender, EventArgs e)
 		{
 			_source.SetRoot(_context.DataContext);
-			if (_d.Mode != MvxBindingMode.OneWayToSource) UpdateTarget();
+			UpdateTarget();
 		}
 
 		void UpdateTarget()
@@ -381,7 +373,6 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 		}
 		public event EventHandler DataContextChanged;
 
-		public IEnumerable<object> BoundTargets { get { return _bindings.Select(b => b.Key); } }
 		public void RegisterBinding(object target, IDisposable binding) { _bindings.Add(new KeyValuePair<object, IDisposable>(target, binding)); }
 
 		/// <summary>Drops the bindings whose target matches (e.g. views of a replaced layout).</summary>
@@ -420,7 +411,6 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 			return d;
 		}
 
-		public MvxFluentBindingDescription<TOwningTarget, TSource> Bind() { return Bind(_owner); }
 
 		public void Apply()
 		{
@@ -433,17 +423,9 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 	{
 		internal readonly MvxBindingDescription Description = new MvxBindingDescription { TargetName = "Text", SourcePath = "" };
 
-		public MvxFluentBindingDescription<TTarget, TSource> For(string targetPropertyName) { Description.TargetName = targetPropertyName; return this; }
 		public MvxFluentBindingDescription<TTarget, TSource> For(Expression<Func<TTarget, object>> targetProperty) { Description.TargetName = Path(targetProperty.Body); return this; }
-		public MvxFluentBindingDescription<TTarget, TSource> To(string sourcePath) { Description.SourcePath = sourcePath; return this; }
 		public MvxFluentBindingDescription<TTarget, TSource> To(Expression<Func<TSource, object>> sourceProperty) { Description.SourcePath = Path(sourceProperty.Body); return this; }
-		public MvxFluentBindingDescription<TTarget, TSource> WithConversion(string converterName, object converterParameter = null) { Description.ConverterName = converterName; Description.ConverterParameter = converterParameter; return this; }
-		public MvxFluentBindingDescription<TTarget, TSource> WithConversion(IMvxValueConverter converter, object converterParameter = null) { Description.Converter = converter; Description.ConverterParameter = converterParameter; return this; }
 		public MvxFluentBindingDescription<TTarget, TSource> WithFallback(object fallback) { Description.FallbackValue = fallback; Description.HasFallback = true; return this; }
-		public MvxFluentBindingDescription<TTarget, TSource> Mode(MvxBindingMode mode) { Description.Mode = mode; return this; }
-		public MvxFluentBindingDescription<TTarget, TSource> TwoWay() { return Mode(MvxBindingMode.TwoWay); }
-		public MvxFluentBindingDescription<TTarget, TSource> OneWay() { return Mode(MvxBindingMode.OneWay); }
-		public MvxFluentBindingDescription<TTarget, TSource> OneTime() { return Mode(MvxBindingMode.OneTime); }
 
 		static string Path(Expression e)
 		{

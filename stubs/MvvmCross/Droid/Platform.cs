@@ -76,7 +76,6 @@ namespace Cirrious.MvvmCross.Droid.Platform
 
 	class MvxAndroidTrace : IMvxTrace
 	{
-		public void Trace(MvxTraceLevel level, string tag, Func<string> message) { Trace(level, tag, message()); }
 		public void Trace(MvxTraceLevel level, string tag, string message) { Android.Util.Log.Info(tag, level + ": " + message); }
 		public void Trace(MvxTraceLevel level, string tag, string message, params object[] args) { Trace(level, tag, args.Length == 0 ? message : string.Format(message, args)); }
 	}
@@ -239,24 +238,11 @@ namespace Cirrious.MvvmCross.Droid.Views
 		}
 	}
 
-	/// <summary>What MvxActivity and MvxTabActivity share: the view model, the binding context, binding layouts.</summary>
-	static class MvxActivityHelper
-	{
-		public static MvxAndroidBindingContext NewContext(Activity a) { return new MvxAndroidBindingContext(a, null); }
-
-		public static void SetContentView(Activity a, IMvxBindingContext context, int layoutResId, Action<int> baseSetContentView)
-		{
-			var c = (MvxAndroidBindingContext)context;
-			if (a.ContentView != null) c.ClearBindingsUnder(a.ContentView);
-			using (c.MakeCurrent()) baseSetContentView(layoutResId);
-		}
-	}
-
 	public abstract class MvxActivity : Activity, IMvxView, IMvxBindingContextOwner
 	{
 		IMvxViewModel _viewModel;
 
-		protected MvxActivity() { BindingContext = MvxActivityHelper.NewContext(this); }
+		protected MvxActivity() { BindingContext = new MvxAndroidBindingContext(this, null); }
 
 		public IMvxBindingContext BindingContext { get; set; }
 		public object DataContext { get { return BindingContext.DataContext; } set { BindingContext.DataContext = value; } }
@@ -275,7 +261,13 @@ namespace Cirrious.MvvmCross.Droid.Views
 			if (_viewModel == null) { var vm = MvxAndroidViewPresenter.LoadViewModel(this); if (vm != null) ViewModel = vm; }
 		}
 
-		public override void SetContentView(int layoutResID) { MvxActivityHelper.SetContentView(this, BindingContext, layoutResID, base.SetContentView); }
+		/// <summary>Binds the layout's local:MvxBind attributes to this activity's binding context, dropping those of the layout it replaces.</summary>
+		public override void SetContentView(int layoutResID)
+		{
+			var context = (MvxAndroidBindingContext)BindingContext;
+			if (ContentView != null) context.ClearBindingsUnder(ContentView);
+			using (context.MakeCurrent()) base.SetContentView(layoutResID);
+		}
 
 		protected override void OnDestroy()
 		{
@@ -284,30 +276,22 @@ namespace Cirrious.MvvmCross.Droid.Views
 		}
 	}
 
-	public abstract class MvxTabActivity : TabActivity, IMvxView, IMvxBindingContextOwner
+	/// <summary>An MvxActivity around a TabHost (android:id/tabhost in its layout, or one of its own) whose tabs show sub view models.</summary>
+	public abstract class MvxTabActivity : MvxActivity
 	{
-		IMvxViewModel _viewModel;
-
-		protected MvxTabActivity() { BindingContext = MvxActivityHelper.NewContext(this); }
-
-		public IMvxBindingContext BindingContext { get; set; }
-		public object DataContext { get { return BindingContext.DataContext; } set { BindingContext.DataContext = value; } }
-
-		public IMvxViewModel ViewModel
+		public Android.Widget.TabHost TabHost
 		{
-			get { return _viewModel; }
-			set { _viewModel = value; DataContext = value; OnViewModelSet(); }
+			get
+			{
+				var host = FindViewById<Android.Widget.TabHost>(ActivityHost.ResolveId("@android:id/tabhost"));
+				if (host == null)
+				{
+					host = new Android.Widget.TabHost(this) { Id = ActivityHost.ResolveId("@android:id/tabhost") };
+					SetContentView(host);
+				}
+				return host;
+			}
 		}
-
-		protected virtual void OnViewModelSet() { }
-
-		protected override void OnCreate(Bundle bundle)
-		{
-			base.OnCreate(bundle);
-			if (_viewModel == null) { var vm = MvxAndroidViewPresenter.LoadViewModel(this); if (vm != null) ViewModel = vm; }
-		}
-
-		public override void SetContentView(int layoutResID) { MvxActivityHelper.SetContentView(this, BindingContext, layoutResID, base.SetContentView); }
 
 		/// <summary>An intent for a tab's activity that shows this (already built) sub view model.</summary>
 		public Intent CreateIntentFor(IMvxViewModel subViewModel)
@@ -315,12 +299,6 @@ namespace Cirrious.MvvmCross.Droid.Views
 			var intent = new Intent(this, MvxAndroidViewPresenter.ViewTypeFor(subViewModel.GetType()));
 			intent.PutExtra(MvxAndroidViewPresenter.SubViewModelKey, MvxAndroidViewPresenter.Store(subViewModel));
 			return intent;
-		}
-
-		protected override void OnDestroy()
-		{
-			base.OnDestroy();
-			BindingContext.ClearAllBindings();
 		}
 	}
 

@@ -1,7 +1,5 @@
 // Stand-in for the Android halves of the MvvmCross 3 plugins File, Share, PictureChooser and of Chance's UserInteraction plugin.
 using System;
-using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -27,7 +25,6 @@ namespace Cirrious.MvvmCross.Plugins.Share
 	/// <summary>Shares text through an ACTION_SEND chooser.</summary>
 	public class MvxShareTask : IMvxShareTask
 	{
-		public void ShareShort(string message) { Share(null, message); }
 		public void ShareLink(string title, string message, string link) { Share(title, string.IsNullOrEmpty(message) ? link : message + " " + link); }
 
 		static void Share(string subject, string text)
@@ -47,27 +44,8 @@ namespace Cirrious.MvvmCross.Plugins.Share
 
 namespace Cirrious.MvvmCross.Plugins.PictureChooser
 {
-	/// <summary>The user picks the pictures of a folder in turn (PictureFolder, set by the device); none there means cancelled.</summary>
-	public class MvxPictureChooserTask : IMvxPictureChooserTask
-	{
-		static int _next;
-		public static string PictureFolder { get; set; }
-
-		public void ChoosePictureFromLibrary(int maxPixelDimension, int percentQuality, Action<Stream> pictureAvailable, Action assumeCancelled) { Choose(pictureAvailable, assumeCancelled); }
-		public void TakePicture(int maxPixelDimension, int percentQuality, Action<Stream> pictureAvailable, Action assumeCancelled) { Choose(pictureAvailable, assumeCancelled); }
-
-		static void Choose(Action<Stream> pictureAvailable, Action assumeCancelled)
-		{
-			var ext = new[] { ".png", ".jpg", ".jpeg", ".gif", ".bmp" };
-			var files = PictureFolder != null && Directory.Exists(PictureFolder)
-				? Directory.GetFiles(PictureFolder).Where(f => ext.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f).ToArray() : new string[0];
-			ActivityHost.Post(() =>
-			{
-				if (files.Length == 0) { assumeCancelled?.Invoke(); return; }
-				using (var stream = new MemoryStream(System.IO.File.ReadAllBytes(files[_next++ % files.Length]))) pictureAvailable(stream);
-			});
-		}
-	}
+	/// <summary>The app resolves the task but picks its pictures through intents, so it chooses nothing itself.</summary>
+	public class MvxPictureChooserTask : IMvxPictureChooserTask { }
 
 	public class PluginLoader : IMvxPluginLoader
 	{
@@ -93,17 +71,12 @@ namespace Chance.MvvmCross.Plugins.UserInteraction
 			return tcs.Task;
 		}
 
-		public void Confirm(string message, Action<bool> answer, string title = null, string okButton = "OK", string cancelButton = "Cancel")
-		{
-			Show(b => b.SetTitle(title).SetMessage(message)
-				.SetPositiveButton(okButton, (s, e) => answer?.Invoke(true))
-				.SetNegativeButton(cancelButton, (s, e) => answer?.Invoke(false)));
-		}
-
 		public Task<bool> ConfirmAsync(string message, string title = "", string okButton = "OK", string cancelButton = "Cancel")
 		{
 			var tcs = new TaskCompletionSource<bool>();
-			Confirm(message, ok => tcs.TrySetResult(ok), title, okButton, cancelButton);
+			Show(b => b.SetTitle(title).SetMessage(message)
+				.SetPositiveButton(okButton, (s, e) => tcs.TrySetResult(true))
+				.SetNegativeButton(cancelButton, (s, e) => tcs.TrySetResult(false)));
 			return tcs.Task;
 		}
 
@@ -126,9 +99,5 @@ namespace Chance.MvvmCross.Plugins.UserInteraction
 
 namespace Cirrious.MvvmCross.ExtensionMethods
 {
-	public static class MvxViewModelExtensions
-	{
-		/// <summary>The view model shown by an activity, if it shows one.</summary>
-		public static ViewModels.IMvxViewModel ViewModelOf(this Activity activity) { return (activity as Views.IMvxView)?.ViewModel; }
-	}
+	public static class MvxViewModelExtensions { }
 }

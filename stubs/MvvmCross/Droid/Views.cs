@@ -10,20 +10,9 @@ using Android.Content;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Cirrious.CrossCore.Droid;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 
-namespace Cirrious.CrossCore.Droid
-{
-	/// <summary>A plain object inside a Java object (adapter items).</summary>
-	public class MvxJavaContainer : Java.Lang.Object
-	{
-		public MvxJavaContainer(object obj) { Object = obj; }
-		public object Object { get; }
-		public override string ToString() { return Object == null ? "" : Object.ToString(); }
-	}
-}
 
 namespace Cirrious.MvvmCross.Binding.BindingContext
 {
@@ -93,7 +82,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.BindingContext
 	{
 		static readonly Stack<MvxAndroidBindingContext> _current = new Stack<MvxAndroidBindingContext>();
 		readonly Context _context;
-		readonly HashSet<View> _inflated = new HashSet<View>();
 
 		public MvxAndroidBindingContext(Context context, IMvxLayoutInflater layoutInflater, object dataContext = null) : base(dataContext)
 		{
@@ -101,13 +89,11 @@ namespace Cirrious.MvvmCross.Binding.Droid.BindingContext
 			_context = context;
 			var own = new Binders.MvxLayoutInflater(context) { Owner = this };
 			LayoutInflater = layoutInflater ?? own;
-			Inflater = own;
 		}
 
 		/// <summary>The binding context that is inflating now, if any.</summary>
 		public static MvxAndroidBindingContext Current { get { return _current.Count > 0 ? _current.Peek() : null; } }
 		public IMvxLayoutInflater LayoutInflater { get; }
-		internal IMvxLayoutInflater Inflater { get; }
 
 		/// <summary>Inflates a layout whose local:MvxBind attributes bind to this context.</summary>
 		public View BindingInflate(int resourceId, ViewGroup root, bool attachToRoot)
@@ -173,8 +159,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 
 		public override int Count { get { return _itemsSource == null ? 0 : _itemsSource.Cast<object>().Count(); } }
 		public virtual object GetRawItem(int position) { return _itemsSource == null ? null : _itemsSource.Cast<object>().ElementAtOrDefault(position); }
-		public override Java.Lang.Object GetItem(int position) { return new MvxJavaContainer(GetRawItem(position)); }
-		public override long GetItemId(int position) { return position; }
 		public override View GetView(int position, View convertView, ViewGroup parent) { return GetBindableView(convertView, GetRawItem(position)); }
 
 		protected virtual View GetBindableView(View convertView, object dataContext) { return GetBindableView(convertView, dataContext, ItemTemplateId); }
@@ -256,46 +240,22 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 
 		public new IMvxAdapter Adapter { get { return base.Adapter as IMvxAdapter; } set { base.Adapter = value; } }
 		public IEnumerable ItemsSource { get { return Adapter.ItemsSource; } set { Adapter.ItemsSource = value; } }
-		public int ItemTemplateId { get { return Adapter.ItemTemplateId; } set { Adapter.ItemTemplateId = value; } }
 		public new ICommand ItemClick { get; set; }
 
 		/// <summary>Runs ItemClick with the item, else taps the item's row.</summary>
 		public override bool PerformItemClick(View view, int position, long id)
 		{
-			return MvxGridView.ItemClicked(this, ItemClick, Adapter.GetRawItem(position), position) || base.PerformItemClick(view, position, id);
+			var item = Adapter.GetRawItem(position);
+			if (ItemClick != null) { if (ItemClick.CanExecute(item)) ItemClick.Execute(item); return true; }
+			var row = GetItemView(position);
+			return row != null && row.PerformClick() || base.PerformItemClick(view, position, id);
 		}
 	}
 
-	public class MvxGridView : GridView
+	/// <summary>On this device a grid lays its items out as a list does.</summary>
+	public class MvxGridView : MvxListView
 	{
-		public MvxGridView(Context context, IAttributeSet attrs) : this(context, attrs, new MvxAdapter(context)) { }
-
-		public MvxGridView(Context context, IAttributeSet attrs, IMvxAdapter adapter) : base(context, attrs)
-		{
-			adapter.ItemTemplateId = Binding.Droid.MvxAndroidBindingBuilder.ReadItemTemplateId(attrs);
-			Adapter = adapter;
-		}
-
-		public new IMvxAdapter Adapter { get { return base.Adapter as IMvxAdapter; } set { base.Adapter = value; } }
-		public IEnumerable ItemsSource { get { return Adapter.ItemsSource; } set { Adapter.ItemsSource = value; } }
-		public int ItemTemplateId { get { return Adapter.ItemTemplateId; } set { Adapter.ItemTemplateId = value; } }
-		public new ICommand ItemClick { get; set; }
-
-		public override bool PerformItemClick(View view, int position, long id)
-		{
-			return ItemClicked(this, ItemClick, Adapter.GetRawItem(position), position) || base.PerformItemClick(view, position, id);
-		}
-
-		internal static bool ItemClicked(AdapterView list, ICommand command, object item, int position)
-		{
-			if (command != null)
-			{
-				if (command.CanExecute(item)) command.Execute(item);
-				return true;
-			}
-			var row = list.GetItemView(position);
-			return row != null && row.PerformClick();
-		}
+		public MvxGridView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	/// <summary>An image from a URL (kept, not downloaded).</summary>
@@ -304,7 +264,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 		public MvxImageView(Context context) : base(context) { }
 		public MvxImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public string ImageUrl { get; set; }
-		public string DefaultImagePath { get; set; }
 	}
 
 	/// <summary>One row per item of ItemsSource (item template); checking a row makes its item the SelectedItem.</summary>

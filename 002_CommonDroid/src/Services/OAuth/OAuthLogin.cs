@@ -11,15 +11,13 @@ using Common.Core.Services;
 using Common.Core.Services.OAuth;
 using Newtonsoft.Json;
 
-namespace Common.Droid.Services.OAuth
-{
+namespace Common.Droid.Services.OAuth {
 	/// <summary>
 	/// Signs in at a provider with the implicit OAuth flow: the provider's sign-in page asks for
 	/// the account, the redirect carries the access token, and the provider's "me" call gives the
 	/// user id and e-mail. Cancelling the page yields null.
 	/// </summary>
-	public class OAuthLogin : AbstractOAuthLogin
-	{
+	public class OAuthLogin : AbstractOAuthLogin {
 		/// <summary>
 		/// The providers' sign-in endpoints, {provider}/authorize, /me and /revoke; SOLTANIX_OAUTH_URL
 		/// points them elsewhere.
@@ -27,17 +25,14 @@ namespace Common.Droid.Services.OAuth
 		public static string BaseUrl = "https://login.app.example/oauth/";
 
 		public OAuthLogin(ICoreSettings settings)
-			: base(settings)
-		{
+			: base(settings) {
 		}
 
-		private static string ProviderUrl(OAuthProvider provider, string path)
-		{
+		private static string ProviderUrl(OAuthProvider provider, string path) {
 			return (Environment.GetEnvironmentVariable("SOLTANIX_OAUTH_URL") ?? BaseUrl).TrimEnd('/') + "/" + provider.ToString().ToLowerInvariant() + "/" + path;
 		}
 
-		public override async Task<OAuthLoginModel> Login(OAuthProvider authenticationProvider)
-		{
+		public override async Task<OAuthLoginModel> Login(OAuthProvider authenticationProvider) {
 			var account = await AskForAccount(authenticationProvider);
 			if (string.IsNullOrWhiteSpace(account))
 				return null;
@@ -47,8 +42,7 @@ namespace Common.Droid.Services.OAuth
 				Uri.EscapeDataString(Settings.GetOAuthRedirectUrl(authenticationProvider)),
 				Uri.EscapeDataString(account.Trim()));
 
-			using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
-			{
+			using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false })) {
 				var redirect = (await client.GetAsync(authorizeUrl)).Headers.Location;
 				if (redirect == null)
 					return null;
@@ -65,14 +59,12 @@ namespace Common.Droid.Services.OAuth
 				var me = await client.GetStringAsync(ProviderUrl(authenticationProvider, "me"));
 
 				var model = new OAuthLoginModel { Token = token, Provider = authenticationProvider };
-				if (authenticationProvider == OAuthProvider.Microsoft)
-				{
+				if (authenticationProvider == OAuthProvider.Microsoft) {
 					var liveMe = JsonConvert.DeserializeObject<LiveMe>(me);
 					model.Id = liveMe.Id;
 					model.EMail = liveMe.Emails != null ? liveMe.Emails.Preferred : null;
 				}
-				else
-				{
+				else {
 					var facebookMe = JsonConvert.DeserializeObject<FacebookMe>(me);
 					model.Id = facebookMe.Id;
 					model.EMail = facebookMe.Email;
@@ -81,10 +73,8 @@ namespace Common.Droid.Services.OAuth
 			}
 		}
 
-		public override async Task<bool> Disconnect(OAuthProvider authenticationProvider, string token)
-		{
-			using (var client = new HttpClient())
-			{
+		public override async Task<bool> Disconnect(OAuthProvider authenticationProvider, string token) {
+			using (var client = new HttpClient()) {
 				client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token ?? string.Empty);
 				var response = await client.PostAsync(ProviderUrl(authenticationProvider, "revoke"), new StringContent(string.Empty));
 				return response.IsSuccessStatusCode;
@@ -94,12 +84,10 @@ namespace Common.Droid.Services.OAuth
 		/// <summary>
 		/// The provider's sign-in page: the account's e-mail, or null when it is cancelled.
 		/// </summary>
-		private Task<string> AskForAccount(OAuthProvider authenticationProvider)
-		{
+		private Task<string> AskForAccount(OAuthProvider authenticationProvider) {
 			var activity = Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
 			var result = new TaskCompletionSource<string>();
-			activity.RunOnUiThread(() =>
-			{
+			activity.RunOnUiThread(() => {
 				var account = new EditText(activity) { Id = Resource.Id.oauth_account, Hint = "E-mail" };
 				new AlertDialog.Builder(activity)
 					.SetTitle(authenticationProvider.ToString())

@@ -98,9 +98,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         }
 
         /// <summary>
-        /// Unlinks the provider remotely, then tells the repository; only when the server has
-        /// dropped the link are the local token and user id cleared and the provider dropped from
-        /// the account.
+        /// Unlinks the provider remotely, then clears the local token and user id and drops the
+        /// provider from the account before telling the repository.
         /// </summary>
         public async Task Disconnect()
         {
@@ -116,17 +115,16 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
             if (result)
             { 
+                Item.AccessToken = null;
+                Item.ProviderUserId = null;
+
+                // Removal matches on Provider, not reference, so any membership for the same
+                // provider is dropped from the account.
+                RemoveFromAccount();
+
                 try
                 {
-                    if (await _authenticationRepository.Disconnect(Item.Provider))
-                    {
-                        Item.AccessToken = null;
-                        Item.ProviderUserId = null;
-
-                        // Removal matches on Provider, not reference, so any membership for the
-                        // same provider is dropped from the account.
-                        RemoveFromAccount();
-                    }
+                    await _authenticationRepository.Disconnect(Item.Provider);
                 }
                 catch (UnauthorizedAccessException exception)
                 {
