@@ -22,7 +22,6 @@ namespace Soltanix.Tests
             return (TestApp.Settings, TestApp.Dispatcher);
         }
 
-
         [Fact]
         public void AppStartShowsIntroWithoutTokenAndMainWithOne()
         {

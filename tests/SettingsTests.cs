@@ -26,7 +26,6 @@ namespace Soltanix.Tests
     [Collection("Mvx")]
     public class SettingsTests
     {
-
         private class Rating : AbstractRateMyAppService
         {
             public Rating() : base(Mvx.Resolve<ISettings>()) { }

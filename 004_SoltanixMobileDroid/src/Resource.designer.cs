@@ -289,7 +289,6 @@ namespace Soltanix.Mobile.Droid
 			// aapt resource value: 0x7f080034
 			public static int compositionList_empty = 2131230772;
 
-
 			// aapt resource value: 0x7f080037
 			public static int composition_detail_scroll_view = 2131230775;
 
@@ -814,7 +813,6 @@ namespace Soltanix.Mobile.Droid
 
 			// aapt resource value: 0x7f0800e5
 			public static int socialMedia_memberships = 2131230949;
-
 
 			// aapt resource value: 0x7f0800e7
 			public static int swipeLayout = 2131230951;

@@ -347,7 +347,6 @@ namespace Android.App
 			if (wasTop && resumeNext && Top != null) { Top.PerformStart(); Top.PerformResume(); }
 		}
 
-
 		/// <summary>The back key: cancels the top dialog, else goes to the top activity.</summary>
 		public static void Back()
 		{

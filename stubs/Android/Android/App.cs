@@ -69,9 +69,7 @@ namespace Android.App
 		public ActionBar ActionBar { get { return _actionBar ?? (_actionBar = new ActionBar()); } }
 		public LayoutInflater LayoutInflater { get { return _inflater ?? (_inflater = LayoutInflater.From(this)); } }
 		public override Context ApplicationContext { get { return ActivityHost.Application; } }
-		public List<WindowFeatures> RequestedFeatures { get; } = new List<WindowFeatures>();
-
-		public bool RequestWindowFeature(WindowFeatures feature) { RequestedFeatures.Add(feature); return true; }
+		public bool RequestWindowFeature(WindowFeatures feature) { return true; }
 
 		public virtual void SetContentView(int layoutResID) { SetContentView(LayoutInflater.Inflate(layoutResID, null)); }
 

@@ -112,7 +112,6 @@ namespace Android.Content
 		public ComponentName Component { get; private set; }
 		/// <summary>The app's activity class this intent starts; null for an external intent.</summary>
 		public Type ActivityType { get; private set; }
-		public IList<string> Categories { get; } = new List<string>();
 		public IDictionary<string, object> Extras { get; } = new Dictionary<string, object>();
 		internal int RequestCode = -1;
 		internal Activity Caller;
@@ -121,7 +120,7 @@ namespace Android.Content
 		public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 		public Intent SetType(string type) { Type = type; return this; }
 		public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-		public Intent AddCategory(string category) { Categories.Add(category); return this; }
+		public Intent AddCategory(string category) { return this; }
 		public Intent PutExtra(string name, string value) { Extras[name] = value; return this; }
 		public Intent PutExtra(string name, Android.Net.Uri value) { Extras[name] = value; return this; }
 		public Intent PutExtra(string name, Intent value) { Extras[name] = value; return this; }
@@ -198,7 +197,6 @@ namespace Android.Content
 	public class ContentResolver : Java.Lang.Object
 	{
 		internal static readonly ContentResolver Instance = new ContentResolver();
-		public List<Android.Net.Uri> PersistedUris { get; } = new List<Android.Net.Uri>();
 
 		/// <summary>The device's contacts, an e-mail address each; a contact's id is its index.</summary>
 		public static readonly List<string> Contacts = new List<string>();
@@ -230,7 +228,7 @@ namespace Android.Content
 			return new AssetFileDescriptor(new Java.IO.FileDescriptor(path));
 		}
 
-		public void TakePersistableUriPermission(Android.Net.Uri uri, ActivityFlags modeFlags) { PersistedUris.Add(uri); }
+		public void TakePersistableUriPermission(Android.Net.Uri uri, ActivityFlags modeFlags) { }
 	}
 
 	public static class ContentUris
@@ -294,7 +292,6 @@ namespace Android.Content.Res
 		readonly IAttributeSet _set;
 		readonly int[] _attrs;
 		internal TypedArray(IAttributeSet set, int[] attrs) { _set = set; _attrs = attrs ?? new int[0]; }
-
 
 		public string GetString(int index)
 		{

@@ -17,7 +17,6 @@ namespace Gcm
 		protected internal abstract void OnError(Context context, string errorId);
 	}
 
-
 	/// <summary>Registration ids are kept in the "gcm" preferences; the device delivers pushes through DeliverMessage.</summary>
 	public static class GcmClient
 	{

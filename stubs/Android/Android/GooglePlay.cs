@@ -11,9 +11,8 @@ namespace Android.Gms.Common
 
 	public static class GooglePlayServicesUtil
 	{
-		/// <summary>What the check answers; Success unless a test says otherwise.</summary>
-		public static int Status { get; set; } = ConnectionResult.Success;
-		public static int IsGooglePlayServicesAvailable(Context context) { return Status; }
+		/// <summary>Play services are always there on this device.</summary>
+		public static int IsGooglePlayServicesAvailable(Context context) { return ConnectionResult.Success; }
 	}
 }
 

@@ -185,7 +185,6 @@ namespace Android.Graphics.Drawables
 		public void SetBounds(int left, int top, int right, int bottom) { }
 		public virtual void Draw(Canvas canvas) { }
 	}
-
 }
 
 namespace Android.Text

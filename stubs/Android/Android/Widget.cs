@@ -81,7 +81,6 @@ namespace Android.Widget
 		public EditText(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 	}
 
-
 	public class CheckedTextView : TextView, ICheckable
 	{
 		public CheckedTextView(Context context, IAttributeSet attrs) : base(context, attrs) { Checked = attrs != null && attrs.GetAttributeValue("checked") == "true"; }
@@ -167,7 +166,6 @@ namespace Android.Widget
 		public void SetImageResource(int resId) { ImageResource = resId; Drawable = resId == 0 ? null : new Drawable(); }
 	}
 
-
 	public class ProgressBar : View
 	{
 		int _progress;
@@ -223,7 +221,6 @@ namespace Android.Widget
 	{
 		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
-
 
 	public class ScrollView : FrameLayout
 	{

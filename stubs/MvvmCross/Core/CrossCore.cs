@@ -53,13 +53,11 @@ namespace Cirrious.CrossCore
 			Registry[typeof(TInterface)] = () => instance;
 		}
 
-
 		// One lazily built instance may stand behind several interfaces.
 		internal static void RegisterLazy(Type service, Lazy<object> lazy)
 		{
 			Registry[service] = () => lazy.Value;
 		}
-
 
 		public static void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface
 		{
@@ -81,7 +79,6 @@ namespace Cirrious.CrossCore
 			var lazy = new Lazy<object>(() => IocConstruct(implementation));
 			Registry[service] = () => lazy.Value;
 		}
-
 
 		public static T IocConstruct<T>()
 		{
@@ -176,7 +173,6 @@ namespace Cirrious.CrossCore.Platform
 			if (Mvx.TryResolve(out trace))
 				trace.Trace(level, "mvx", message, args);
 		}
-
 	}
 }
 

@@ -170,7 +170,6 @@ namespace Cirrious.MvvmCross.Plugins.File
 			return contents != null;
 		}
 
-
 		public bool Exists(string path)
 		{
 			return System.IO.File.Exists(FullPath(path));

@@ -144,7 +144,6 @@ namespace Cirrious.MvvmCross.ViewModels
 			return ShowViewModel(typeof(TViewModel), parameterValuesObject, presentationBundle, requestedBy);
 		}
 
-
 		protected bool ShowViewModel(Type viewModelType, object parameterValuesObject = null, IMvxBundle presentationBundle = null, MvxRequestedBy requestedBy = MvxRequestedBy.UserAction)
 		{
 			return ShowViewModel(viewModelType, MvxBundle.FromObject(parameterValuesObject), presentationBundle, requestedBy);
@@ -163,7 +162,6 @@ namespace Cirrious.MvvmCross.ViewModels
 
 	public abstract class MvxViewModel : MvxNavigatingObject, IMvxViewModel
 	{
-
 		/// <summary>Called once the view model is built: the bundle's values go to every public Init by parameter name, then InitFromBundle.</summary>
 		public void Init(IMvxBundle parameters)
 		{
@@ -233,14 +231,11 @@ namespace Cirrious.MvvmCross.ViewModels
 			return GetType().Assembly.CreatableTypes();
 		}
 
-
 		protected void RegisterAppStart(IMvxAppStart appStart)
 		{
 			Mvx.RegisterSingleton(appStart);
 		}
-
 	}
-
 
 	public class MvxCommand : ICommand
 	{
@@ -265,7 +260,6 @@ namespace Cirrious.MvvmCross.ViewModels
 			if (CanExecute(parameter))
 				_execute();
 		}
-
 	}
 
 	public class MvxCommand<T> : ICommand
@@ -291,7 +285,6 @@ namespace Cirrious.MvvmCross.ViewModels
 			if (CanExecute(parameter))
 				_execute(parameter is T ? (T)parameter : default(T));
 		}
-
 	}
 }
 

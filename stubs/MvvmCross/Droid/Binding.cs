@@ -18,7 +18,6 @@ using Cirrious.MvvmCross.Binding.Droid.Views;
 
 namespace Cirrious.MvvmCross.Binding
 {
-
 	/// <summary>One binding of a target property to a source path of the binding context's data context.</summary>
 	public class MvxBindingDescription
 	{
@@ -410,7 +409,6 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 			_pending.Add(c => c.RegisterBinding(childTarget, new MvxBinding(c, childTarget, d.Description)));
 			return d;
 		}
-
 
 		public void Apply()
 		{

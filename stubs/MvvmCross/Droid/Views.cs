@@ -13,7 +13,6 @@ using Android.Widget;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Droid.BindingContext;
 
-
 namespace Cirrious.MvvmCross.Binding.BindingContext
 {
 	/// <summary>Inflates layouts for a binding context.</summary>
