@@ -423,6 +423,7 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 
 		public MvxFluentBindingDescription<TTarget, TSource> For(Expression<Func<TTarget, object>> targetProperty) { Description.TargetName = Path(targetProperty.Body); return this; }
 		public MvxFluentBindingDescription<TTarget, TSource> To(Expression<Func<TSource, object>> sourceProperty) { Description.SourcePath = Path(sourceProperty.Body); return this; }
+		public MvxFluentBindingDescription<TTarget, TSource> To(string sourcePath) { Description.SourcePath = sourcePath; return this; }
 		public MvxFluentBindingDescription<TTarget, TSource> WithFallback(object fallback) { Description.FallbackValue = fallback; Description.HasFallback = true; return this; }
 
 		static string Path(Expression e)
