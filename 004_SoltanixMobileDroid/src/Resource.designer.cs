@@ -1034,6 +1034,12 @@ namespace Soltanix.Mobile.Droid
 			// aapt resource value: 0x7f080131
 			public static int itemTrackElement_duration = 2131231025;
 
+			// aapt resource value: 0x7f080132
+			public static int mediathek_speechPitch = 2131231026;
+
+			// aapt resource value: 0x7f080133
+			public static int mediathek_speechRate = 2131231027;
+
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

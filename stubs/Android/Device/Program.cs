@@ -17,7 +17,7 @@ namespace Android.Device
 {
 	/// <summary>
 	/// Usage: Device [--tablet] [--data DIR] [--clear] [--app-dir DIR] [--app ASSEMBLY] [--pictures DIR] [--settle MS] [--log]
-	/// Commands (one a line): screen, tap ID, type ID TEXT (a trailing \n presses Enter), check ID [N], item ID N, tab TAG,
+	/// Commands (one a line): screen, tap ID, type ID TEXT (a trailing \n presses Enter), check ID [N], seek ID N, item ID N, tab TAG,
 	/// back, dialog BUTTON, push JSON, scroll ID, refresh ID, link ID TEXT, pick [EMAIL|FILE], quit.
 	/// </summary>
 	public static class Program
@@ -127,6 +127,7 @@ namespace Android.Device
 						break;
 					}
 				case "check": (Find(arg, rest == null ? 0 : int.Parse(rest)) as ICheckable ?? throw new InvalidOperationException(arg + " cannot be checked")).Toggle(); break;
+				case "seek": (Find(arg) as SeekBar ?? throw new InvalidOperationException(arg + " is not a seek bar")).Progress = int.Parse(rest); break;
 				case "link":
 					{
 						// Taps the link (a clickable span) whose text is REST inside the text view ID.
@@ -158,7 +159,7 @@ namespace Android.Device
 				case "pick": Pick(line.Substring(4).Trim()); break;
 				case "scroll": (Find(arg) as AbsListView ?? throw new InvalidOperationException(arg + " is not a list")).Scroll(); break;
 				case "refresh": (Find(arg) as SwipeRefreshLayout ?? throw new InvalidOperationException(arg + " is not a refresh layout")).PullToRefresh(); break;
-				default: throw new InvalidOperationException("commands: screen, tap ID, type ID TEXT, check ID [N], item ID N, tab TAG, back, dialog BUTTON, push JSON, scroll ID, refresh ID, link ID TEXT, pick [EMAIL|FILE], quit");
+				default: throw new InvalidOperationException("commands: screen, tap ID, type ID TEXT, check ID [N], seek ID N, item ID N, tab TAG, back, dialog BUTTON, push JSON, scroll ID, refresh ID, link ID TEXT, pick [EMAIL|FILE], quit");
 			}
 		}
 
