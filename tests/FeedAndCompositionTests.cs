@@ -116,6 +116,20 @@ namespace Soltanix.Tests
             return feed.CurrentCompositionList.First(c => c.Item.Id == id);
         }
 
+        private class TwiceInvalid : Composition
+        {
+            public override FluentValidation.Results.ValidationResult ValidationResult
+            {
+                get { return new FluentValidation.Results.ValidationResult(new[] { new FluentValidation.Results.ValidationFailure("Title", "Too short"), new FluentValidation.Results.ValidationFailure("Title", "Taken") }); }
+            }
+        }
+
+        [Fact]
+        public void ErrorsShowTheFirstOfTwoOnOneProperty()
+        {
+            Assert.Equal("Too short", new PersistentModelViewModel<TwiceInvalid>(new TwiceInvalid(), null, null).ItemErrors["Title"]);
+        }
+
         [Fact]
         public async Task MainWithAnExpiredSessionShowsLogin()
         {
@@ -124,6 +138,10 @@ namespace Soltanix.Tests
             await OpenMain();
             Assert.Equal("", TestApp.Settings.Token);
             Assert.Equal(typeof(LoginRegisterViewModel), TestApp.Dispatcher.Shown.Last().ViewModelType);
+
+            var list = new FilteredCompositionListViewModel(FeedFilterType.Mostrecent, Mvx.Resolve<ICompositionRepository>(), null);
+            await list.LoadData();
+            Assert.False(list.IsLoading);
         }
 
         [Fact]
@@ -196,6 +214,7 @@ namespace Soltanix.Tests
                 await Mvx.Resolve<ILikeRepository>().Post(clip);
             }
             var card = await Card(clip.Id);
+            card.Item.Likes = null;
             bool? more = null;
             card.PropertyChanged += (s, e) => { if (e.PropertyName == "ShowMoreLikesButton") more = card.ShowMoreLikesButton; };
             LikeMessage liked = null;

@@ -10,6 +10,7 @@ using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Resources;
 using Soltanix.Mobile.Core.Services;
 using Soltanix.Mobile.Core.ViewModels;
+using Soltanix.Mobile.Core.ViewModels.Items;
 using Soltanix.Mobile.Core.ViewModels.Settings;
 using Xunit;
 
@@ -159,6 +160,10 @@ namespace Soltanix.Tests
             await Until(() => Task.FromResult(TestApp.Dispatcher.Shown.LastOrDefault()?.ViewModelType == typeof(LoginRegisterViewModel)));
             Assert.Equal("", TestApp.Settings.Token);
             Assert.Equal(1, _push.Unregistered);
+
+            var row = new NotificationSettingViewModel();
+            row.Init(MailType.Like);
+            await Until(() => Task.FromResult(!row.IsLoading));
         }
 
         [Fact]

@@ -390,6 +390,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             this.Item.AspectRatio = item.AspectRatio;
             this.Item.Title = item.Title;
             this.Item.FileExtension = item.FileExtension;
+            // The URL (and with it the thumbnail) is the new item's, as in ReplaceFromUrl.
+            this.Url = this.Item.GetStreamUrl();
         }
     }
 }

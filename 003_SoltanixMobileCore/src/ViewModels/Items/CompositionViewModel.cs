@@ -369,7 +369,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 // The count is raised before the list reload so the captions and the more-likes
                 // button reflect the new like.
                 LikeCount++;
-                Item.Likes.Add(like.User);
+                (Item.Likes ?? (Item.Likes = new List<User>())).Add(like.User);
                 LoadAllLikes();
                 LikedByMe = true;
                 // Other view models showing this clip are notified through the messenger after
@@ -381,7 +381,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             {
                 Like like = await _likeRepository.Delete(Item);
                 LikeCount--;
-                Item.Likes.Remove(Item.Likes.FirstOrDefault(u => u.Id == like.User.Id));
+                if (Item.Likes != null)
+                    Item.Likes.Remove(Item.Likes.FirstOrDefault(u => u.Id == like.User.Id));
                 LoadAllLikes();
                 LikedByMe = false;
                 _messenger.Publish(new LikeMessage(this, "unlike", this));
@@ -411,9 +412,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         {
             CommentsLoading = true;
             CommentResult commentResult = await _commentRepository.Get(Item.Id);
-            // Writes to Item directly rather than through CommentCount, so the count's change
-            // notifications are not raised here.
-            Item.CommentCount = commentResult.CommentCount;
+            CommentCount = commentResult.CommentCount;
             // The ones already shown are replaced by the full list.
             Comments.Clear();
             foreach (var comment in commentResult.Comments)

@@ -268,13 +268,13 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
         /// <summary>
         /// Each read creates a new command object, so views should keep the one they bind to rather
-        /// than compare instances.
+        /// than compare instances. It runs only while the composition has room for the item.
         /// </summary>
         public ICommand AddToCompositionCommand
         {
             get
             {
-                return new MvxCommand(() => this.AddToComposition());
+                return new MvxCommand(() => this.AddToComposition(), () => this.CanBeAddedToComposition);
             }
         }
 

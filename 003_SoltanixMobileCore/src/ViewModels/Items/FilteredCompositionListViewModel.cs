@@ -116,10 +116,12 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             }
             catch (UnauthorizedAccessException e)
             {
+                IsLoading = false;
                 if (this.HandleUnauthorizedAccess(e)) ShowViewModel<LoginRegisterViewModel>();
             }
             catch (System.Net.WebException e)
             {
+                IsLoading = false;
                 this.HandleWebException(e);
             }
         }

@@ -58,15 +58,29 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             // first use.
             this._notificationSettingRepository = Mvx.Resolve<INotificationSettingsRepository>();
 
-            IList<NotificationSetting> items = await this._notificationSettingRepository.Get();
-            foreach (NotificationSetting item in items)
+            try
             {
-                // If several entries match, the last one wins; if none match, Item keeps its
-                // earlier value, which may be null.
-                if (item.Type == type)
+                IList<NotificationSetting> items = await this._notificationSettingRepository.Get();
+                foreach (NotificationSetting item in items)
                 {
-                    this.Item = item;
+                    // If several entries match, the last one wins; if none match, Item keeps its
+                    // earlier value, which may be null.
+                    if (item.Type == type)
+                    {
+                        this.Item = item;
+                    }
                 }
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                if (this.HandleUnauthorizedAccess(ex))
+                {
+                    this.ShowViewModel<LoginRegisterViewModel>();
+                }
+            }
+            catch (WebException ex)
+            {
+                this.HandleWebException(ex);
             }
 
             this.IsLoading = false;

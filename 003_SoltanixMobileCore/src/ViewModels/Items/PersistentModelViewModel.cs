@@ -68,8 +68,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         {
             get
             {
-                // ToDictionary throws ArgumentException if two errors share a PropertyName.
-                var errors = Item.ValidationResult.Errors.ToDictionary(i => i.PropertyName, i => i.ErrorMessage);
+                // A property with several errors shows its first one.
+                var errors = Item.ValidationResult.Errors.GroupBy(i => i.PropertyName).ToDictionary(g => g.Key, g => g.First().ErrorMessage);
                 return new ObservableDictionary<String, String>(errors);
             }
         }

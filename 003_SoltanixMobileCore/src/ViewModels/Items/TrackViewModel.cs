@@ -94,9 +94,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                 foreach (CompositionElementViewModel element in sortedElements)
                 {
                     maxTrackHole = Math.Max(maxTrackHole, element.StartTime - prevElementEnd);
-                    // Uses the end of the latest-starting element so far, so an element nested in
-                    // a longer earlier one can make a gap look larger than it is.
-                    prevElementEnd = element.StartTime + element.Duration;
+                    // The latest end so far, so an element nested in a longer earlier one leaves
+                    // no gap.
+                    prevElementEnd = Math.Max(prevElementEnd, element.StartTime + element.Duration);
                 }
                 maxTrackHole = Math.Max(maxTrackHole, clipDuration - prevElementEnd);
 
