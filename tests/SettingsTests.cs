@@ -33,6 +33,13 @@ namespace Soltanix.Tests
             protected override Task<KeyValuePair<ThreeChoices, string>> AskForReview() { return Task.FromResult(new KeyValuePair<ThreeChoices, string>(ThreeChoices.Yes, "More filters, please")); }
         }
 
+        private class DroidRating : Soltanix.Mobile.Touch.Services.RateMyAppService, Cirrious.CrossCore.Droid.Platform.IMvxAndroidCurrentTopActivity
+        {
+            public DroidRating() : base(Mvx.Resolve<ISettings>(), new Android.App.Activity()) { }
+            public Android.App.Activity Activity { get; set; }
+            public async Task<string> Ask() { return (await AskForRating()).ToString(); }
+        }
+
         private readonly ServerFixture _server;
         private readonly TestApp.Dialogs _dialogs = new TestApp.Dialogs();
         private readonly List<string> _toasts = new List<string>();
@@ -219,6 +226,19 @@ namespace Soltanix.Tests
             Assert.Contains("EditText #profile_firstName \"Dora\"", output.Substring(output.IndexOf("> item settings_links 1", StringComparison.Ordinal)));
             await Mvx.Resolve<IAccountService>().Load();
             Assert.Equal("Tabea", Mvx.Resolve<IAccountService>().Account.FirstName);
+        }
+
+        [Fact]
+        public async Task RatingDialogShowsOnTheCurrentTopActivityAndBackAnswersLater()
+        {
+            var rating = new DroidRating { Activity = new Android.App.Activity() };
+            Mvx.RegisterSingleton<Cirrious.CrossCore.Droid.Platform.IMvxAndroidCurrentTopActivity>(rating);
+            var first = rating.Ask();
+            Android.App.ActivityHost.Back();
+            Assert.Equal("Later", await first.WaitAsync(TimeSpan.FromSeconds(5)));
+            rating.Activity = new Android.App.Activity();
+            _ = rating.Ask();
+            Assert.Same(rating.Activity, Android.App.ActivityHost.Dialogs.Last().Context);
         }
 
         [Fact]

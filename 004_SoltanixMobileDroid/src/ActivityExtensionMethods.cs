@@ -8,14 +8,14 @@ namespace Soltanix.Mobile.Droid
 	{
 		public static bool IsPhone(this Activity target)
 		{
-			// True only when the string resource reads exactly "phone"; IsTablet is its exact
+			// The device_is_tablet bool resource is true on sw600dp screens; IsTablet is its exact
 			// negation.
-			return target.ApplicationContext.GetString (Resource.Boolean.device_is_tablet) == "phone";
+			return !target.ApplicationContext.Resources.GetBoolean (Resource.Boolean.device_is_tablet);
 		}
 
 		public static bool IsTablet(this Activity target)
 		{
-			return target.ApplicationContext.GetString (Resource.Boolean.device_is_tablet) != "phone";
+			return target.ApplicationContext.Resources.GetBoolean (Resource.Boolean.device_is_tablet);
 		}
 	}
 }

@@ -50,7 +50,7 @@ namespace Soltanix.Mobile.Droid
 
     private bool _isPlaying;
     private bool _isLoading;
-    private string _videoFilterEffect;
+    private string _videoFilterEffect = "None";
     private bool _muteAudioTracks;
 
     public PhoneComposerView()
@@ -453,8 +453,10 @@ namespace Soltanix.Mobile.Droid
     protected override void OnResume()
     {
       base.OnResume();
-      // The views and bindings are set up on every resume, not only on creation.
-      SetupViews();
+      // The views are set up once, as the surface view takes its renderer and the video view its
+      // completion handler only once; the bindings are set up on every resume.
+      if (_videoView == null)
+        SetupViews();
       SetupBindings();
       // Created on every resume and released in OnPause, so it exists only while the screen is in
       // the foreground.

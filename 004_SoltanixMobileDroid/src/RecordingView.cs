@@ -255,11 +255,14 @@ namespace Soltanix.Mobile.Droid
 		}
 
 		/// <summary>
-		/// Returns false when Prepare fails, after releasing the recorder and relocking the camera.
+		/// Returns false when no camera opens, or when Prepare fails, after releasing the recorder
+		/// and relocking the camera.
 		/// </summary>
 		private bool PrepareVideoRecorder ()
 		{
 			_camera = _camera == null ? GetCameraInstance () : _camera;
+			if (_camera == null)
+				return false;
 
 			// Unlock the camera so it can be accessed for recording
 			_camera.Unlock ();

@@ -77,6 +77,7 @@ namespace Soltanix.Mobile.Droid
 					{
 						Toast.MakeText(this, CoreResources.UploadContactNoEmail, ToastLength.Short).Show();
 					}
+					emailCursor.Close ();
 
 				}
 			}

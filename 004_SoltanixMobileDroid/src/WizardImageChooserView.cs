@@ -108,8 +108,7 @@ namespace Soltanix.Mobile.Droid
                             string path = FileSystem.TempFolder(new ContextWrapper(ApplicationContext));
                             var fileName = new Java.IO.File(path, FileSystem.RandomFileName("png"));
 
-                            // A failed write is only traced; the slot is still pointed at the path
-                            // below, which may then be missing or partial.
+                            // A failed write is traced and leaves the slot unchanged.
                             try
                             {
                                 using (FileStream outStream = new FileStream(fileName.AbsolutePath,FileMode.Create))
@@ -120,6 +119,7 @@ namespace Soltanix.Mobile.Droid
                             catch (Exception ex)
                             {
                                 Mvx.Resolve<IMvxTrace>().Trace(MvxTraceLevel.Error, "Wizard", "Swap Image - Exception: {0}", ex.ToString());
+                                return;
                             }
 
                             this.SelectedItem.ReplaceFromUrl(fileName.AbsolutePath);

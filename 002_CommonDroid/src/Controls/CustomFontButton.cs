@@ -17,7 +17,7 @@ namespace Common.Droid.Controls {
 		protected CustomFontButton (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) {
 		}
 		public CustomFontButton (Context context) : this (context, null) {}
-		public CustomFontButton (Context context, IAttributeSet attrs) : this (context, attrs, 0) {}
+		public CustomFontButton (Context context, IAttributeSet attrs) : this (context, attrs, Android.Resource.Attribute.ButtonStyle) {}
 		public CustomFontButton (Context context, IAttributeSet attrs, int defStyle) : base (context, attrs, defStyle) {
 			// The font name comes from the customFont attribute in the layout XML.
 			var a = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomFonts);

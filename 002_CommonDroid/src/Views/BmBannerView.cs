@@ -27,6 +27,7 @@ namespace Common.Droid.Views {
 			var a = context.ObtainStyledAttributes(attrs, Resource.Styleable.BmBannerView);
 			// A missing zoneId attribute reads as 0, which hides the view.
 			var zoneId = a.GetInteger(Resource.Styleable.BmBannerView_zoneId, 0);
+			_zoneId = zoneId;
 			SetZoneId(zoneId);
 			a.Recycle();
 		}
@@ -66,6 +67,7 @@ namespace Common.Droid.Views {
 			var cachedBanner = _banner;
 			if (cachedBanner != null && !string.IsNullOrWhiteSpace(cachedBanner.Content)) {
 				ImageUrl = cachedBanner.Content;
+				Visibility = ViewStates.Visible;
 				// Relies on LayoutParameters being set by the parent layout.
 				LayoutParameters.Height = cachedBanner.Height;
 				LayoutParameters.Width = cachedBanner.Width;

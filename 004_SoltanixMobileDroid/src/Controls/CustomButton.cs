@@ -22,7 +22,7 @@ namespace Soltanix.Mobile.Droid.Controls
         {
         }
 
-        public CustomButton(Context context, IAttributeSet attrs) : this(context, attrs, 0)
+        public CustomButton(Context context, IAttributeSet attrs) : this(context, attrs, Android.Resource.Attribute.ButtonStyle)
         {
         }
 

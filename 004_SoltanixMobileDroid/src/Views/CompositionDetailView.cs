@@ -132,12 +132,13 @@ namespace Soltanix.Mobile.Droid.Views
 
 		/// <summary>
 		/// Bindings apply immediately and call UpdateDescriptionLabel, so this depends on the
-		/// layout already being set by the base.
+		/// layout already being set by the base and on the description view found first.
 		/// </summary>
 		protected override void OnViewModelSet()
 		{
 			base.OnViewModelSet();
 
+			_descriptionTextView = FindViewById<TextView>(Resource.Id.composition_detail_view_description_text_view);
 			var set = this.CreateBindingSet<CompositionDetailView, CompositionDetailViewModel>();
 
 			set.Bind(this).For(t => t.ScrollToComments).To(vm => vm.ScrollToComments);
@@ -145,7 +146,6 @@ namespace Soltanix.Mobile.Droid.Views
 			set.Bind(this).For(t => t.DescriptionHashtags).To(vm => vm.Composition.DescriptionHashtags);
 			set.Apply();
 
-			_descriptionTextView = FindViewById<TextView>(Resource.Id.composition_detail_view_description_text_view);
 			_downloadButton = FindViewById<Button>(Resource.Id.composition_detail_view_download_button);
 			_downloadButton.Click += (s, e) => {
 				new AlertDialog.Builder(this)

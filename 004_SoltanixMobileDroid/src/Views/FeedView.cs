@@ -25,10 +25,13 @@ namespace Soltanix.Mobile.Droid.Views
 			this.SetContentView(Resource.Layout.FeedView);
 			var swipeLayout = FindViewById<SwipeRefreshLayout>(Resource.Id.swipe_container);
 			swipeLayout.SetColorScheme(Resource.Color.controls_blue, Resource.Color.controls_red, Resource.Color.controls_yellow, Resource.Color.controls_green);
-			// Refreshing is cleared only after LoadData completes; an exception from LoadData
-			// leaves the spinner on.
+			// Refreshing is cleared after LoadData, also when it fails; a failed reload keeps the
+			// list shown before it.
 			swipeLayout.Refresh += async (sender, e) => {
-				await ViewModel.LoadData();
+				try {
+					await ViewModel.LoadData();
+				} catch (Exception) {
+				}
 				swipeLayout.Refreshing = false;
 			};
 

@@ -284,6 +284,7 @@ namespace Android.Content.Res
 		public class NotFoundException : Java.Lang.RuntimeException { public NotFoundException(string message) : base(message) { } }
 
 		public Android.Graphics.Color GetColor(int id) { return Android.Graphics.Color.ParseColor(ActivityHost.GetValue(id)); }
+		public bool GetBoolean(int id) { return ActivityHost.GetValue(id) == "true"; }
 	}
 
 	/// <summary>The values of a styleable's attributes, found by attribute name in the layout's attributes.</summary>
@@ -318,5 +319,14 @@ namespace Android.Content.Res
 	{
 		public AssetFileDescriptor(Java.IO.FileDescriptor fd) { FileDescriptor = fd; }
 		public Java.IO.FileDescriptor FileDescriptor { get; }
+	}
+}
+
+namespace Android
+{
+	/// <summary>The platform's own resource ids.</summary>
+	public class Resource
+	{
+		public class Attribute { public const int ButtonStyle = 16842824; }
 	}
 }

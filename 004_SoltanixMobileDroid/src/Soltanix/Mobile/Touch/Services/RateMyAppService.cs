@@ -34,10 +34,9 @@ namespace Soltanix.Mobile.Touch.Services
         {
             TaskCompletionSource<ThreeChoices> tcs = new TaskCompletionSource<ThreeChoices>();
 
-            // The top activity is resolved once and cached, so later prompts reuse it even if
-            // another activity is now on top.
-            if (_currentActivity == null)
-                _currentActivity = Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
+            // The top activity is resolved for each prompt, so the dialog shows on the activity
+            // that is now on top.
+            _currentActivity = Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
 
             // Setup the alert builder
             global::Android.App.AlertDialog.Builder builder = new global::Android.App.AlertDialog.Builder(_currentActivity);
@@ -84,6 +83,8 @@ namespace Soltanix.Mobile.Touch.Services
 
             // show the alert
             AlertDialog alert = builder.Create();
+            // Back or a tap outside the dialog answers later.
+            alert.CancelEvent += (sender, e) => tcs.TrySetResult(ThreeChoices.Later);
             alert.Show();
 
             return tcs.Task;
@@ -94,8 +95,7 @@ namespace Soltanix.Mobile.Touch.Services
 
             TaskCompletionSource<KeyValuePair<ThreeChoices, string>> tcs = new TaskCompletionSource<KeyValuePair<ThreeChoices, string>>();
 
-            if (_currentActivity == null)
-                _currentActivity = Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
+            _currentActivity = Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
 
             // Setup the Custom Alert Layout
             LayoutInflater layoutInflater = LayoutInflater.From(_applicationContext);
@@ -145,6 +145,7 @@ namespace Soltanix.Mobile.Touch.Services
 
             // show the alert
             AlertDialog alert = builder.Create();
+            alert.CancelEvent += (sender, e) => tcs.TrySetResult(new KeyValuePair<ThreeChoices, string>(ThreeChoices.Later, string.Empty));
             alert.Show();
 
             return tcs.Task;
