@@ -162,7 +162,7 @@ namespace Soltanix.Tests
         {
             var terms = await Shown<TermsOfUseViewModel>();
             var privacy = await Shown<PrivacyViewModel>();
-            Assert.Contains("Terms of use", terms.HtmlContent);
+            Assert.StartsWith("<h1>Terms of use</h1>", terms.HtmlContent);
             Assert.Contains("Privacy", privacy.HtmlContent);
 
             terms.SendMailCommand.Execute(null);
@@ -206,7 +206,7 @@ namespace Soltanix.Tests
             var premium = output.Substring(output.IndexOf("> item settings_links 2", StringComparison.Ordinal));
             Assert.Contains("[stack: MainView > SettingsView > PremiumView]", premium);
             Assert.Contains("TextView #premium_noSubscription \"No active Premium subscription\"", premium);
-            Assert.Contains("WebView #webView html=\" <h1>Privacy</h1>", output.Substring(output.IndexOf("> item settings_links 7", StringComparison.Ordinal)));
+            Assert.Contains("WebView #webView html=\"<h1>Privacy</h1>", output.Substring(output.IndexOf("> item settings_links 7", StringComparison.Ordinal)));
         }
 
         [Fact]
@@ -215,7 +215,7 @@ namespace Soltanix.Tests
             var output = DeviceTests.Run(_server, "tap intro_login; type loginRegister_email " + _email + "; type loginRegister_password first-secret; "
                 + "tap loginRegister_login; tap mainView_settings; item settings_links 3; item settings_links 7; item settings_links 1; type profile_firstName Tabea; tap profile_save", "--tablet");
             Assert.Contains("TextView #itemOAuthMembership_provider \"Twitter\"", output.Substring(output.IndexOf("> item settings_links 3", StringComparison.Ordinal)));
-            Assert.Contains("WebView #webView html=\" <h1>Privacy</h1>", output.Substring(output.IndexOf("> item settings_links 7", StringComparison.Ordinal)));
+            Assert.Contains("WebView #webView html=\"<h1>Privacy</h1>", output.Substring(output.IndexOf("> item settings_links 7", StringComparison.Ordinal)));
             Assert.Contains("EditText #profile_firstName \"Dora\"", output.Substring(output.IndexOf("> item settings_links 1", StringComparison.Ordinal)));
             await Mvx.Resolve<IAccountService>().Load();
             Assert.Equal("Tabea", Mvx.Resolve<IAccountService>().Account.FirstName);

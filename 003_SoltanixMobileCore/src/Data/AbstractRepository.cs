@@ -96,7 +96,7 @@ namespace Soltanix.Mobile.Core.Data
 
             request.Content = new StringContent(data, Encoding.UTF8, "application/json");
 
-            // If sending throws, result stays null and is passed to CheckResult as null.
+            // If sending throws, the exception goes on to the caller, as for the other requests.
             HttpResponseMessage result = null;
 
             try
@@ -106,6 +106,7 @@ namespace Soltanix.Mobile.Core.Data
             catch (Exception e)
             {
                 var m = e.Message;
+                throw;
             }
 
             return CheckResult(result);

@@ -51,8 +51,7 @@ namespace Soltanix.Mobile.Core.Data
             // At most 25 items per search, sent as maxLength.
             const int limit = 25;
 
-            // searchString is put into the query unescaped, and a null search becomes an empty
-            // value.
+            // searchString is escaped into the query, and a null search becomes an empty value.
             var response = await this.GetRequest
                 (
                     string.Format
@@ -60,7 +59,7 @@ namespace Soltanix.Mobile.Core.Data
                         "Mediathek?mediaPoolId={0}&mediaTypeIds={1}&searchString={2}&maxLength={3}&hdOnly={4}&freeOnly={5}&minDuration={6}&maxDuration={7}",
                         (int)mediaPool,
                         (int)mediaType,
-                        searchString,
+                        Uri.EscapeDataString(searchString ?? string.Empty),
                         limit,
                         hdOnly,
                         freeOnly,

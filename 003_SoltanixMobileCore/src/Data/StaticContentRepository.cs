@@ -50,9 +50,8 @@ namespace Soltanix.Mobile.Core.Data
             {
                 var rawResponse = await response.Content.ReadAsStringAsync();
 
-                // The body arrives as a JSON string literal, so escapes are undone and the
-                // surrounding quotes become spaces; any quote inside the HTML is also replaced.
-                var result = Regex.Unescape(rawResponse).Replace('"', ' ');
+                // The body arrives as a JSON string literal, so it is read as one.
+                var result = JsonConvert.DeserializeObject<string>(rawResponse);
 
                 return result;
             }

@@ -36,7 +36,7 @@ namespace Soltanix.Mobile.Core.Data
         {
             var uploadTask = new UploadTask();            
             // The task is registered before the null check so every exit path must call
-            // FinishUploadTask, a cancelled or failed post as well.
+            // FinishUploadTask, a cancelled or failed post or read as well.
             _backgroundNotificationService.AddUploadTask(uploadTask);
 
             if (video != null)
@@ -49,17 +49,17 @@ namespace Soltanix.Mobile.Core.Data
                 // uploads send it upper-cased.
                 multipart.Add(new StringContent(filterType.ToString()), "videoFilterType");                
 
-                HttpResponseMessage response;
+                string json;
                 try
                 {
-                    response = await this.PostMultiform("Upload", multipart, cancellationToken);
+                    var response = await this.PostMultiform("Upload", multipart, cancellationToken);
+                    json = await response.Content.ReadAsStringAsync();
                 }
                 catch
                 {
                     _backgroundNotificationService.FinishUploadTask(uploadTask);
                     throw;
                 }
-                string json = await response.Content.ReadAsStringAsync();
 
                 _backgroundNotificationService.FinishUploadTask(uploadTask);
                 return JsonConvert.DeserializeObject<ContentItem>(json);
@@ -75,9 +75,7 @@ namespace Soltanix.Mobile.Core.Data
         {
             var uploadTask = new UploadTask();
             _backgroundNotificationService.AddUploadTask(uploadTask);
-            // item.Length is read before the null check below, so a null stream throws
-            // NullReferenceException instead of reaching the null branch.
-            _trace.Trace(MvxTraceLevel.Diagnostic, "Upload", string.Format("Upload {0} ({1} Bytes)", mediaType.ToString(), item.Length.ToString("#0.0")));
+            _trace.Trace(MvxTraceLevel.Diagnostic, "Upload", string.Format("Upload {0} ({1} Bytes)", mediaType.ToString(), item?.Length.ToString("#0.0")));
             
             // This overload always shows the start notice; toastMessage is ignored here.
             _messenger.Publish(new ToastMessage(this, ToastMessageType.Info, CoreResources.UploadStarted));                
@@ -90,8 +88,8 @@ namespace Soltanix.Mobile.Core.Data
                     if (item != null)
                     {
                         MultipartFormDataContent multipart = new MultipartFormDataContent();
-                        // The same stream is wrapped again on every retry without being rewound,
-                        // so a retry sends whatever remains from its current position.
+                        // Rewinds so a retry after a timeout sends the whole stream again.
+                        item.Position = 0;
                         multipart.Add(new StreamContent(item), "file", originalFileName);
                         multipart.Add(new StringContent(mediaType.ToString().ToUpper()), "mediaType");
                         multipart.Add(new StringContent(title), "mediaTitle");
@@ -99,8 +97,12 @@ namespace Soltanix.Mobile.Core.Data
                         var response = await this.PostMultiform("Upload", multipart, cancellationToken);
                         string json = await response.Content.ReadAsStringAsync();
 
-                        // The success notice is shown even when the response has a failure status
-                        // code, since the status is not checked on this path.
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            _backgroundNotificationService.FinishUploadTask(uploadTask);
+                            throw new InvalidOperationException(json);
+                        }
+
                         string resultMsg = mediaType == MediaType.Picture ? CoreResources.UploadFinishedMediathek : CoreResources.UploadFinishedEmail;
                         _messenger.Publish(new ToastMessage(this, ToastMessageType.Success, resultMsg));
                         _backgroundNotificationService.FinishUploadTask(uploadTask);
@@ -126,6 +128,11 @@ namespace Soltanix.Mobile.Core.Data
                     trycount++;
                     _trace.Trace(MvxTraceLevel.Warning, "Upload", string.Format("Upload cancelled by timeout {0} ({1} Bytes) -> retry {2}", mediaType.ToString(), item.Length.ToString("#0.0"), trycount));
                 }
+                catch (HttpRequestException)
+                {
+                    _backgroundNotificationService.FinishUploadTask(uploadTask);
+                    throw;
+                }
             }
 
             _backgroundNotificationService.FinishUploadTask(uploadTask);
@@ -136,9 +143,7 @@ namespace Soltanix.Mobile.Core.Data
         {
             var uploadTask = new UploadTask();
             _backgroundNotificationService.AddUploadTask(uploadTask);
-            // item.Length is read before the null check, so a null array throws here and the null
-            // branch below is never reached.
-            _trace.Trace(MvxTraceLevel.Diagnostic, "Upload", string.Format("Upload {0} ({1} Bytes)", mediaType.ToString(), item.Length.ToString("#0.0")));
+            _trace.Trace(MvxTraceLevel.Diagnostic, "Upload", string.Format("Upload {0} ({1} Bytes)", mediaType.ToString(), item?.Length.ToString("#0.0")));
 
 			if (toastMessage)
 			{
@@ -198,6 +203,11 @@ namespace Soltanix.Mobile.Core.Data
 
                     trycount++;
                     _trace.Trace(MvxTraceLevel.Warning, "Upload", string.Format("Upload cancelled by timeout {0} ({1} Bytes) -> retry {2}", mediaType.ToString(), item.Length.ToString("#0.0"), trycount));
+                }
+                catch (HttpRequestException)
+                {
+                    _backgroundNotificationService.FinishUploadTask(uploadTask);
+                    throw;
                 }
             }
 
@@ -297,10 +307,10 @@ namespace Soltanix.Mobile.Core.Data
 
                         // Any part still marked false after its own retries fails the whole
                         // upload. This plain Exception is not an OperationCanceledException, so
-                        // the outer retry loop does not catch it and the task is not finished
-                        // here.
+                        // the outer retry loop does not catch it; the task is finished here.
                         if (uploadStatusList.Exists(u => u.Success == false))
                         {
+                            _backgroundNotificationService.FinishUploadTask(uploadTask);
                             throw new Exception("Single part upload failed.");
                         }
 
@@ -351,6 +361,11 @@ namespace Soltanix.Mobile.Core.Data
 
                     trycount++;
                     _trace.Trace(MvxTraceLevel.Warning, "Upload", string.Format("Upload cancelled by timeout {0} ({1} Bytes) -> retry {2}", mediaType.ToString(), item.Length.ToString("#0.0"), trycount));
+                }
+                catch (HttpRequestException)
+                {
+                    _backgroundNotificationService.FinishUploadTask(uploadTask);
+                    throw;
                 }
             }
 

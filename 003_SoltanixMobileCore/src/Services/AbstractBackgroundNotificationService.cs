@@ -40,7 +40,7 @@ namespace Soltanix.Mobile.Core.Services
             try
             {
                 // A failed read (null) counts as no notifications.
-                var result = await _notificationRepository.GetNotifications() ?? new NotificationResult { Notifications = new List<Notification>() };
+                var result = await _notificationRepository.GetNotifications(count) ?? new NotificationResult { Notifications = new List<Notification>() };
                 // Takes the count the server reports, not the number of notifications in the list.
                 NotificationCount = result.Count;
                 return result.Notifications;

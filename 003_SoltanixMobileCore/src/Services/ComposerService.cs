@@ -835,11 +835,10 @@ namespace Soltanix.Mobile.Core.Services
 							sceneComposition.SetContentItem (result);
 							// advance enumerators
 							sceneComposition = (videoElementsEnumerator.MoveNext ()) ? videoElementsEnumerator.Current : null;
-
-
-							// move to next scene
-							break;
 						}
+
+						// videoFiles has changed, so the pass ends here: on to the next scene, or the same one again
+						break;
 					}
 					// A pass that uploads nothing ends the loop instead of trying the same files forever.
 					if (videoFiles.Count == filesBefore)

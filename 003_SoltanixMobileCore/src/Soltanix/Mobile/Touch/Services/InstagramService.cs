@@ -65,12 +65,11 @@ namespace Soltanix.Mobile.Touch.Services
                 insatagramItem.MediaType = to_mediatype((string)item["type"]);
                 insatagramItem.ThumbUrl = (string)item["images"]["thumbnail"]["url"];
 
-                // Pictures take their size from the thumbnail but their media URL from the
-                // standard resolution image, so the size does not describe the linked file.
+                // Pictures take their size and media URL from the standard resolution image.
                 if(insatagramItem.MediaType == MediaType.Picture)
                 {
-                    insatagramItem.ImageWidth = (float)item["images"]["thumbnail"]["width"];
-                    insatagramItem.ImageHeight = (float)item["images"]["thumbnail"]["height"];
+                    insatagramItem.ImageWidth = (float)item["images"]["standard_resolution"]["width"];
+                    insatagramItem.ImageHeight = (float)item["images"]["standard_resolution"]["height"];
                     insatagramItem.MediaUrl = (string)item["images"]["standard_resolution"]["url"];
                 }
                 else if(insatagramItem.MediaType == MediaType.Video)
@@ -110,13 +109,13 @@ namespace Soltanix.Mobile.Touch.Services
         /// </summary>
         private async Task<string> GetItems()
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             // SOLTANIX_INSTAGRAM_URL may point this at another host.
             httpClient.BaseAddress = new Uri(Environment.GetEnvironmentVariable("SOLTANIX_INSTAGRAM_URL") ?? "https://api.instagram.com/v1/");
             // The token goes in the query string, read from Membership at call time.
             var request = new HttpRequestMessage(HttpMethod.Get, string.Format("users/self/media/recent/?access_token={0}", Membership.AccessToken));
 
-            var response = await httpClient.SendAsync(request);
+            using var response = await httpClient.SendAsync(request);
 
             if (!response.IsSuccessStatusCode)
                 throw new UnauthorizedAccessException(response.ReasonPhrase);
