@@ -74,6 +74,10 @@ namespace Soltanix.Tests
             await Mvx.Resolve<Soltanix.Mobile.Core.Data.IAccountRepository>().Register("eve+clips@example.com", "eve-secret", "Eve");
             vm.Email = "eve+clips@example.com";
             await Run(vm.SendCommand, () => vm.WasSent);
+
+            Soltanix.Mobile.Core.Data.AbstractRepository.BaseUrl = "http://127.0.0.1:1/";
+            await Run(vm.SendCommand, () => ((TestApp.Dialogs)Mvx.Resolve<IUserInteraction>()).Shown.Contains(CoreResources.NoInternet));
+            Assert.False(vm.IsLoading);
         }
 
         [Fact]

@@ -133,6 +133,21 @@ namespace Soltanix.Tests
         }
 
         [Fact]
+        public async Task PagesReadNoAccountAfterAFailedLoadAndAnOfflineSaveIsReported()
+        {
+            var account = await Shown<AccountViewModel>();
+            AbstractRepository.BaseUrl = "http://127.0.0.1:1/";
+            account.SaveCommand.Execute(null);
+            await Until(() => _dialogs.Shown.Contains(CoreResources.NoInternet));
+            AbstractRepository.BaseUrl = _server.Url;
+
+            TestApp.Settings.Token = "expired";
+            Assert.Null((await Shown<AccountViewModel>()).Email);
+            Assert.Null((await Shown<ProfileViewModel>()).FirstName);
+            Assert.Equal("Facebook", (await Shown<SocialMediaViewModel>()).OAuthMembershipViewModelList.Single().Provider);
+        }
+
+        [Fact]
         public async Task FacebookConnectsAndDisconnectsAndAnAccountLinkedElsewhereShowsTheConflict()
         {
             var social = await Shown<SocialMediaViewModel>();

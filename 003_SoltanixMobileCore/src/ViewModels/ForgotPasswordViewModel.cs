@@ -61,9 +61,8 @@ namespace Soltanix.Mobile.Core.ViewModels
         #region Commands
 
         /// <summary>
-        /// async void, so exceptions other than the two caught ones escape to the synchronization
-        /// context. A caught exception leaves result false, which means the unknown-email error is
-        /// also added.
+        /// async void, so every failure of the request is caught here. The unknown-email error is
+        /// added only when the server answered.
         /// </summary>
         private async void Send()
         {
@@ -71,7 +70,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             {
                 IsLoading = true;
 
-                var result = false;
+                bool? result = null;
 
                 try
                 {
@@ -86,18 +85,21 @@ namespace Soltanix.Mobile.Core.ViewModels
                 {
                     this.HandleWebException(ex);
                 }
+                catch (Exception ex)
+                {
+                    // A timeout or refused connection arrives as another exception type.
+                    this.HandleWebException(new WebException(ex.Message, ex));
+                }
 
-                // This is reached only after success or one of the two handled exceptions. Any
-                // other exception leaves IsLoading true.
                 IsLoading = false;
 
-                if (!result)
+                if (result == false)
                 {
                     ValidationResult.Errors.Add(new ValidationFailure("Email", CoreResources.ForgotPasswordViewModel_UnknownEmail));
                     RaisePropertyChanged(() => ValidationResult);
                 }
 
-                WasSent = result;
+                WasSent = result == true;
             }
 
             // Runs even when validation fails, so whatever was typed is saved as the stored email.

@@ -89,10 +89,10 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
         public string Email
         {
-            get { return _account.Email; }
+            get { return _account == null ? null : _account.Email; }
             set
             {
-                if (_account.Email == value)
+                if (_account == null || _account.Email == value)
                 {
                     return;
                 }
@@ -157,6 +157,11 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
                     // the login screen.
                     ValidationResult.Errors.Add(new ValidationFailure("Email", exception.Message));
                     RaisePropertyChanged(() => ValidationResult);
+                }
+                catch (Exception exception)
+                {
+                    // A missing network arrives as a web or HTTP request exception.
+                    this.HandleWebException(new WebException(exception.Message, exception));
                 }
             }
 

@@ -122,27 +122,27 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
         public string FirstName
         {
-            // These properties read the loaded account, so they must not be bound before LoadData
-            // has set it.
-            get { return _account.FirstName; }
-            set { _account.FirstName = value; }
+            // These properties read the loaded account; before LoadData has set it they read
+            // null and ignore writes.
+            get { return _account == null ? null : _account.FirstName; }
+            set { if (_account != null) _account.FirstName = value; }
         }
 
         public string LastName
         {
-            get { return _account.LastName; }
-            set { _account.LastName = value; }
+            get { return _account == null ? null : _account.LastName; }
+            set { if (_account != null) _account.LastName = value; }
         }
 
         public KeyValuePair<string, string> Language
         {
             // An account language missing from the list gives a default pair whose key and value
             // are both null.
-            get { return _languages.FirstOrDefault(p => p.Key == _account.Language); }
+            get { return _languages.FirstOrDefault(p => _account != null && p.Key == _account.Language); }
             set
             {
                 // Picking the language that is already set raises no change notification.
-                if (_account.Language == value.Key)
+                if (_account == null || _account.Language == value.Key)
                 {
                     return;
                 }

@@ -82,7 +82,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
                     try
                     {
-                        membership = _account.OAuthMemberships.FirstOrDefault(p => p.Provider == authenticationProvider) ?? new OAuthMembership { Provider = authenticationProvider};
+                        membership = (_account == null ? null : _account.OAuthMemberships.FirstOrDefault(p => p.Provider == authenticationProvider)) ?? new OAuthMembership { Provider = authenticationProvider};
                     }
                     catch (ArgumentNullException)
                     {
