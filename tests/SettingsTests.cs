@@ -133,12 +133,17 @@ namespace Soltanix.Tests
         }
 
         [Fact]
-        public async Task PagesReadNoAccountAfterAFailedLoadAndAnOfflineSaveIsReported()
+        public async Task PagesReadNoAccountAfterAFailedLoadAndOfflineSavesAreReported()
         {
             var account = await Shown<AccountViewModel>();
+            var profile = await Shown<ProfileViewModel>();
+            var settings = await Shown<SettingsViewModel>();
             AbstractRepository.BaseUrl = "http://127.0.0.1:1/";
+            _dialogs.Answer = true;
             account.SaveCommand.Execute(null);
-            await Until(() => _dialogs.Shown.Contains(CoreResources.NoInternet));
+            profile.SaveCommand.Execute(null);
+            settings.DeletionRequestCommand.Execute(null);
+            await Until(() => _dialogs.Shown.Count(d => d == CoreResources.NoInternet) == 3);
             AbstractRepository.BaseUrl = _server.Url;
 
             TestApp.Settings.Token = "expired";

@@ -375,6 +375,11 @@ namespace Soltanix.Mobile.Core.ViewModels
             {
                 this.HandleWebException(ex);
             }
+            catch (Exception ex)
+            {
+                // A missing network arrives as an HTTP request exception.
+                this.HandleWebException(new WebException(ex.Message, ex));
+            }
         }
 
         private void ShowViewModelInSettingsDeviceAgnostic<T>() where T : IMvxViewModel

@@ -108,6 +108,11 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
                 {
                     this.HandleWebException(webException);
                 }
+                catch (Exception exception)
+                {
+                    // A missing network arrives as an HTTP request exception.
+                    this.HandleWebException(new WebException(exception.Message, exception));
+                }
             }
         }
 
