@@ -134,6 +134,10 @@ namespace Soltanix.Tests
             for (var i = 0; i < 11; i++)
                 own.Add(await Post("Paging clip " + i));
 
+            var early = Mvx.IocConstruct<MainViewModel>().Feed;
+            await early.LoadMoreData();
+            Assert.Empty(early.CurrentCompositionList);
+
             var feed = (await OpenMain()).Feed;
             Assert.True(feed.ActiveFilteredCompositionList.NoCompositionsFromFriends);
             Assert.Equal(10, feed.CurrentCompositionList.Count);

@@ -9,6 +9,8 @@ using Cirrious.MvvmCross.ViewModels;
 using Common.Core.Services;
 using Common.Core.Services.OAuth;
 using Soltanix.Mobile.Core.Data;
+using Soltanix.Mobile.Core.Enumerations;
+using Soltanix.Mobile.Core.Models;
 using Soltanix.Mobile.Core.Services;
 using Soltanix.Mobile.Core.Services.RateMyApp;
 using Soltanix.Mobile.Core.ViewModels;
@@ -100,6 +102,21 @@ namespace Soltanix.Tests
         }
 
         [Fact]
+        public async Task ProfileLoadsEachPageOnceWhileOneIsLoading()
+        {
+            var name = Guid.NewGuid().ToString("N");
+            TestApp.Settings.Token = (await Mvx.Resolve<IAccountRepository>().Register(name + "@example.com", name + "-secret", "New User")).AccessToken;
+            for (var i = 0; i < 30; i++)
+                await Mvx.Resolve<ICompositionRepository>().Post(new Composition { Title = "Clip " + i, Privacy = PrivacyType.Private });
+            var profile = Mvx.IocConstruct<UserProfileViewModel>();
+            await profile.Init();
+            await profile.RefreshComposition();
+            await Task.WhenAll(profile.LoadMoreData(), profile.LoadMoreData());
+            Assert.Equal(30, profile.Compositions.Select(c => c.Item.Id).Distinct().Count());
+            Assert.Equal(30, profile.Compositions.Count);
+        }
+
+        [Fact]
         public async Task FollowAndUnfollowChangeTheServerAndTheCaption()
         {
             await SignIn("anna@example.com", "anna-secret");
@@ -152,6 +169,12 @@ namespace Soltanix.Tests
             Assert.Equal("", search.SearchTerm);
             Assert.Empty(search.CompositonResult);
             Assert.False(search.CompositionSearchResultWasEmpty || search.UserSearchResultWasEmpty);
+
+            Mvx.RegisterSingleton<IPushNotificationService>(new TestApp.RecordingPush());
+            TestApp.Settings.Token = "expired-token";
+            search.SearchTerm = "beach";
+            search.SearchCommand.Execute(null);
+            await Until(() => TestApp.Dispatcher.Shown.Last().ViewModelType == typeof(LoginRegisterViewModel));
         }
 
         [Fact]

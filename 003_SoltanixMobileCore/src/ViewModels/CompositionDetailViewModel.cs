@@ -71,10 +71,12 @@ namespace Soltanix.Mobile.Core.ViewModels
                         {
                                 this.HandleWebException(e);
                         }
-                        // Reached after success and after either handled exception, so the loading
-                        // state always clears; any other exception type skips this line and leaves
-                        // IsLoading true.
-                        IsLoading = false;
+                        finally
+                        {
+                                // Reached after success and after any exception, so the loading
+                                // state always clears.
+                                IsLoading = false;
+                        }
                 }
 
                 public bool ScrollToComments

@@ -190,6 +190,12 @@ namespace Soltanix.Mobile.Core.ViewModels
             await ActiveFilteredCompositionList.LoadMoreData();
             var list = new List<CompositionViewModel>();
 
+            if (ActiveFilteredCompositionList.Compositions == null)
+            {
+                IsLoadingMoreItems = false;
+                return;
+            }
+
             foreach (var com in ActiveFilteredCompositionList.Compositions)
             {
                 if (CurrentCompositionList.FirstOrDefault(com2 => com.Item.Id == com2.Item.Id) == null)

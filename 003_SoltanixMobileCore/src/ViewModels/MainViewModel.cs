@@ -353,7 +353,9 @@ namespace Soltanix.Mobile.Core.ViewModels
                 return new MvxCommand(() => 
                 { 
                     // Each friend's follow command toggles, so friends already followed are
-                    // skipped; FbFriends is null when no friends were loaded.
+                    // skipped; FbFriends is null when no friends were loaded, so nothing is followed.
+                    if (FbFriends == null)
+                        return;
                     foreach (var user in FbFriends.Where(f => !f.IsFollowedByCurrentUser))
                     {
                         user.FollowUnFollowCommand.Execute(null); 

@@ -637,10 +637,10 @@ namespace Soltanix.Mobile.Core.ViewModels
 			// over original.
 			var r = n.Zip(m, (o, f) => f ?? o)
 				.ToList();
-			// Only paths outside the chosen set are deleted, so the chosen file for each clip
-			// stays on disk after cancelling.
+			// The paths outside the chosen set and the chosen file of each clip are all deleted,
+			// as the composition is given up.
 			var v = OriginalVideoFiles.Union(FilteredVideoFiles).Except(r).ToList();
-			foreach (var file in v)
+			foreach (var file in v.Union(r))
 			{
 				if (!string.IsNullOrWhiteSpace(file))
 				{

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Cirrious.CrossCore;
@@ -143,12 +145,28 @@ namespace Soltanix.Mobile.Core.ViewModels
         }
 
         /// <summary>
-        /// async void, so exceptions from LoadData are not returned to the command and the caller
-        /// cannot await completion.
+        /// async void, so the caller cannot await completion; a failed search is reported here, as
+        /// an exception would not reach the command.
         /// </summary>
         private async void Search()
         {
-            await LoadData();
+            try
+            {
+                await LoadData();
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                if (this.HandleUnauthorizedAccess(e)) ShowViewModel<LoginRegisterViewModel>();
+            }
+            catch (WebException e)
+            {
+                this.HandleWebException(e);
+            }
+            catch (HttpRequestException)
+            {
+                // No connection or the server unreachable: the same message as a web error.
+                this.HandleWebException(null);
+            }
         }
 
         public ICommand ClearSearchCommand

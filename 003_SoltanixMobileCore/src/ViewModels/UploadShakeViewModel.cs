@@ -6,6 +6,7 @@ namespace Soltanix.Mobile.Core.ViewModels
     using System.Collections.Generic;
     using System.Linq;
     using System.Net;
+    using System.Net.Http;
     using System.Threading.Tasks;
     using Cirrious.CrossCore;
     using Cirrious.CrossCore.Platform;
@@ -186,9 +187,11 @@ namespace Soltanix.Mobile.Core.ViewModels
             set
             {
                 // Turning sharing on only takes effect once the connect callback reports success;
-                // until then _shareFacebook keeps its old value. This dereferences
-                // _facebookViewModel, so it needs Init to have run.
-                if (value)
+                // until then _shareFacebook keeps its old value. Before Init has built
+                // _facebookViewModel, the switch is only set back.
+                if (value && _facebookViewModel == null)
+                    RaisePropertyChanged(() => ShareFacebook);
+                else if (value)
                     _facebookViewModel.Connect((success) =>
                     {
                         _shareFacebook = success;
@@ -375,17 +378,24 @@ namespace Soltanix.Mobile.Core.ViewModels
                 }
                 catch (UnauthorizedAccessException ex)
                 {
-                    // Unauthorized and web errors are only reported; the method then still falls
-                    // through to delete the files and close, so the recorded videos are lost on
-                    // failure.
+                    // Unauthorized and web errors are reported and return early like a cancel, so
+                    // the recorded videos are kept on failure.
                     if (this.HandleUnauthorizedAccess(ex))
                     {
                         ShowViewModel<LoginRegisterViewModel>();
                     }
+                    return;
                 }
                 catch (WebException ex)
                 {
                     this.HandleWebException(ex);
+                    return;
+                }
+                catch (HttpRequestException)
+                {
+                    // No connection or the server unreachable: the same message as a web error.
+                    this.HandleWebException(null);
+                    return;
                 }
 
                 IsLoading = false;

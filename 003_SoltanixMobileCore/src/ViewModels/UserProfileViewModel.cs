@@ -244,9 +244,9 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 		public async Task LoadMoreData()
 		{
-			// Gives no protection against overlapping calls: _canLoadMore stays true until the
-			// request completes.
-			if (_canLoadMore) {
+			// A call while the previous one is still loading is ignored, as it would ask for the
+			// same offset again.
+			if (_canLoadMore && !IsLoadingMoreItems) {
 				IsLoadingMoreItems = true;
 				IList<Composition> compositions = null;
 
@@ -305,8 +305,12 @@ namespace Soltanix.Mobile.Core.ViewModels
 				this.HandleWebException (we);
 			}
 
-			// The list is cleared even when the request failed, so a failed refresh leaves an
-			// empty list rather than the old items.
+			// A failed refresh keeps the items shown and paging as it was.
+			if (compositions == null) {
+				IsRefreshingItems = false;
+				return;
+			}
+
 			_compositions.Clear();
 
 			if (compositions == null || compositions.Count == 0) {
