@@ -240,6 +240,12 @@ namespace Soltanix.Tests
             server = await Mvx.Resolve<ICompositionRepository>().Get(clip.Id);
             Assert.False(server.LikedByMe);
             Assert.Equal(5, server.LikeCount);
+
+            Mvx.RegisterSingleton<IPushNotificationService>(new TestApp.RecordingPush());
+            TestApp.Settings.Token = "expired-token";
+            card.LikeUnlikeCommand.Execute(null);
+            await Until(() => TestApp.Dispatcher.Shown.Any(r => r.ViewModelType == typeof(LoginRegisterViewModel)));
+            Assert.False(card.LikedByMe);
         }
 
         [Fact]

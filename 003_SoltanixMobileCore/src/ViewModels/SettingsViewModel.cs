@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Cirrious.CrossCore;
@@ -375,10 +376,10 @@ namespace Soltanix.Mobile.Core.ViewModels
             {
                 this.HandleWebException(ex);
             }
-            catch (Exception ex)
+            catch (HttpRequestException)
             {
-                // A missing network arrives as an HTTP request exception.
-                this.HandleWebException(new WebException(ex.Message, ex));
+                // No connection or the server unreachable: the same message as a web error.
+                this.HandleWebException(null);
             }
         }
 

@@ -362,30 +362,41 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
         private async void LikeUnlike()
         {
-            // A first tap likes the clip, a second tap takes the like back.
-            if (!LikedByMe)
+            try
             {
-                Like like = await _likeRepository.Post(Item);
-                // The count is raised before the list reload so the captions and the more-likes
-                // button reflect the new like.
-                LikeCount++;
-                (Item.Likes ?? (Item.Likes = new List<User>())).Add(like.User);
-                LoadAllLikes();
-                LikedByMe = true;
-                // Other view models showing this clip are notified through the messenger after
-                // local state is updated.
-                _messenger.Publish(new LikeMessage(this, "like", this));
-                _analytics.TrackEvent(AnalyticValues.EventCategoryCompositionLiked, AnalyticValues.EventActionDo, CoreResources.LikeClip, Item.Id);
+                // A first tap likes the clip, a second tap takes the like back.
+                if (!LikedByMe)
+                {
+                    Like like = await _likeRepository.Post(Item);
+                    // The count is raised before the list reload so the captions and the more-likes
+                    // button reflect the new like.
+                    LikeCount++;
+                    (Item.Likes ?? (Item.Likes = new List<User>())).Add(like.User);
+                    LoadAllLikes();
+                    LikedByMe = true;
+                    // Other view models showing this clip are notified through the messenger after
+                    // local state is updated.
+                    _messenger.Publish(new LikeMessage(this, "like", this));
+                    _analytics.TrackEvent(AnalyticValues.EventCategoryCompositionLiked, AnalyticValues.EventActionDo, CoreResources.LikeClip, Item.Id);
+                }
+                else
+                {
+                    Like like = await _likeRepository.Delete(Item);
+                    LikeCount--;
+                    if (Item.Likes != null)
+                        Item.Likes.Remove(Item.Likes.FirstOrDefault(u => u.Id == like.User.Id));
+                    LoadAllLikes();
+                    LikedByMe = false;
+                    _messenger.Publish(new LikeMessage(this, "unlike", this));
+                }
             }
-            else
+            catch (UnauthorizedAccessException e)
             {
-                Like like = await _likeRepository.Delete(Item);
-                LikeCount--;
-                if (Item.Likes != null)
-                    Item.Likes.Remove(Item.Likes.FirstOrDefault(u => u.Id == like.User.Id));
-                LoadAllLikes();
-                LikedByMe = false;
-                _messenger.Publish(new LikeMessage(this, "unlike", this));
+                // Every failed reply of the like and comment repositories, an expired session among them.
+                if (this.HandleUnauthorizedAccess(e))
+                {
+                    ShowViewModel<LoginRegisterViewModel>();
+                }
             }
         }
 
@@ -425,24 +436,34 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
 
         private async void SendComment()
         {
-            CommentResult result = await _commentRepository.Post(Item.Id, CommentText);
-            // A null result leaves both the list and the typed text unchanged.
-            if (result != null)
+            try
             {
-                CommentCount = result.CommentCount;
-                foreach (Comment comment in result.Comments)
+                CommentResult result = await _commentRepository.Post(Item.Id, CommentText);
+                // A null result leaves both the list and the typed text unchanged.
+                if (result != null)
                 {
-                    // Only top-level comments (no parent) are added to the list; replies in the
-                    // result are ignored.
-                    if (comment.ParentId == null)
+                    CommentCount = result.CommentCount;
+                    foreach (Comment comment in result.Comments)
                     {
-                        var c = new CommentViewModel(comment);
-                        Comments.Add(c);
-                        _analytics.TrackEvent(AnalyticValues.EventCategoryCompositionCommented, AnalyticValues.EventActionDo, CoreResources.SendClipComment, Item.Id);
-                        // The input box is cleared only when at least one top-level comment came
-                        // back.
-                        CommentText = null;
+                        // Only top-level comments (no parent) are added to the list; replies in the
+                        // result are ignored.
+                        if (comment.ParentId == null)
+                        {
+                            var c = new CommentViewModel(comment);
+                            Comments.Add(c);
+                            _analytics.TrackEvent(AnalyticValues.EventCategoryCompositionCommented, AnalyticValues.EventActionDo, CoreResources.SendClipComment, Item.Id);
+                            // The input box is cleared only when at least one top-level comment came
+                            // back.
+                            CommentText = null;
+                        }
                     }
+                }
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                if (this.HandleUnauthorizedAccess(e))
+                {
+                    ShowViewModel<LoginRegisterViewModel>();
                 }
             }
         }

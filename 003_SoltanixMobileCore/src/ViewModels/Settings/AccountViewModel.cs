@@ -158,10 +158,10 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
                     ValidationResult.Errors.Add(new ValidationFailure("Email", exception.Message));
                     RaisePropertyChanged(() => ValidationResult);
                 }
-                catch (Exception exception)
+                catch (HttpRequestException)
                 {
-                    // A missing network arrives as a web or HTTP request exception.
-                    this.HandleWebException(new WebException(exception.Message, exception));
+                    // No connection or the server unreachable: the same message as a web error.
+                    this.HandleWebException(null);
                 }
             }
 

@@ -108,10 +108,10 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
                 {
                     this.HandleWebException(webException);
                 }
-                catch (Exception exception)
+                catch (HttpRequestException)
                 {
-                    // A missing network arrives as an HTTP request exception.
-                    this.HandleWebException(new WebException(exception.Message, exception));
+                    // No connection or the server unreachable: the same message as a web error.
+                    this.HandleWebException(null);
                 }
             }
         }
