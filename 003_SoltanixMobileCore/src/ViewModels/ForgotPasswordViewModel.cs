@@ -85,10 +85,11 @@ namespace Soltanix.Mobile.Core.ViewModels
                 {
                     this.HandleWebException(ex);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    // A timeout or refused connection arrives as another exception type.
-                    this.HandleWebException(new WebException(ex.Message, ex));
+                    // A timeout or refused connection arrives as another exception type: the same
+                    // message as a web error.
+                    this.HandleWebException(null);
                 }
 
                 IsLoading = false;
