@@ -62,12 +62,12 @@ namespace Common.Core.Ads
         /// </summary>
         public static async void TrackView(BmBanner banner)
         {
-            using (var handler = new HttpClient())
+            using (var client = new HttpClient())
             {
                 try
                 {
                     var request = new HttpRequestMessage(HttpMethod.Get, banner.LogUrl);
-                    await handler.SendAsync(request);
+                    await client.SendAsync(request);
                 }
                 catch (Exception ex)
                 {
@@ -82,7 +82,7 @@ namespace Common.Core.Ads
         /// </summary>
         public static async Task<BmBanner> GetZoneInfo(int zoneId)
         {
-            using (var handler = new HttpClient())
+            using (var client = new HttpClient())
             {
                 try
                 {
@@ -91,17 +91,17 @@ namespace Common.Core.Ads
                     var request = new HttpRequestMessage(HttpMethod.Post, "http://ads.adprovider.example/www/delivery/axmlrpc.php");
                     request.Content = new StringContent(requestObject, Encoding.UTF8, "text/plain");
 
-                    using (var response = await handler.SendAsync(request))
+                    using (var response = await client.SendAsync(request))
                     {
                         if (response.IsSuccessStatusCode)
                         {
                             using (var content = await response.Content.ReadAsStreamAsync())
                             {
-                                var xmlResonse = XElement.Load(content);
+                                var xmlResponse = XElement.Load(content);
                                 // Finds member elements at any depth. Each one is read as its name
                                 // plus its first string value, and members with no string value
                                 // are ignored.
-                                var items = xmlResonse.DescendantsAndSelf("member");
+                                var items = xmlResponse.DescendantsAndSelf("member");
                                 var result = new BmBanner();
                                 foreach (var item in items)
                                 {
