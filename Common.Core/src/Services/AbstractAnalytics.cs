@@ -6,7 +6,7 @@ namespace Common.Core.Services
 {
     public abstract class AbstractAnalytics : IAnalytics
     {
-        private const string PageViewModel = "viewmodel";
+        private const string ViewModelSuffix = "viewmodel";
 
         /// <summary>
         /// Strips a trailing "viewmodel" in any letter case. "HomeViewModel" becomes "Home", while
@@ -15,8 +15,8 @@ namespace Common.Core.Services
         protected string GetViewName(MvxViewModel viewModel)
         {
             var viewName = viewModel.GetType().Name;
-            if (viewName.ToLower().EndsWith(PageViewModel))
-                viewName = viewName.Substring(0, viewName.Length - PageViewModel.Length);
+            if (viewName.ToLower().EndsWith(ViewModelSuffix))
+                viewName = viewName.Substring(0, viewName.Length - ViewModelSuffix.Length);
 
             return viewName;
         }
