@@ -22,10 +22,10 @@ namespace Common.Core.Utils
                 return resourceManager.GetString("DateTimeJustNow");
 
             if (timeSpan.TotalSeconds < 60)
-                return string.Format(resourceManager.GetString("DateTimeSeconds"), Convert.ToInt32(timeSpan.Seconds));
+                return string.Format(resourceManager.GetString("DateTimeSeconds"), timeSpan.Seconds);
 
             if (timeSpan.TotalMinutes < 60)
-                return string.Format(resourceManager.GetString("DateTimeMinutes"), Convert.ToInt32(timeSpan.Minutes));
+                return string.Format(resourceManager.GetString("DateTimeMinutes"), timeSpan.Minutes);
 
             // Hours and days use rounded totals. 100 minutes is 1.67 hours and shows as 2 hours.
             if (timeSpan.TotalHours < 24)
