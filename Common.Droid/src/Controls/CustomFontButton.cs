@@ -20,11 +20,11 @@ namespace Common.Droid.Controls {
 		public CustomFontButton (Context context, IAttributeSet attrs) : this (context, attrs, Android.Resource.Attribute.ButtonStyle) {}
 		public CustomFontButton (Context context, IAttributeSet attrs, int defStyle) : base (context, attrs, defStyle) {
 			// The font name comes from the customFont attribute in the layout XML.
-			var a = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomFonts);
-			var fontName = a.GetString(Resource.Styleable.CustomFonts_customFont);
+			var styledAttributes = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomFonts);
+			var fontName = styledAttributes.GetString(Resource.Styleable.CustomFonts_customFont);
 			SetCustomFont(fontName);
 			// The TypedArray is pooled, so it must not be used after Recycle.
-			a.Recycle();
+			styledAttributes.Recycle();
 		}
 
 		/// <summary>

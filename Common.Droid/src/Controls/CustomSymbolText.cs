@@ -19,11 +19,11 @@ namespace Common.Droid.Controls {
 		public CustomSymbolText (Context context, IAttributeSet attrs) : this (context, attrs, 0) {}
 		public CustomSymbolText (Context context, IAttributeSet attrs, int defStyle) : base (context, attrs, defStyle) {
 			// The font name is read from the customFont attribute in the layout XML.
-			var a = context.ObtainStyledAttributes (attrs, Resource.Styleable.CustomFonts);
-			var fontName = a.GetString (Resource.Styleable.CustomFonts_customFont);
+			var styledAttributes = context.ObtainStyledAttributes (attrs, Resource.Styleable.CustomFonts);
+			var fontName = styledAttributes.GetString (Resource.Styleable.CustomFonts_customFont);
 			SetCustomFont (fontName);
 			// Recycle returns the pooled TypedArray; do not touch it afterwards.
-			a.Recycle ();
+			styledAttributes.Recycle ();
 
 		}
 

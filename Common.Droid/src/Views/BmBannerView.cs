@@ -24,12 +24,12 @@ namespace Common.Droid.Views {
 
 		public BmBannerView(Context context, IAttributeSet attrs) 
 			: base(context, attrs) {
-			var a = context.ObtainStyledAttributes(attrs, Resource.Styleable.BmBannerView);
+			var styledAttributes = context.ObtainStyledAttributes(attrs, Resource.Styleable.BmBannerView);
 			// A missing zoneId attribute reads as 0, which hides the view.
-			var zoneId = a.GetInteger(Resource.Styleable.BmBannerView_zoneId, 0);
+			var zoneId = styledAttributes.GetInteger(Resource.Styleable.BmBannerView_zoneId, 0);
 			_zoneId = zoneId;
 			SetZoneId(zoneId);
-			a.Recycle();
+			styledAttributes.Recycle();
 		}
 
 		private int _zoneId;
