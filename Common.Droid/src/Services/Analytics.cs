@@ -20,8 +20,8 @@ namespace Common.Droid.Services {
 		public override void TrackEvent(string category, string action, string label, long value = 0) {
 			var tracker = GetTracker ();
 			// The Java API takes a boxed Long, so the value is wrapped.
-			var Event = MapBuilder.CreateEvent(category, action, label, new Long(value)).Build();
-			tracker.Send (Event);
+			var eventHit = MapBuilder.CreateEvent(category, action, label, new Long(value)).Build();
+			tracker.Send (eventHit);
 		}
 	}
 }
