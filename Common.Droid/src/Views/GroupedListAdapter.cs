@@ -71,10 +71,10 @@ namespace Common.Droid.Views {
 
         protected override void SetItemsSource(IEnumerable list) {
             // Anything other than a sequence of StringKeyGroup<T> clears the index and the list.
-            var casted = list as IEnumerable<StringKeyGroup<T>>;
+            var groups = list as IEnumerable<StringKeyGroup<T>>;
 
 			// Clear all of our data
-			if (casted == null) {
+			if (groups == null) {
 				_sectionHeaders		= null;
 				_sectionLookup		= null;
 				_reverseSectionLookup = null;
@@ -82,35 +82,35 @@ namespace Common.Droid.Views {
 				return;
 			}
 
-            var someList		= new List<object>();
+            var flatList		= new List<object>();
             _sectionLookup		= new List<int>();
             _reverseSectionLookup = new List<int>();
             var sections		= new List<string>();
 
-            var index = 0;
+            var sectionIndex = 0;
 
-			foreach (var stringKeyGroup in casted) {
+			foreach (var stringKeyGroup in groups) {
 				// Position of this group's header row in the flattened list.
-				_sectionLookup.Add(someList.Count);
+				_sectionLookup.Add(flatList.Count);
 
 				string key = stringKeyGroup.Key;
 				sections.Add(key);
 				// <= adds Count+1 entries, one for the header and one per item. Example: groups
 				// A(2) and B(1) give [A,a1,a2,B,b1], lookup [0,3] and reverse [0,0,0,1,1].
 				for (int i = 0; i <= stringKeyGroup.Count; i++) {
-					_reverseSectionLookup.Add(index);
+					_reverseSectionLookup.Add(sectionIndex);
 				}
-				someList.Add(key);
+				flatList.Add(key);
 
-				someList.AddRange(stringKeyGroup.Select(x => (object) x));
-				index++;
+				flatList.AddRange(stringKeyGroup.Select(x => (object) x));
+				sectionIndex++;
 			}
 
 
             // Example: "Breakfast Menu" becomes "Breakfast ".
             _sectionHeaders = CreateJavaStringArray(sections.Select(x => x.Length > 10 ? x.Substring(0, 10) : x).ToList());
 
-            base.SetItemsSource(someList);
+            base.SetItemsSource(flatList);
         }
 
 
