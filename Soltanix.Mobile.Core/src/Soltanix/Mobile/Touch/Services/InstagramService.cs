@@ -35,7 +35,7 @@ namespace Soltanix.Mobile.Touch.Services
 
         /// <summary>
         /// Only items whose type equals mediaType are returned; any other type in the response
-        /// makes the whole call throw, because to_mediatype rejects it.
+        /// makes the whole call throw, because ToMediaType rejects it.
         /// </summary>
         public async Task<List<IMediathekItem>> GetItems(MediaType mediaType)
         {
@@ -48,39 +48,39 @@ namespace Soltanix.Mobile.Touch.Services
 
             List<IMediathekItem> items = new List<IMediathekItem>();
 
-            IEnumerable<JToken> test = JObject.Parse(json)["data"].AsEnumerable();
-            foreach (JToken item in test)
+            IEnumerable<JToken> mediaItems = JObject.Parse(json)["data"].AsEnumerable();
+            foreach (JToken item in mediaItems)
             {
-                var insatagramItem = new InstagramMediathekItem(_composerService);
-                insatagramItem.IsFolder = false;
+                var instagramItem = new InstagramMediathekItem(_composerService);
+                instagramItem.IsFolder = false;
                 // Every item gets the same fixed duration of 5.
-                insatagramItem.Duration = 5;
-                insatagramItem.ExternalId = (string) item["id"];
+                instagramItem.Duration = 5;
+                instagramItem.ExternalId = (string) item["id"];
 
                 // Only posts whose caption object has values get a title; the rest keep the
                 // default.
                 if (item["caption"].HasValues)
-                    insatagramItem.Title = (string)item["caption"]["text"];
+                    instagramItem.Title = (string)item["caption"]["text"];
 
-                insatagramItem.MediaType = to_mediatype((string)item["type"]);
-                insatagramItem.ThumbUrl = (string)item["images"]["thumbnail"]["url"];
+                instagramItem.MediaType = ToMediaType((string)item["type"]);
+                instagramItem.ThumbUrl = (string)item["images"]["thumbnail"]["url"];
 
                 // Pictures take their size and media URL from the standard resolution image.
-                if(insatagramItem.MediaType == MediaType.Picture)
+                if(instagramItem.MediaType == MediaType.Picture)
                 {
-                    insatagramItem.ImageWidth = (float)item["images"]["standard_resolution"]["width"];
-                    insatagramItem.ImageHeight = (float)item["images"]["standard_resolution"]["height"];
-                    insatagramItem.MediaUrl = (string)item["images"]["standard_resolution"]["url"];
+                    instagramItem.ImageWidth = (float)item["images"]["standard_resolution"]["width"];
+                    instagramItem.ImageHeight = (float)item["images"]["standard_resolution"]["height"];
+                    instagramItem.MediaUrl = (string)item["images"]["standard_resolution"]["url"];
                 }
-                else if(insatagramItem.MediaType == MediaType.Video)
+                else if(instagramItem.MediaType == MediaType.Video)
                 {
-                    insatagramItem.ImageWidth = (float)item["videos"]["standard_resolution"]["width"];
-                    insatagramItem.ImageHeight = (float)item["videos"]["standard_resolution"]["height"];
-                    insatagramItem.MediaUrl = (string)item["videos"]["standard_resolution"]["url"];
+                    instagramItem.ImageWidth = (float)item["videos"]["standard_resolution"]["width"];
+                    instagramItem.ImageHeight = (float)item["videos"]["standard_resolution"]["height"];
+                    instagramItem.MediaUrl = (string)item["videos"]["standard_resolution"]["url"];
                 }
 
-                if (mediaType == insatagramItem.MediaType)
-                    items.Add(insatagramItem);
+                if (mediaType == instagramItem.MediaType)
+                    items.Add(instagramItem);
             }
 
             return items;
@@ -90,7 +90,7 @@ namespace Soltanix.Mobile.Touch.Services
         /// Maps the service's type string to MediaType; any value other than "image" or "video"
         /// throws ArgumentException.
         /// </summary>
-        private MediaType to_mediatype(string instagramTypeString)
+        private MediaType ToMediaType(string instagramTypeString)
         {
             switch (instagramTypeString)
             {
@@ -132,11 +132,11 @@ namespace Soltanix.Mobile.Touch.Services
         {
             get
             {
-                var instagramMembership = _accountService.Account.OAuthMemberships
+                var instagramMemberships = _accountService.Account.OAuthMemberships
                     .Where(m => m.Provider == OAuthProvider.Instagram);
 
-                if (instagramMembership != null && instagramMembership.Any())
-                    return instagramMembership.First();
+                if (instagramMemberships != null && instagramMemberships.Any())
+                    return instagramMemberships.First();
 
                 return null;
             }
