@@ -582,14 +582,14 @@ namespace Soltanix.Mobile.Core.Services
             insertionStartTime = -1;
             preferredStartTime = Math.Max(preferredStartTime, 0);
 
-			List<CompositionElementViewModel> tmpElements = CurrentComposition.Tracks [trackIdx].Elements.ToList();
+			List<CompositionElementViewModel> otherElements = CurrentComposition.Tracks [trackIdx].Elements.ToList();
 			// The element itself is excluded, so moving an element within its own track does not
 			// collide with its current position.
-			tmpElements.Remove(element);
+			otherElements.Remove(element);
 
             var preferredEndtime = preferredStartTime + element.Duration;
 
-            if (!(tmpElements.Any()))
+            if (!(otherElements.Any()))
             {
                 // On an empty track the preferred start is kept if the clip still ends within
                 // MaxClipDuration. Otherwise the element falls back to 0 if it fits at all.
@@ -609,15 +609,15 @@ namespace Soltanix.Mobile.Core.Services
                 }
             }
         
-			tmpElements = tmpElements.OrderBy(e => e.StartTime).ToList();
+			otherElements = otherElements.OrderBy(e => e.StartTime).ToList();
 
 			// Gap i runs from the end of element i-1 (0 for the first gap) to the start of element
 			// i (MaxClipDuration after the last one). For example, elements at 0-5 and 8-12 with a
 			// maximum of 30 give the gaps 0-0, 5-8 and 12-30.
-			for (var i = 0; i <= tmpElements.Count(); ++i)
+			for (var i = 0; i <= otherElements.Count(); ++i)
             {
-				var currentEndTime = (i == 0) ? 0 : tmpElements[i - 1].StartTime + tmpElements[i-1].Duration;
-				var nextStartTime = (i == tmpElements.Count()) ? _settings.MaxClipDuration (AccountService.PremiumEnabled) : tmpElements[i].StartTime;
+				var currentEndTime = (i == 0) ? 0 : otherElements[i - 1].StartTime + otherElements[i-1].Duration;
+				var nextStartTime = (i == otherElements.Count()) ? _settings.MaxClipDuration (AccountService.PremiumEnabled) : otherElements[i].StartTime;
 
                 if ((currentEndTime <= preferredStartTime) && (preferredEndtime <= nextStartTime))
                 {
@@ -629,10 +629,10 @@ namespace Soltanix.Mobile.Core.Services
 			// This runs only if the preferred time fits no gap. The element goes at the start of
 			// the earliest gap long enough for it; in the example above, a 4-second element lands
 			// at 12.
-			for (var i = 0; i <= tmpElements.Count(); ++i)
+			for (var i = 0; i <= otherElements.Count(); ++i)
             {
-				var currentEndTime = (i == 0) ? 0 : tmpElements[i - 1].StartTime + tmpElements[i-1].Duration;
-				var nextStartTime = (i == tmpElements.Count()) ? _settings.MaxClipDuration (AccountService.PremiumEnabled) : tmpElements[i].StartTime;
+				var currentEndTime = (i == 0) ? 0 : otherElements[i - 1].StartTime + otherElements[i-1].Duration;
+				var nextStartTime = (i == otherElements.Count()) ? _settings.MaxClipDuration (AccountService.PremiumEnabled) : otherElements[i].StartTime;
 
                 if ((nextStartTime - currentEndTime) >= element.Duration)
                 {
@@ -779,14 +779,14 @@ namespace Soltanix.Mobile.Core.Services
 
         #region UploadComposition
 
-        public async Task<TrackCompositionViewModel> UploadComposition(TrackCompositionViewModel templateTrackCompositionComposition,
+        public async Task<TrackCompositionViewModel> UploadComposition(TrackCompositionViewModel trackComposition,
             ShareModel shareModel, IList<string> videoFiles, 
 			bool muteAudioTracksOfVideos = false)
         {
             // prepare backend
             #region videofile clipping
 
-			List<CompositionElementViewModel> videoElements = templateTrackCompositionComposition.Tracks
+			List<CompositionElementViewModel> videoElements = trackComposition.Tracks
 				.SelectMany(t => t.Elements).Where(e => e.MediaType == MediaType.Video 
 					&& e.ContentItemId == 0 && !(MediaPool.Instagram == e.MediaPool)).ToList ();
 
@@ -795,24 +795,24 @@ namespace Soltanix.Mobile.Core.Services
 			{
 				var videoElementsEnumerator = videoElements.GetEnumerator ();
 
-				var sceneComposition = videoElementsEnumerator.MoveNext() ? videoElementsEnumerator.Current : null;
+				var sceneElement = videoElementsEnumerator.MoveNext() ? videoElementsEnumerator.Current : null;
 				// Each scene gets its own timeout source. It is replaced only after a
 				// cancellation, so a source that is still unused carries over to the next pass.
 				CancellationTokenSource sceneCancellationTokenSource = new CancellationTokenSource (TimeSpan.FromMinutes (AbstractRepository.VideoUploadTimeoutMinutes));
 
 				// Each pass registers the source and walks the remaining files. A successful
 				// upload removes its file from videoFiles, which the caller sees as well.
-				while ((null != sceneComposition) && (0 < videoFiles.Count))
+				while ((null != sceneElement) && (0 < videoFiles.Count))
 				{
 					CancellationTokenSources.Add (sceneCancellationTokenSource);
 					var filesBefore = videoFiles.Count;
 					var enumerator = videoFiles.GetEnumerator ();
 
-					while (enumerator.MoveNext () && (null != sceneComposition))
+					while (enumerator.MoveNext () && (null != sceneElement))
 					{
 						var file = enumerator.Current;
 
-						var result = await UploadVideoFile (file, sceneComposition.Title, sceneCancellationTokenSource.Token);
+						var result = await UploadVideoFile (file, sceneElement.Title, sceneCancellationTokenSource.Token);
 
 						if (null == result)
 						{
@@ -824,17 +824,17 @@ namespace Soltanix.Mobile.Core.Services
 
 						videoFiles.Remove (file);
 
-						if (null != (sceneComposition) && !result.Id.Equals(0))
+						if (null != (sceneElement) && !result.Id.Equals(0))
 						{
-							if (muteAudioTracksOfVideos) sceneComposition.Volume = 0;
+							if (muteAudioTracksOfVideos) sceneElement.Volume = 0;
 							// Set image width and height
-							sceneComposition.ImageWidth = result.MaxWidth;
-							sceneComposition.ImageHeight = result.MaxHeight;
+							sceneElement.ImageWidth = result.MaxWidth;
+							sceneElement.ImageHeight = result.MaxHeight;
 							// The scene names the uploaded file. It is already in its track, so it
 							// is filled in place rather than added a second time.
-							sceneComposition.SetContentItem (result);
+							sceneElement.SetContentItem (result);
 							// advance enumerators
-							sceneComposition = (videoElementsEnumerator.MoveNext ()) ? videoElementsEnumerator.Current : null;
+							sceneElement = (videoElementsEnumerator.MoveNext ()) ? videoElementsEnumerator.Current : null;
 						}
 
 						// videoFiles has changed, so the pass ends here: on to the next scene, or the same one again
@@ -856,7 +856,7 @@ namespace Soltanix.Mobile.Core.Services
 			// names the uploaded files.
 			var imageCancellationTokenSource = new CancellationTokenSource (TimeSpan.FromMinutes (AbstractRepository.VideoUploadTimeoutMinutes));
 			CancellationTokenSources.Add (imageCancellationTokenSource);
-			foreach (var image in templateTrackCompositionComposition.Tracks.SelectMany(t => t.Elements)
+			foreach (var image in trackComposition.Tracks.SelectMany(t => t.Elements)
 				.Where(e => e.MediaType == MediaType.Picture && e.ContentItemId == 0 && !(MediaPool.Instagram == e.MediaPool || MediaPool.Facebook == e.MediaPool)).ToList ())
 			{
 				var uploaded = await UploadImageFile (image.Url, image.Title, imageCancellationTokenSource.Token);
@@ -868,11 +868,11 @@ namespace Soltanix.Mobile.Core.Services
             // send composition to backend
 			var updateApiModel = new UpdateTrackCompositionApiModel
 			{
-				Title = templateTrackCompositionComposition.Title,
-				Description = templateTrackCompositionComposition.Description,
-				Privacy = templateTrackCompositionComposition.Privacy.ToString(),
-				TemplateId = templateTrackCompositionComposition.TemplateId,
-				Tracks = templateTrackCompositionComposition.GetApiTrackModels()
+				Title = trackComposition.Title,
+				Description = trackComposition.Description,
+				Privacy = trackComposition.Privacy.ToString(),
+				TemplateId = trackComposition.TemplateId,
+				Tracks = trackComposition.GetApiTrackModels()
 			};
             var composition = await _compositionRepository.PostTrackComposition(updateApiModel);
 

@@ -55,7 +55,7 @@ namespace Soltanix.Mobile.Core.Services
         /// <summary>
         /// The task yields the composition returned after the upload.
         /// </summary>
-        Task<TrackCompositionViewModel> UploadComposition(TrackCompositionViewModel templateTrackCompositionComposition, ShareModel shareModel, IList<string> videoFiles, bool muteAudioTracksOfVideos = false);
+        Task<TrackCompositionViewModel> UploadComposition(TrackCompositionViewModel trackComposition, ShareModel shareModel, IList<string> videoFiles, bool muteAudioTracksOfVideos = false);
         float BackendRenderingWidth { get; }
         float BackendRenderingHeight { get; }
         VideoFilterType VideoFilterEffect { get; set; }
