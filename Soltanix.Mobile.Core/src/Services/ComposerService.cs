@@ -204,18 +204,16 @@ namespace Soltanix.Mobile.Core.Services
 		{
 			// When no composition exists yet, an empty one is created first.
 			if (null == CurrentComposition) CurrentComposition = await Create ();
-			TrackCompositionViewModel composition = CurrentComposition;
 
-			bool result = await AddElement (composition, element, mediaPool, layer, startTime, false, imageWidth, imageHeight);
+			bool result = await AddElement (CurrentComposition, element, mediaPool, layer, startTime, false, imageWidth, imageHeight);
 			return result;
 		}
 
 		public async Task<bool> AddElement(CompositionElementViewModel compositionElementViewModel, int layer = -1)
         {
 			if (null == CurrentComposition) CurrentComposition = await Create ();
-			TrackCompositionViewModel composition = CurrentComposition;
 
-			bool result = await AddElement (composition, compositionElementViewModel, layer);
+			bool result = await AddElement (CurrentComposition, compositionElementViewModel, layer);
 			return result;
         }
 
@@ -342,8 +340,8 @@ namespace Soltanix.Mobile.Core.Services
 			x = Math.Min (x, BackendRenderingWidth - scaledHalfWidth);
 			y = Math.Min (y, BackendRenderingHeight - scaledHalfHeight);
 
-			image.PosX = (int) Math.Round ((double) x);
-			image.PosY = (int) Math.Round ((double) y);
+			image.PosX = (int) Math.Round (x);
+			image.PosY = (int) Math.Round (y);
 
 			if (Verbose)
 			{
