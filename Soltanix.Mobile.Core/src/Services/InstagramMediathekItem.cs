@@ -116,7 +116,7 @@ namespace Soltanix.Mobile.Core.Services
 				                           ExternalUrl = item.MediaUrl,
 				                           MediaPool = item.MediaPool
 			                           };
-			var compElementModel = new CompositionElementViewModel (element) {
+			var elementViewModel = new CompositionElementViewModel (element) {
 				                                   ImageWidth = item.ImageWidth,
 				                                   ImageHeight = item.ImageHeight,
 				                                   ThumbUrl = item.ThumbUrl,
@@ -124,7 +124,7 @@ namespace Soltanix.Mobile.Core.Services
 			                                   };
 			
 			// Passing -1 as the position leaves the placement to the composer service.
-			composerService.AddElement (compElementModel, -1);
+			composerService.AddElement (elementViewModel, -1);
 		}
 	}
 }
