@@ -282,7 +282,7 @@ namespace Soltanix.Mobile.Core.Data
                                 // Part numbers start at 1 while the status list is zero-based, so
                                 // part N writes entry N - 1. The entry is captured outside the
                                 // continuation so each chunk updates its own slot.
-                                var tuploadStatus = uploadStatusList[part - 1];
+                                var uploadStatus = uploadStatusList[part - 1];
                                 // All chunks are started without awaiting, so every part is in
                                 // flight at once and each may run its own retries in parallel.
                                 listParts.Add(this.UploadChunk(upload.Token, chunk, part, cancellationToken)
@@ -293,7 +293,7 @@ namespace Soltanix.Mobile.Core.Data
                                         // cancelled chunk shows up as a failed entry, not as
                                         // OperationCanceledException.
                                         var result = t.Result;
-                                        tuploadStatus.Success = result;
+                                        uploadStatus.Success = result;
                                         return result;                                        
                                     }));
                             }
