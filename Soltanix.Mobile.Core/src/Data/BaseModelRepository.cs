@@ -24,11 +24,11 @@ namespace Soltanix.Mobile.Core.Data {
         /// gives "Order/7".
         /// </summary>
         protected virtual async Task<IList<T>> GetList(string getUrl, params object[] urlParameters) {
-            IList<T> respCustomers = null;
+            IList<T> result = null;
             HttpResponseMessage response = await this.GetRequest(getUrl, urlParameters);
             if (response.IsSuccessStatusCode) {
                 string data = await response.Content.ReadAsStringAsync();
-                respCustomers = JsonConvert.DeserializeObject<List<T>>(data);
+                result = JsonConvert.DeserializeObject<List<T>>(data);
             }
             else {
                 // Every non-success status, not just 401/403, surfaces as
@@ -36,7 +36,7 @@ namespace Soltanix.Mobile.Core.Data {
                 // all failed replies.
                 throw new UnauthorizedAccessException(response.ReasonPhrase);
             }
-            return respCustomers;
+            return result;
         }
 
         public virtual async Task<T> Get(int id) {
@@ -44,16 +44,16 @@ namespace Soltanix.Mobile.Core.Data {
         }
 
         protected async Task<T> GetItem(string url, params object[] urlParameters) {
-            T respCustomers;
+            T result;
             HttpResponseMessage response = await this.GetRequest(url, urlParameters);
             if (response.IsSuccessStatusCode) {
                 string data = await response.Content.ReadAsStringAsync();
-                respCustomers = JsonConvert.DeserializeObject<T>(data);
+                result = JsonConvert.DeserializeObject<T>(data);
             }
             else {
                 throw new UnauthorizedAccessException(response.ReasonPhrase);
             }
-            return respCustomers;
+            return result;
         }
 
         /// <summary>
@@ -93,16 +93,16 @@ namespace Soltanix.Mobile.Core.Data {
         }
 
         protected async Task<T> Post(string url, string postData, params object[] urlParameters) {
-            T respCustomers;
+            T result;
             HttpResponseMessage response = await this.SendRequest(url, HttpMethod.Post, postData, urlParameters);
             if (response.IsSuccessStatusCode) {
                 string data = await response.Content.ReadAsStringAsync();
-                respCustomers = JsonConvert.DeserializeObject<T>(data);
+                result = JsonConvert.DeserializeObject<T>(data);
             }
             else {
                 throw new UnauthorizedAccessException(response.ReasonPhrase);
             }
-            return respCustomers;
+            return result;
         }
 
         public Task<List<T>> Post(List<T> models) {
@@ -113,10 +113,10 @@ namespace Soltanix.Mobile.Core.Data {
             // Sends an empty body; the record is addressed only by its Id in the path.
             HttpResponseMessage response = await this.SendRequest("{0}/{1}", HttpMethod.Delete, "", typeof(T).Name, model.Id);
             string data = "";
-            T respCustomers = default(T);
+            T result = default(T);
             if (response.IsSuccessStatusCode) {
                 data = await response.Content.ReadAsStringAsync();
-                respCustomers = JsonConvert.DeserializeObject<T>(data);
+                result = JsonConvert.DeserializeObject<T>(data);
             }
             else { throw new UnauthorizedAccessException(response.ReasonPhrase); }
             return;
