@@ -17,16 +17,16 @@ namespace Soltanix.Mobile.Core.Data
 		{
 			var jsonData = JsonConvert.SerializeObject (contactData);
 
-			var request = await SendRequest ("Contact", HttpMethod.Post, data: jsonData);
+			var response = await SendRequest ("Contact", HttpMethod.Post, data: jsonData);
 
 			// A failed status throws rather than returning false, so callers only ever see true or
 			// an exception.
-			if (request.IsSuccessStatusCode)
+			if (response.IsSuccessStatusCode)
 			{
 				return true;
 			}
 
-			throw new UnauthorizedAccessException (request.ReasonPhrase);
+			throw new UnauthorizedAccessException (response.ReasonPhrase);
 		}
 	
 	}

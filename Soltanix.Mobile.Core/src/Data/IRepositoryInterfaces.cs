@@ -178,7 +178,7 @@ namespace Soltanix.Mobile.Core.Data
 
     public interface IContactRepository
     {
-        Task<bool> Post(Contact conatctData);
+        Task<bool> Post(Contact contactData);
     }
 
     public interface IStaticContentRepository
