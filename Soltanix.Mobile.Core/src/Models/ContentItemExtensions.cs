@@ -31,10 +31,10 @@ namespace Soltanix.Mobile.Core.Models
             var id = target.Id;
             if (target is CompositionElementModel)
             {
-                var c = target as CompositionElementModel;
-                if (c != null)
+                var element = target as CompositionElementModel;
+                if (element != null)
                 {
-                    id = c.ContentItemId;
+                    id = element.ContentItemId;
                 }
             }
             var fileExtension = target.FileExtension;
