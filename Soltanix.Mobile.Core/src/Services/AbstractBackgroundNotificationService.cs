@@ -22,7 +22,7 @@ namespace Soltanix.Mobile.Core.Services
         private Timer _timer;
         private int _notificationCount;
         private int _totalUploads;
-        private TimeSpan _updateIntervall = new TimeSpan(0, 2, 0);
+        private TimeSpan _updateInterval = new TimeSpan(0, 2, 0);
         /// <summary>
         /// Starts unset, so the first read fetches the count.
         /// </summary>
@@ -102,7 +102,7 @@ namespace Soltanix.Mobile.Core.Services
             try
             {
                 // Fetch only when forced or when the interval has elapsed since the last fetch.
-                if (forceUpdate || DateTime.Now - _lastCountRefresh > _updateIntervall)
+                if (forceUpdate || DateTime.Now - _lastCountRefresh > _updateInterval)
                 {
                     // The timestamp is set before the await, so reads made while the request runs
                     // do not start another one.
@@ -135,7 +135,7 @@ namespace Soltanix.Mobile.Core.Services
             // every 120000 ms.
             if (_timer == null)
             {
-                _timer = new Timer(delegate(object args) { RefreshNotificationCount(); }, null, (int)_updateIntervall.TotalMilliseconds, (int)_updateIntervall.TotalMilliseconds);
+                _timer = new Timer(delegate(object state) { RefreshNotificationCount(); }, null, (int)_updateInterval.TotalMilliseconds, (int)_updateInterval.TotalMilliseconds);
             }
         }
 
