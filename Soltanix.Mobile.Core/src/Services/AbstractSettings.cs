@@ -211,10 +211,10 @@ namespace Soltanix.Mobile.Core.Services
         {
             get
             {
-                int v = 0;
-                // If TryParse fails, v is set to 0, so a missing or non-numeric value reads as 0.
-                int.TryParse(GetSetting(PushTrustActionCountKey), out v);
-                return v;
+                int count = 0;
+                // If TryParse fails, count is set to 0, so a missing or non-numeric value reads as 0.
+                int.TryParse(GetSetting(PushTrustActionCountKey), out count);
+                return count;
             }
             set { SaveSetting(PushTrustActionCountKey, value.ToString()); }
         }
@@ -236,15 +236,15 @@ namespace Soltanix.Mobile.Core.Services
         {
             get
             {
-                Int32 v = 0;
-                Int32.TryParse(GetSetting(RatingStateKey), out v);
-                return (Enumerations.SoltanixRatingState)v;
+                Int32 state = 0;
+                Int32.TryParse(GetSetting(RatingStateKey), out state);
+                return (Enumerations.SoltanixRatingState)state;
             }
             set
             {
-                var v = (Int32)value;
+                var state = (Int32)value;
                 // Appending String.Empty turns the integer into its decimal text.
-                SaveSetting(RatingStateKey, v + String.Empty);
+                SaveSetting(RatingStateKey, state + String.Empty);
             }
         }
 
