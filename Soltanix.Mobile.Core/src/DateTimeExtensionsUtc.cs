@@ -8,38 +8,38 @@ namespace Soltanix.Mobile.Core
     {
         public static string TimeAgoUtc(this DateTime target, Type resourceType = null)
         {
-            var rm = new ResourceManager(resourceType ?? typeof(Resources.CoreResources));
+            var resourceManager = new ResourceManager(resourceType ?? typeof(Resources.CoreResources));
 
             // Both sides are compared as local time, so target must be UTC or of unspecified kind;
             // a local target is not shifted. A future time gives a negative span and falls to the
             // just-now text.
-            TimeSpan ts = new TimeSpan(DateTime.Now.Ticks - target.ToLocalTime().Ticks);
-            string resourceKey;
-            if (ts.TotalSeconds <= 0)
+            TimeSpan elapsed = new TimeSpan(DateTime.Now.Ticks - target.ToLocalTime().Ticks);
+            string timeAgoText;
+            if (elapsed.TotalSeconds <= 0)
             {
-                resourceKey = rm.GetString("DateTimeJustNow");
+                timeAgoText = resourceManager.GetString("DateTimeJustNow");
             }
-            else if (ts.TotalSeconds < 60)
+            else if (elapsed.TotalSeconds < 60)
             {
                 // Below one minute Seconds equals the whole seconds, e.g. 42.7 s shows 42.
-                resourceKey = string.Format(rm.GetString("DateTimeSeconds"), Convert.ToInt32(ts.Seconds));
+                timeAgoText = string.Format(resourceManager.GetString("DateTimeSeconds"), Convert.ToInt32(elapsed.Seconds));
             }
-            else if (ts.TotalMinutes < 60)
+            else if (elapsed.TotalMinutes < 60)
             {
-                resourceKey = string.Format(rm.GetString("DateTimeMinutes"), Convert.ToInt32(ts.Minutes));
+                timeAgoText = string.Format(resourceManager.GetString("DateTimeMinutes"), Convert.ToInt32(elapsed.Minutes));
             }
-            else if (ts.TotalHours < 24)
+            else if (elapsed.TotalHours < 24)
             {
                 // TotalHours is rounded, not truncated: 1 h 40 min shows 2.
-                resourceKey = string.Format(rm.GetString("DateTimeHours"), Convert.ToInt32(ts.TotalHours));
+                timeAgoText = string.Format(resourceManager.GetString("DateTimeHours"), Convert.ToInt32(elapsed.TotalHours));
             }
             else
             {
                 // Days round the same way: 1.6 days shows 2.
-                resourceKey = string.Format(rm.GetString("DateTimeDays"), Convert.ToInt32(ts.TotalDays));
+                timeAgoText = string.Format(resourceManager.GetString("DateTimeDays"), Convert.ToInt32(elapsed.TotalDays));
             }
 
-            return resourceKey;
+            return timeAgoText;
         }
 
         /// <summary>
