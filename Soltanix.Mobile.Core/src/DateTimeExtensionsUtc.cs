@@ -22,11 +22,11 @@ namespace Soltanix.Mobile.Core
             else if (elapsed.TotalSeconds < 60)
             {
                 // Below one minute Seconds equals the whole seconds, e.g. 42.7 s shows 42.
-                timeAgoText = string.Format(resourceManager.GetString("DateTimeSeconds"), Convert.ToInt32(elapsed.Seconds));
+                timeAgoText = string.Format(resourceManager.GetString("DateTimeSeconds"), elapsed.Seconds);
             }
             else if (elapsed.TotalMinutes < 60)
             {
-                timeAgoText = string.Format(resourceManager.GetString("DateTimeMinutes"), Convert.ToInt32(elapsed.Minutes));
+                timeAgoText = string.Format(resourceManager.GetString("DateTimeMinutes"), elapsed.Minutes);
             }
             else if (elapsed.TotalHours < 24)
             {
