@@ -67,10 +67,10 @@ namespace Soltanix.Mobile.Core
         /// </summary>
         private async void SendMail()
         {
-            bool key = await _staticContentRepository.MailPrivacyStatement();
+            bool mailSent = await _staticContentRepository.MailPrivacyStatement();
 
             // A false result means no mail could be composed, so the user is told instead.
-            if (key == false)
+            if (mailSent == false)
             {
                 IUserInteraction userInteraction = Mvx.Resolve<IUserInteraction>();
                 await userInteraction.AlertAsync("Sorry. This mail program is not configured for use on your device.");

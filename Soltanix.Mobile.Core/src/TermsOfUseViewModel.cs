@@ -68,11 +68,11 @@ namespace Soltanix.Mobile.Core
         /// </summary>
         private async void SendMail()
         {
-            bool key = await _staticContentRepository.MailTermsOfService();
+            bool mailSent = await _staticContentRepository.MailTermsOfService();
 
             // A false result means no mail could be composed, so the user gets an alert instead of
             // silence.
-            if (key == false)
+            if (mailSent == false)
             {
                 IUserInteraction userInteraction = Mvx.Resolve<IUserInteraction>();
                 await userInteraction.AlertAsync("Sorry. This mail program is not configured for use on your device.");
