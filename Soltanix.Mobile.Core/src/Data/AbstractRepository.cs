@@ -103,9 +103,8 @@ namespace Soltanix.Mobile.Core.Data
             {
                 result = await client.SendAsync(request);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var m = e.Message;
                 throw;
             }
 
