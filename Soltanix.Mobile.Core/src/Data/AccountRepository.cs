@@ -55,8 +55,8 @@ namespace Soltanix.Mobile.Core.Data
                 {"NewPassword", newPassword}
 			};
 
-            var js = JsonConvert.SerializeObject(dataObj);
-            var result = await SendRequest("UpdateAccountsettings", HttpMethod.Post, js);
+            var json = JsonConvert.SerializeObject(dataObj);
+            var result = await SendRequest("UpdateAccountsettings", HttpMethod.Post, json);
 
             if (result.IsSuccessStatusCode)
                 return true;
@@ -73,15 +73,15 @@ namespace Soltanix.Mobile.Core.Data
                 {"Name", name}
 			};
 
-            var js = JsonConvert.SerializeObject(dataObj);
+            var json = JsonConvert.SerializeObject(dataObj);
             // Registration posts to the same Account path that Get reads with GET.
-            var result = await SendRequest("Account", HttpMethod.Post, js);
+            var result = await SendRequest("Account", HttpMethod.Post, json);
 
             if (result.IsSuccessStatusCode)
             {
                 // On success the body is read as the authentication model for the new user.
-                var resultJs = await result.Content.ReadAsStringAsync();
-                var resultObj = JsonConvert.DeserializeObject<AuthenticationModel>(resultJs);
+                var resultJson = await result.Content.ReadAsStringAsync();
+                var resultObj = JsonConvert.DeserializeObject<AuthenticationModel>(resultJson);
 
                 return resultObj;
             }
