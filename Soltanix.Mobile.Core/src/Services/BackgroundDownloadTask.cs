@@ -13,7 +13,7 @@ namespace Soltanix.Mobile.Core.Services
 		public Timer(TimerCallback callback, Object state, int dueTime, int period)
 		{
 			// The delay is cancelled by Dispose, and NotOnCanceled then skips the loop entirely.
-			var task = Task.Delay(dueTime, Token)
+			Task.Delay(dueTime, Token)
 				.ContinueWith(async (t, s) =>
 					{
 						var tuple = (Tuple<TimerCallback, Object>)s;
