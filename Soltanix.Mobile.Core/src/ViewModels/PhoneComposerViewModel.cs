@@ -565,19 +565,17 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 		private async void Upload()
 		{
-			var n = OriginalVideoFiles;
-			var m = FilteredVideoFiles;
 			// Pairs each original clip with its filtered version by position and keeps the
 			// filtered path when present, else the original. Example: originals [a,b], filtered
 			// [null,b2] gives [a,b2]. Zip stops at the shorter list, so both lists must stay the
 			// same length, which Init guarantees.
-			var r = n.Zip(m, (o, f) => f ?? o)
+			var chosenFiles = OriginalVideoFiles.Zip(FilteredVideoFiles, (original, filtered) => filtered ?? original)
 				.ToList();
 			// Every path in either list that is not going to the upload is a leftover, here a
 			// superseded original or an unused filtered file. The null entries of
 			// FilteredVideoFiles survive Except, which is why the loop skips blank names.
-			var v = OriginalVideoFiles.Union(FilteredVideoFiles).Except(r).ToList();
-			foreach (var file in v)
+			var leftoverFiles = OriginalVideoFiles.Union(FilteredVideoFiles).Except(chosenFiles).ToList();
+			foreach (var file in leftoverFiles)
 			{
 				if (!string.IsNullOrWhiteSpace(file))
 				{
@@ -586,7 +584,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 			}
 			// Each clip that goes to the upload is a video element of the first track; the upload
 			// fills these elements with the uploaded files, in order.
-			foreach (var file in r)
+			foreach (var file in chosenFiles)
 			{
 				await _composerService.AddElement(new ContentItem { MediaType = MediaType.Video, Title = System.IO.Path.GetFileNameWithoutExtension(file) }, MediaPool.Private, 0);
 			}
@@ -609,7 +607,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 			ShowViewModel<UploadShakeViewModel>(new
 			{
-				videoFiles = string.Join(";", r),
+				videoFiles = string.Join(";", chosenFiles),
 				muteAudioTracksOfVideos = MuteAudioTracks,
 			});
 		}
@@ -631,16 +629,14 @@ namespace Soltanix.Mobile.Core.ViewModels
 				return;
 			}
 
-			var n = OriginalVideoFiles;
-			var m = FilteredVideoFiles;
 			// Same pairing as in Upload: one chosen file per clip position, filtered preferred
 			// over original.
-			var r = n.Zip(m, (o, f) => f ?? o)
+			var chosenFiles = OriginalVideoFiles.Zip(FilteredVideoFiles, (original, filtered) => filtered ?? original)
 				.ToList();
 			// The paths outside the chosen set and the chosen file of each clip are all deleted,
 			// as the composition is given up.
-			var v = OriginalVideoFiles.Union(FilteredVideoFiles).Except(r).ToList();
-			foreach (var file in v.Union(r))
+			var leftoverFiles = OriginalVideoFiles.Union(FilteredVideoFiles).Except(chosenFiles).ToList();
+			foreach (var file in leftoverFiles.Union(chosenFiles))
 			{
 				if (!string.IsNullOrWhiteSpace(file))
 				{
