@@ -287,8 +287,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         {
             get
             {
-                string url = Item.GetHref("player");
-                return url;
+                return Item.GetHref("player");
             }
         }
 
@@ -412,8 +411,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
             Likes.Clear();
             foreach (User user in users)
             {
-                var u = new UserViewModel(user, _userRepository);
-                Likes.Add(u);
+                Likes.Add(new UserViewModel(user, _userRepository));
             }
             // Cleared after the list is filled, so ShowMoreLikesButton is raised with the full list.
             LikesLoading = false;
@@ -449,8 +447,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
                         // result are ignored.
                         if (comment.ParentId == null)
                         {
-                            var c = new CommentViewModel(comment);
-                            Comments.Add(c);
+                            Comments.Add(new CommentViewModel(comment));
                             _analytics.TrackEvent(AnalyticValues.EventCategoryCompositionCommented, AnalyticValues.EventActionDo, CoreResources.SendClipComment, Item.Id);
                             // The input box is cleared only when at least one top-level comment came
                             // back.
