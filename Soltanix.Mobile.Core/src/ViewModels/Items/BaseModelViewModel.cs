@@ -21,7 +21,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Items
         /// Only a PersistentModel can count as new, which means an Id of 0. Any other model always
         /// returns false.
         /// </summary>
-        public virtual bool IsNew { get { var itemEx = _item as PersistentModel; return itemEx == null ? false : itemEx.Id == 0; } }
+        public virtual bool IsNew { get { var persistentItem = _item as PersistentModel; return persistentItem == null ? false : persistentItem.Id == 0; } }
 
         #region Commands 
 
