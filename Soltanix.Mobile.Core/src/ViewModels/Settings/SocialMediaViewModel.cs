@@ -86,9 +86,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
                     }
                     catch (ArgumentNullException)
                     {
-                        var ea = Mvx.Resolve<IMvxTrace>();
+                        var trace = Mvx.Resolve<IMvxTrace>();
 
-                        ea.Trace(MvxTraceLevel.Warning, GetType().Name, "Account.OAuthMemberships was null");
+                        trace.Trace(MvxTraceLevel.Warning, GetType().Name, "Account.OAuthMemberships was null");
 
                         membership = new OAuthMembership { Provider = authenticationProvider};
                     }
