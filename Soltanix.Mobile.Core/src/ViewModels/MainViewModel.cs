@@ -134,8 +134,8 @@ namespace Soltanix.Mobile.Core.ViewModels
             List<User> friends = null;
             // Friends are only fetched for Facebook memberships; without one, FbFriends stays null
             // and GotFbFriends is false.
-            var facebookm = memberships.FirstOrDefault(x => x.Provider == OAuthProvider.Facebook);
-            if (facebookm != null)
+            var facebookMembership = memberships.FirstOrDefault(x => x.Provider == OAuthProvider.Facebook);
+            if (facebookMembership != null)
             {
                 IsFacebookAccount = true;
                 // Not being logged in and HTTP failures are swallowed silently, and any other
