@@ -342,7 +342,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
             // The deletion request goes out as a contact message built from the current account.
             // Name joins first and last name with one space, so "Ann" and "Lee" give "Ann Lee".
-            var account = new Contact
+            var contact = new Contact
             {
                 Email = _accountService.Account.Email, 
                 Name = string.Format("{0} {1}", _accountService.Account.FirstName, _accountService.Account.LastName),
@@ -354,7 +354,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
             try
             {
-                var posted = await _contactRepository.Post(account);
+                var posted = await _contactRepository.Post(contact);
 
                 // Logout and the confirmation toast happen only when the post reports success. A
                 // false result leaves the user signed in with no message.
