@@ -193,8 +193,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 		{
 			get
 			{
-				var hasFilter = _videoFilterEffect != "None";
-				return hasFilter;
+				return _videoFilterEffect != "None";
 			}
 		}
 
