@@ -215,12 +215,12 @@ namespace Soltanix.Mobile.Core.ViewModels
             }
         }
 
-        private void OpenMediathek(MediaType inititialMediaType)
+        private void OpenMediathek(MediaType initialMediaType)
         {
             ShowViewModel<MediathekViewModel>(
                 new
                 {
-                    mediaType = inititialMediaType,
+                    mediaType = initialMediaType,
                     mediaPool = MediaPool.MediaCenter
                 });
         }
@@ -236,13 +236,13 @@ namespace Soltanix.Mobile.Core.ViewModels
         /// Choosing a pool always opens the picker on pictures. The media-type overload always uses
         /// the media center pool.
         /// </summary>
-        private void OpenMediathek(MediaPool inititialMediaPool)
+        private void OpenMediathek(MediaPool initialMediaPool)
         {
             ShowViewModel<MediathekViewModel>(
                 new
                 {
                     mediaType = MediaType.Picture,
-                    mediaPool = inititialMediaPool
+                    mediaPool = initialMediaPool
                 });
         }
 
