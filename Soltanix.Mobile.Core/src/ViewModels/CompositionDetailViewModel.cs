@@ -44,13 +44,13 @@ namespace Soltanix.Mobile.Core.ViewModels
                         _compositionId = id;
                         try
                         {
-                                var comp = await _compositionRepository.Get(_compositionId);
+                                var composition = await _compositionRepository.Get(_compositionId);
                                 Composition =
                                         new Items.CompositionViewModel(Mvx.Resolve<ILikeRepository>(),
-                                                Mvx.Resolve<ICommentRepository>(), userRepository, _compositionRepository, comp, this);
+                                                Mvx.Resolve<ICommentRepository>(), userRepository, _compositionRepository, composition, this);
                                 // The author view model depends on the fetched composition, so it
                                 // can only be built after the Get call succeeds.
-                                User = new Items.UserViewModel(comp.User, userRepository);
+                                User = new Items.UserViewModel(composition.User, userRepository);
                                 UserProfile = new UserProfileViewModel(Analaytics, userRepository,
                                         Mvx.Resolve<IAccountService>(), Mvx.Resolve<ISettings>());
                                 // Uses the author's id from User, so the profile must be created
@@ -115,14 +115,14 @@ namespace Soltanix.Mobile.Core.ViewModels
                 /// </summary>
                 private async void ReportAbuse()
                 {
-                        var p = new Models.AbuseApiModel
+                        var abuseReport = new Models.AbuseApiModel
                         {
                                 ContentItemId = _compositionId,
                         };
                         IsLoading = true;
                         try
                         {
-                                await _abuseRepository.Post(p);
+                                await _abuseRepository.Post(abuseReport);
                         }
                         catch (Exception)
                         {
