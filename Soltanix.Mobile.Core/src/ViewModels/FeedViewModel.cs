@@ -138,8 +138,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             get { return ActiveFilteredCompositionList.FeedFilterType; }
             set
             {
-                int idx = _filteredCompositionLists.IndexOf(_filteredCompositionLists.FirstOrDefault(f => f.FeedFilterType == value));
-                ActiveFilteredCompositionListIndex = idx;
+                ActiveFilteredCompositionListIndex = _filteredCompositionLists.IndexOf(_filteredCompositionLists.FirstOrDefault(f => f.FeedFilterType == value));
             }
         }
 
@@ -148,8 +147,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             get { return _filteredCompositionLists[_activeFilteredCompositionListIndex]; }
             set
             {
-                int idx = _filteredCompositionLists.IndexOf(value);
-                ActiveFilteredCompositionListIndex = idx;
+                ActiveFilteredCompositionListIndex = _filteredCompositionLists.IndexOf(value);
             }
         }
 
