@@ -194,12 +194,12 @@ namespace Soltanix.Mobile.Core.ViewModels
                 return;
             }
 
-            foreach (var com in ActiveFilteredCompositionList.Compositions)
+            foreach (var composition in ActiveFilteredCompositionList.Compositions)
             {
-                if (CurrentCompositionList.FirstOrDefault(com2 => com.Item.Id == com2.Item.Id) == null)
+                if (CurrentCompositionList.FirstOrDefault(shown => composition.Item.Id == shown.Item.Id) == null)
                 {
-                    list.Add(com);
-                    CurrentCompositionList.Add(com);
+                    list.Add(composition);
+                    CurrentCompositionList.Add(composition);
                 }
             }
 
