@@ -21,7 +21,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         public WizardImageChooserViewModel(IAnalytics analaytics)
             : base(analaytics)
         {
-            _compositionService = Mvx.Resolve<IComposerService>();
+            _composerService = Mvx.Resolve<IComposerService>();
         }
 
         #endregion Constructors and Destructor
@@ -62,7 +62,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             // A null result leaves TrackComposition and Images as they were; on the first load
             // Images then stays null.
-            TrackCompositionViewModel compositionViewModel = await _compositionService.Copy(ItemId);
+            TrackCompositionViewModel compositionViewModel = await _composerService.Copy(ItemId);
 
             if (compositionViewModel != null)
             {
@@ -80,7 +80,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         #region Fields
 
-        private readonly IComposerService _compositionService;
+        private readonly IComposerService _composerService;
 
         private bool _internetConnection;
 
