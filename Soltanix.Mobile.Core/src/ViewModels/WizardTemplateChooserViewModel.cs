@@ -71,11 +71,9 @@ namespace Soltanix.Mobile.Core.ViewModels
                 // enumerates it, once per composition.
                 IEnumerable<CompositionViewModel> all = list.Select(CompositionSelect);
 
-                var collection = new ObservableCollection<CompositionViewModel>(all);
-
                 // A new collection is assigned rather than filling the old one, so bindings get a
                 // single property change instead of one event per item.
-                Compositions = collection;
+                Compositions = new ObservableCollection<CompositionViewModel>(all);
             }
         }
 
