@@ -69,7 +69,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             {
                 // Select is deferred, so the view models are built only when the collection below
                 // enumerates it, once per composition.
-                IEnumerable<CompositionViewModel> all = list.Select(CompositionSelect);
+                IEnumerable<CompositionViewModel> all = list.Select(CreateCompositionViewModel);
 
                 // A new collection is assigned rather than filling the old one, so bindings get a
                 // single property change instead of one event per item.
@@ -99,13 +99,13 @@ namespace Soltanix.Mobile.Core.ViewModels
         /// Each composition gets its own view model wired to the same repository instances held
         /// here.
         /// </summary>
-        private CompositionViewModel CompositionSelect(Composition c)
+        private CompositionViewModel CreateCompositionViewModel(Composition composition)
         {
             return new CompositionViewModel(_likeRepository,
                                             _commentRepository,
                                             _userRepository,
                                             _compositionRepository,
-                                            c,
+                                            composition,
                                             _basePageViewModel);
         }
     }
