@@ -112,8 +112,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             {
                 try
                 {
-                    string token = await _authenticationRepository.Authenticate(Email, Password);
-                    _settings.Token = token;
+                    _settings.Token = await _authenticationRepository.Authenticate(Email, Password);
                     // Clears the busy flag before navigating away, since the page is closed right
                     // after and the final reset runs on a closed page.
                     IsLoading = false;
@@ -191,8 +190,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             if (model != null)
                 try
                 {
-                    string token = await _authenticationRepository.AuthenticateExternal(model);
-                    _settings.Token = token;
+                    _settings.Token = await _authenticationRepository.AuthenticateExternal(model);
                     // The provider's email replaces any stored one, with no empty check, unlike
                     // the email and password paths.
                     _settings.Email = model.EMail;
