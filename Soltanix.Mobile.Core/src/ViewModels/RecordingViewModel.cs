@@ -140,10 +140,10 @@ namespace Soltanix.Mobile.Core.ViewModels
                         _fileStore.DeleteFile(file);
                     }
                 }
-                catch (System.IO.IOException ieox)
+                catch (System.IO.IOException ioException)
                 {
                     var trace = Mvx.Resolve<IMvxTrace>();
-                    trace.Trace(MvxTraceLevel.Warning, GetType().Name, "Recorded file could not be deleted! " + ieox);
+                    trace.Trace(MvxTraceLevel.Warning, GetType().Name, "Recorded file could not be deleted! " + ioException);
                 }
             }
             ShowViewModel<MainViewModel>();
@@ -185,41 +185,41 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             // Progress is in milliseconds, like MaxClipDurationAsMilliseconds; the value returned
             // is also in milliseconds.
-            double calc = CurrentTotalProgress;
-            var startDif = now - CurrentVideoStartTime;
-            var remain = 1000 - startDif.TotalMilliseconds;
+            double progress = CurrentTotalProgress;
+            var sinceVideoStart = now - CurrentVideoStartTime;
+            var restOfFirstSecond = 1000 - sinceVideoStart.TotalMilliseconds;
 
             // The first 1000 ms of the current video count as its first run; the part of that
             // second still ahead is added to the progress before the limit check.
-            var isInSecond = startDif.TotalMilliseconds<1000;
-            if (isInSecond)
+            var isInFirstSecond = sinceVideoStart.TotalMilliseconds<1000;
+            if (isInFirstSecond)
             {
-                calc += remain;
+                progress += restOfFirstSecond;
             }
 
             // True when less than one second of allowed time is left, so the remaining time is
             // shorter than a normal second.
-            var isntRemainSecond = (MaxClipDurationAsMilliseconds - calc) < 1000;
+            var lessThanSecondLeft = (MaxClipDurationAsMilliseconds - progress) < 1000;
 
             // normal
-            if (!isInSecond && !isntRemainSecond)
+            if (!isInFirstSecond && !lessThanSecondLeft)
             {
                 // Mid-recording with at least a second left: only a nominal 1 ms is returned.
                 return 1;
             }
 
             // first and last run
-            if (isntRemainSecond)
+            if (lessThanSecondLeft)
             {
                 // With a 15000 ms limit, a progress of 14500 and a start 2000 ms ago, this returns
                 // 500. If the video started only 300 ms ago, the 700 ms left of that second is
                 // returned again along with the 400 ms margin.
-                var rem = MaxClipDurationAsMilliseconds - calc;
-                return  isInSecond ? rem + remain + 400 : rem; // we add 400ms because shake button need convert video, and user want that record end
+                var timeLeft = MaxClipDurationAsMilliseconds - progress;
+                return  isInFirstSecond ? timeLeft + restOfFirstSecond + 400 : timeLeft; // we add 400ms because shake button need convert video, and user want that record end
             }
 
             // first run
-            return remain + 400; // we add 400ms because shake button need convert video, and user want that record end
+            return restOfFirstSecond + 400; // we add 400ms because shake button need convert video, and user want that record end
         }
     }
 }
