@@ -167,7 +167,7 @@ namespace Soltanix.Tests
 
             await Run(() => search.ClearSearchCommand.Execute(null));
             Assert.Equal("", search.SearchTerm);
-            Assert.Empty(search.CompositonResult);
+            Assert.Empty(search.CompositionResult);
             Assert.False(search.CompositionSearchResultWasEmpty || search.UserSearchResultWasEmpty);
 
             Mvx.RegisterSingleton<IPushNotificationService>(new TestApp.RecordingPush());
@@ -185,11 +185,11 @@ namespace Soltanix.Tests
             search.SearchTerm = "beach day";
             await search.LoadData();
 
-            search.CompositonResult.Single().GoToTagSearchCommand.Execute("#summer");
+            search.CompositionResult.Single().GoToTagSearchCommand.Execute("#summer");
             var tagSearch = Shown<SearchViewModel>();
             Assert.Equal("#summer", tagSearch.SearchTerm);
-            await Until(() => tagSearch.CompositonResult.Count == 1);
-            Assert.Equal("Beach day", tagSearch.CompositonResult[0].Title);
+            await Until(() => tagSearch.CompositionResult.Count == 1);
+            Assert.Equal("Beach day", tagSearch.CompositionResult[0].Title);
         }
 
         [Fact]

@@ -40,10 +40,10 @@ namespace Soltanix.Mobile.Core.ViewModels
             _likeRepository = Mvx.Resolve<ILikeRepository>();
             _commentRepository = Mvx.Resolve<ICommentRepository>();
             UserResult = new ObservableCollection<UserViewModel>();
-            CompositonResult = new ObservableCollection<CompositionViewModel>();
-            // The list view models receive the same collections, so filling CompositonResult or
+            CompositionResult = new ObservableCollection<CompositionViewModel>();
+            // The list view models receive the same collections, so filling CompositionResult or
             // UserResult updates them directly.
-            CompositionsViewModel = new CompositionListViewModel(analytics, CompositonResult);
+            CompositionsViewModel = new CompositionListViewModel(analytics, CompositionResult);
             UserListViewModel = new UserListViewModel(analytics, UserResult);
 
             //Tabs
@@ -61,7 +61,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         public override async Task LoadData()
         {
             UserResult.Clear();
-            CompositonResult.Clear();
+            CompositionResult.Clear();
             // No term (a new or cleared screen) asks nothing and shows no empty state.
             var searchResult = string.IsNullOrEmpty(SearchTerm) ? null : await _searchRepository.Get(SearchTerm);
             if (searchResult != null)
@@ -71,12 +71,12 @@ namespace Soltanix.Mobile.Core.ViewModels
                     UserResult.Add(new UserViewModel(user, _userRepository));
                 var clips = (searchResult.ClipsByText ?? new ObservableCollection<Composition>()).Concat(searchResult.ClipsByTag ?? new ObservableCollection<Composition>());
                 foreach (var clip in clips.GroupBy(c => c.Id).Select(g => g.First()))
-                    CompositonResult.Add(new CompositionViewModel(_likeRepository, _commentRepository, _userRepository, Mvx.Resolve<ICompositionRepository>(), clip, this));
+                    CompositionResult.Add(new CompositionViewModel(_likeRepository, _commentRepository, _userRepository, Mvx.Resolve<ICompositionRepository>(), clip, this));
             }
-            CompositionSearchResultWasEmpty = searchResult != null && CompositonResult.Count == 0;
+            CompositionSearchResultWasEmpty = searchResult != null && CompositionResult.Count == 0;
             UserSearchResultWasEmpty = searchResult != null && UserResult.Count == 0;
             // Assigned again so the tabs raise HasCompositions and HasUsers.
-            CompositionsViewModel.Compositions = CompositonResult;
+            CompositionsViewModel.Compositions = CompositionResult;
             UserListViewModel.Users = UserResult;
         }
 
@@ -103,7 +103,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         public ObservableCollection<UserViewModel> UserResult { get; private set; }
 
-        public ObservableCollection<CompositionViewModel> CompositonResult { get; private set; }
+        public ObservableCollection<CompositionViewModel> CompositionResult { get; private set; }
 
         public List<BaseViewModel> TabViewModels { get; private set; }
 
