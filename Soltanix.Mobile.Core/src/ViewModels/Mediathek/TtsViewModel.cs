@@ -51,8 +51,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Mediathek
             _settings = Mvx.Resolve<ISettings>();
             _ttsRepository = Mvx.Resolve<ITtsRepository>();
             _soundPreviewService = Mvx.Resolve<ISoundPreviewService>();
-            // DataLoaded is never set in the shown code, so setup loading starts on every
-            // construction.
+            // DataLoaded is never set, so setup loading starts on every construction.
             if (!DataLoaded)
             {
                 Init();
