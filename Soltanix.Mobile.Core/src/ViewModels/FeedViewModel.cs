@@ -138,8 +138,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             get { return ActiveFilteredCompositionList.FeedFilterType; }
             set
             {
-                int idx = _filteredCompositionLists.IndexOf(_filteredCompositionLists.FirstOrDefault(f => f.FeedFilterType == value));
-                ActiveFilteredCompositionListIndex = idx;
+                ActiveFilteredCompositionListIndex = _filteredCompositionLists.IndexOf(_filteredCompositionLists.FirstOrDefault(f => f.FeedFilterType == value));
             }
         }
 
@@ -148,8 +147,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             get { return _filteredCompositionLists[_activeFilteredCompositionListIndex]; }
             set
             {
-                int idx = _filteredCompositionLists.IndexOf(value);
-                ActiveFilteredCompositionListIndex = idx;
+                ActiveFilteredCompositionListIndex = _filteredCompositionLists.IndexOf(value);
             }
         }
 
@@ -196,12 +194,12 @@ namespace Soltanix.Mobile.Core.ViewModels
                 return;
             }
 
-            foreach (var com in ActiveFilteredCompositionList.Compositions)
+            foreach (var composition in ActiveFilteredCompositionList.Compositions)
             {
-                if (CurrentCompositionList.FirstOrDefault(com2 => com.Item.Id == com2.Item.Id) == null)
+                if (CurrentCompositionList.FirstOrDefault(shown => composition.Item.Id == shown.Item.Id) == null)
                 {
-                    list.Add(com);
-                    CurrentCompositionList.Add(com);
+                    list.Add(composition);
+                    CurrentCompositionList.Add(composition);
                 }
             }
 
