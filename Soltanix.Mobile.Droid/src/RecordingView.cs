@@ -243,7 +243,7 @@ namespace Soltanix.Mobile.Droid
 			SurfaceHolderCallback callback = new SurfaceHolderCallback(_camera);
 
 			// API levels below 11 need the push-buffer surface type for the camera preview.
-			if ((int)Android.OS.Build.VERSION.SdkInt < 11) 
+			if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb) 
 			{
 				// deprecated setting, but required on Android versions prior to 3.0
 				_videoView.Holder.SetType (SurfaceType.PushBuffers);
@@ -278,7 +278,7 @@ namespace Soltanix.Mobile.Droid
 			_mediaRecorder.SetVideoSource(VideoSource.Camera);
 
 			// Step 4: Set the camcorder profile
-			CamcorderProfile profile = (int)Android.OS.Build.VERSION.SdkInt >= 9
+			CamcorderProfile profile = Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Gingerbread
 				? CamcorderProfile.Get(0, CamcorderQuality.High)
 				: CamcorderProfile.Get(CamcorderQuality.High);
 			_mediaRecorder.SetProfile(profile);
@@ -310,7 +310,7 @@ namespace Soltanix.Mobile.Droid
 		/// </summary>
 		private Camera GetCameraInstance (CameraFacing cameraFacing = CameraFacing.Back)
 		{
-			if ((int)Android.OS.Build.VERSION.SdkInt < 9) 
+			if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Gingerbread) 
 			{
 				try 
 				{

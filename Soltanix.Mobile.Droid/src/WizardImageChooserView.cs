@@ -138,7 +138,7 @@ namespace Soltanix.Mobile.Droid
         {
             this.SelectedItem = item;
 
-            if ((int)Android.OS.Build.VERSION.SdkInt < 19)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Kitkat)
             {
 
                 Intent intent = new Intent();
@@ -180,7 +180,7 @@ namespace Soltanix.Mobile.Droid
         /// </summary>
         private String GetPathToImage(Uri uri)
         {
-            if ((int) Android.OS.Build.VERSION.SdkInt < 19)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Kitkat)
             {
                 string path = null;
                 // The projection contains the columns we want to return in our query.

@@ -239,7 +239,7 @@ namespace Soltanix.Mobile.Droid.Views
 		{
 			// API 19 and above accept a per-file scan request; older versions take a whole-volume
 			// rescan broadcast.
-			if((int)Android.OS.Build.VERSION.SdkInt >= 19)
+			if(Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
 			{
 				var scanFileIntent = new Intent(Intent.ActionMediaScannerScanFile);
 				var contentFile = new Java.IO.File(path);
