@@ -29,11 +29,11 @@ namespace Soltanix.Mobile.Droid
         public CompositionMessengerClient()
         {
             _messenger = Mvx.Resolve<IMvxMessenger>();
-            _token = _messenger.SubscribeOnMainThread<CompositionSettingMessage>(comp =>
+            _token = _messenger.SubscribeOnMainThread<CompositionSettingMessage>(message =>
                 {
                     // The chosen composition is kept in a field until the dialog is dismissed, for
                     // ItemClicked to use.
-                    _composition = (comp as MvxMessage).Sender as CompositionViewModel;
+                    _composition = message.Sender as CompositionViewModel;
 
                     if (_composition == null)
                         return;
@@ -52,7 +52,7 @@ namespace Soltanix.Mobile.Droid
 
                         // Dismissal clears the stored composition so a later menu cannot act on an
                         // old item.
-                        dialog.DismissEvent += DialogDismissd;
+                        dialog.DismissEvent += DialogDismissed;
 
                         dialog.Show();
                     }
@@ -63,7 +63,7 @@ namespace Soltanix.Mobile.Droid
                 });
         }
 
-        void DialogDismissd(object sender, EventArgs e)
+        void DialogDismissed(object sender, EventArgs e)
         {
             if (_composition != null)
             {
