@@ -25,7 +25,7 @@ namespace Soltanix.Mobile.Droid
 			
 			_messenger = Mvx.Resolve<IMvxMessenger>();
 			
-			_token = _messenger.SubscribeOnMainThread<PlayVideoMessage>(m =>
+			_token = _messenger.SubscribeOnMainThread<PlayVideoMessage>(message =>
 				{
 					try
 					{
@@ -33,10 +33,10 @@ namespace Soltanix.Mobile.Droid
 						// An application context has no task, so NewTask is needed to start an
 						// activity from it.
 						intent.AddFlags(ActivityFlags.NewTask);
-						// The keys "Uri" and "Title" must match the keys the player activity
+						// The keys are the player activity's own, so they match the keys it
 						// reads.
-						intent.PutExtra("Uri", m.VideoUrl);
-						intent.PutExtra("Title", m.VideoTitle);
+						intent.PutExtra(VideoPlayerView.VideoUriField, message.VideoUrl);
+						intent.PutExtra(VideoPlayerView.VideoTitleField, message.VideoTitle);
 						_context.StartActivity(intent);
 					}
 					catch (Exception)

@@ -23,7 +23,7 @@ namespace Soltanix.Mobile.Droid
 		{
 			_context = applicationContext;
 			_messenger = Mvx.Resolve<IMvxMessenger>();
-			_token = _messenger.SubscribeOnMainThread<ToastMessage>(m => Toast.MakeText(_context, m.Message, ToastLength.Long).Show());
+			_token = _messenger.SubscribeOnMainThread<ToastMessage>(message => Toast.MakeText(_context, message.Message, ToastLength.Long).Show());
 		}
 	}
 }
