@@ -44,10 +44,10 @@ namespace Soltanix.Mobile.Droid.Controls
         /// </summary>
         public void SetCustomFont(string asset)
         {
-            Typeface tf = null;
+            Typeface typeface = null;
             try
             {
-                tf = Typeface.CreateFromAsset(this.Context.Assets, asset);
+                typeface = Typeface.CreateFromAsset(this.Context.Assets, asset);
             }
             catch (Exception e)
             {
@@ -55,16 +55,16 @@ namespace Soltanix.Mobile.Droid.Controls
                 return;
             }
 
-            if (tf == null)
+            if (typeface == null)
                 return;
 
-            // The existing style, bold or italic, is carried over to the new typeface, with 0 as
-            // the normal style when none is set.
-            TypefaceStyle tfStyle = 0;
+            // The existing style, bold or italic, is carried over to the new typeface, with Normal
+            // as the style when none is set.
+            TypefaceStyle style = TypefaceStyle.Normal;
             if (Typeface != null)
-                tfStyle = this.Typeface.Style;
+                style = this.Typeface.Style;
 
-            SetTypeface(tf, tfStyle);
+            SetTypeface(typeface, style);
         }
     }
 }

@@ -38,11 +38,11 @@ namespace Soltanix.Mobile.Droid.Controls
 		{
 			// The typed array must be recycled after reading, which happens once the font is
 			// applied.
-			var a = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomFonts);
-			string fontName = a.GetString(Resource.Styleable.CustomFonts_typeface);
+			var attributes = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomFonts);
+			string fontName = attributes.GetString(Resource.Styleable.CustomFonts_typeface);
 
 			SetCustomFont(fontName);
-			a.Recycle();
+			attributes.Recycle();
 		}
 
 		/// <summary>
@@ -50,10 +50,10 @@ namespace Soltanix.Mobile.Droid.Controls
 		/// </summary>
 		public void SetCustomFont(string asset)
 		{
-			Typeface tf;
+			Typeface typeface;
 			try
 			{
-				tf = Typeface.CreateFromAsset(Context.Assets, asset);
+				typeface = Typeface.CreateFromAsset(Context.Assets, asset);
 			}
 			catch (Exception e)
 			{
@@ -61,7 +61,7 @@ namespace Soltanix.Mobile.Droid.Controls
 				return;
 			}
 
-			if (tf == null)
+			if (typeface == null)
 				return;
 
 			// Keeps the existing bold or italic style and swaps only the font face; Normal is used
@@ -69,7 +69,7 @@ namespace Soltanix.Mobile.Droid.Controls
 			var style = TypefaceStyle.Normal;
 			if (Typeface != null)
 				style = Typeface.Style;
-			SetTypeface(tf, style);
+			SetTypeface(typeface, style);
 		}
 	}
 }
