@@ -28,8 +28,8 @@ namespace Soltanix.Mobile.Droid.Controls
         {
             var values = context.ObtainStyledAttributes(attrs, Resource.Styleable.DynamicHeightImage);
             // Missing attribute defaults to 0, which turns the ratio off.
-            var widthRatio = values.GetFloat(Resource.Styleable.DynamicHeightImage_heightRatio, 0.0f);
-            SetHeightRatio(widthRatio);
+            var heightRatio = values.GetFloat(Resource.Styleable.DynamicHeightImage_heightRatio, 0.0f);
+            SetHeightRatio(heightRatio);
             values.Recycle();
         }
 

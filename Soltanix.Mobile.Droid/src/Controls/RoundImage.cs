@@ -30,34 +30,33 @@ namespace Soltanix.Mobile.Droid.Controls
             if (Width == 0 || Height == 0) 
                 return; 
 
-            Bitmap b = Bitmap.CreateBitmap(Width, Height, Bitmap.Config.Argb8888);
-            Canvas c = new Canvas(b);
-            drawable.SetBounds(0, 0, c.Width, c.Height);
-            drawable.Draw(c);
+            Bitmap bitmap = Bitmap.CreateBitmap(Width, Height, Bitmap.Config.Argb8888);
+            Canvas bitmapCanvas = new Canvas(bitmap);
+            drawable.SetBounds(0, 0, bitmapCanvas.Width, bitmapCanvas.Height);
+            drawable.Draw(bitmapCanvas);
 
             // Width is used as both sides, so a taller view is drawn square and cut off at the
             // bottom.
-            Bitmap roundBitmap =  getCroppedBitmap(b, Width);
+            Bitmap roundBitmap =  getCroppedBitmap(bitmap, Width);
             canvas.DrawBitmap(roundBitmap, 0, 0, null);
         }
 
         /// <summary>
-        /// Scales bmp to radius by radius, then keeps only the pixels inside a circle; the argument
-        /// is the diameter, despite its name.
+        /// Scales bmp to diameter by diameter, then keeps only the pixels inside a circle.
         /// </summary>
-        public static Bitmap getCroppedBitmap(Bitmap bmp, int radius) {
-            Bitmap sbmp;
+        public static Bitmap getCroppedBitmap(Bitmap bmp, int diameter) {
+            Bitmap scaledBitmap;
 
-            if (bmp.Width != radius || bmp.Height != radius) 
-                sbmp = Bitmap.CreateScaledBitmap(bmp, radius, radius, false);
+            if (bmp.Width != diameter || bmp.Height != diameter) 
+                scaledBitmap = Bitmap.CreateScaledBitmap(bmp, diameter, diameter, false);
             else 
-                sbmp = bmp;
+                scaledBitmap = bmp;
 
-            Bitmap output = Bitmap.CreateBitmap(sbmp.Width , sbmp.Height , Bitmap.Config.Argb8888);
+            Bitmap output = Bitmap.CreateBitmap(scaledBitmap.Width , scaledBitmap.Height , Bitmap.Config.Argb8888);
             Canvas canvas = new Canvas(output);
 
             Paint paint = new Paint();
-            Rect rect = new Rect(0, 0, sbmp.Width , sbmp.Height );
+            Rect rect = new Rect(0, 0, scaledBitmap.Width , scaledBitmap.Height );
 
             paint.AntiAlias = true;
             paint.FilterBitmap = true;
@@ -66,9 +65,9 @@ namespace Soltanix.Mobile.Droid.Controls
 
             paint.Color = Color.ParseColor("#BAB399");
             // The circle is the mask; SrcIn then keeps bitmap pixels only where it was drawn.
-            canvas.DrawCircle(sbmp.Width / 2 + 0.7f, sbmp.Height / 2 + 0.7f, sbmp.Width / 2 + 0.1f , paint);
+            canvas.DrawCircle(scaledBitmap.Width / 2 + 0.7f, scaledBitmap.Height / 2 + 0.7f, scaledBitmap.Width / 2 + 0.1f , paint);
             paint.SetXfermode(new PorterDuffXfermode(PorterDuff.Mode.SrcIn));
-            canvas.DrawBitmap(sbmp, rect, rect, paint);
+            canvas.DrawBitmap(scaledBitmap, rect, rect, paint);
 
             return output;
         }
