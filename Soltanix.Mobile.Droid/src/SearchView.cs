@@ -26,7 +26,7 @@ namespace Soltanix.Mobile.Droid
         private const string Clips = "clips";
         private const string Users = "users";
         public VideoView videoView;
-        private EditText searchView;
+        private EditText searchText;
 
         /// <summary>
         /// The getter always returns true; the setter starts the clip when the bound value is true.
@@ -55,9 +55,9 @@ namespace Soltanix.Mobile.Droid
             this.SetContentView(Resource.Layout.SearchView);
 
             var bindingSet = this.CreateBindingSet<SearchView, SearchViewModel>();
-            searchView = this.FindViewById<EditText>(Resource.Id.Search);
+            searchText = this.FindViewById<EditText>(Resource.Id.Search);
 
-            searchView.SetOnKeyListener(this);
+            searchText.SetOnKeyListener(this);
 
             // Each tab hosts the activity for its own child view model, built with
             // CreateIntentFor.
@@ -79,12 +79,12 @@ namespace Soltanix.Mobile.Droid
 
 
             videoView = FindViewById<VideoView>(Resource.Id.santa_gol);
-            String essaiVideoPath = "android.resource://" + ApplicationContext.PackageName + "/" + Resource.Raw.animatedcomposition;
+            String animationVideoPath = "android.resource://" + ApplicationContext.PackageName + "/" + Resource.Raw.animatedcomposition;
             
-            videoView.SetVideoURI(Android.Net.Uri.Parse(essaiVideoPath));
+            videoView.SetVideoURI(Android.Net.Uri.Parse(animationVideoPath));
             // At clip end SantaVisible goes false in the view model, so the clip can be started
             // again by setting it true.
-            videoView.Completion += this.OnVideoViewComplition;
+            videoView.Completion += this.OnVideoViewCompletion;
 
             bindingSet.Bind(this).For(thisView => thisView.SantaVisible).To(vm => vm.SantaVisible);
             bindingSet.Apply();
@@ -104,9 +104,8 @@ namespace Soltanix.Mobile.Droid
                     case Keycode.Enter:
                         ViewModel.SearchCommand.Execute(null);
 
-                        var appContext = this.ApplicationContext;
-                        var imm = (InputMethodManager)appContext.GetSystemService(Context.InputMethodService);
-                        imm.HideSoftInputFromWindow(searchView.WindowToken, HideSoftInputFlags.None);
+                        var inputMethodManager = (InputMethodManager)this.ApplicationContext.GetSystemService(Context.InputMethodService);
+                        inputMethodManager.HideSoftInputFromWindow(searchText.WindowToken, HideSoftInputFlags.None);
 
                         return true;
                 }
@@ -114,7 +113,7 @@ namespace Soltanix.Mobile.Droid
             return false;
         }
 
-        private void OnVideoViewComplition(object sender, EventArgs e)
+        private void OnVideoViewCompletion(object sender, EventArgs e)
         {
             ViewModel.SantaVisible = false;
         }
