@@ -40,7 +40,7 @@ namespace Soltanix.Mobile.Droid.Views
 	[Activity]
 	public class CompositionDetailView : SoltanixBaseView<CompositionDetailViewModel>
 	{
-		FileDownloader client;
+		FileDownloader _downloader;
 
 		private Button _downloadButton;
 		private TextView _descriptionTextView;
@@ -115,8 +115,8 @@ namespace Soltanix.Mobile.Droid.Views
 					var index = item.Item1;
 					var endIndex = index + item.Item2;
 
-					var ht = item.Item3;
-					spannableString.SetSpan(new SearchableSpan(ViewModel.GoToTagSearchCommand, ht), index, endIndex, SpanTypes.ExclusiveExclusive);
+					var hashtag = item.Item3;
+					spannableString.SetSpan(new SearchableSpan(ViewModel.GoToTagSearchCommand, hashtag), index, endIndex, SpanTypes.ExclusiveExclusive);
 					spannableString.SetSpan(new ForegroundColorSpan(Resources.GetColor(Resource.Color.controls_blue)), index, endIndex, SpanTypes.ExclusiveExclusive);
 				}
 
@@ -166,33 +166,33 @@ namespace Soltanix.Mobile.Droid.Views
 				_downloadButton.Enabled = false;
 				var videoUrl = ViewModel.Composition.VideoUrl;
 				var compositionId = ViewModel.Composition.Item.Id.ToString();
-				var compositionExtension = ViewModel.Composition.Item.FileExtension;;
+				var compositionExtension = ViewModel.Composition.Item.FileExtension;
 
 				// Clean Up
 
-				if (client != null)
+				if (_downloader != null)
 				{
 					// Detach the previous downloader's handlers so its late events do not update
 					// this screen.
-					client.DownloadFileCompleted -= client_DownloadFileCompleted;
-					client.DownloadProgressChanged -= client_DownloadProgressChanged;
-					client = null;
+					_downloader.DownloadFileCompleted -= downloader_DownloadFileCompleted;
+					_downloader.DownloadProgressChanged -= downloader_DownloadProgressChanged;
+					_downloader = null;
 				}
 
 				// New Download
 
 				var fileName = "Composition_" + compositionId + "_" + compositionExtension;
-				client = new FileDownloader(videoUrl, fileName);
-				client.DownloadFileCompleted += client_DownloadFileCompleted;
-				client.DownloadProgressChanged += client_DownloadProgressChanged;
-				client.StartDownload();
+				_downloader = new FileDownloader(videoUrl, fileName);
+				_downloader.DownloadFileCompleted += downloader_DownloadFileCompleted;
+				_downloader.DownloadProgressChanged += downloader_DownloadProgressChanged;
+				_downloader.StartDownload();
 			}
 			catch(Exception ex)
 			{
 				// A failure here happens before any download event, so state is reset directly.
 				downloadStarted = false;
 				_downloadButton.Enabled = true;
-				var message = CoreResources.DownloadClipErrorMessage + "\n" + ex.Message.ToString();
+				var message = CoreResources.DownloadClipErrorMessage + "\n" + ex.Message;
 				Toast.MakeText(this, message, ToastLength.Short).Show();
 			}
 		}
@@ -200,7 +200,7 @@ namespace Soltanix.Mobile.Droid.Views
 		/// <summary>
 		/// Raised on a background thread; UI work is marshaled to the UI thread.
 		/// </summary>
-		private void client_DownloadProgressChanged(DownloadPercentageArgs args)
+		private void downloader_DownloadProgressChanged(DownloadPercentageArgs args)
 		{
 			RunOnUiThread(() => {
 				if(downloadStarted) return;
@@ -216,7 +216,7 @@ namespace Soltanix.Mobile.Droid.Views
 		/// Sender is the FileDownloader itself, which forwards the WebClient event with this as
 		/// sender.
 		/// </summary>
-		private void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
+		private void downloader_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
 		{
 			var downloader = sender as FileDownloader;
 			RunOnUiThread(() => {
