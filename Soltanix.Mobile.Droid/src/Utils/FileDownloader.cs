@@ -14,7 +14,7 @@ namespace Soltanix.Mobile.Droid.Utils
 	public class FileDownloader
 	{
 		public event AsyncCompletedEventHandler DownloadFileCompleted;
-		public event DownlaodPercentageEventHandler DownloadProgressChanged;
+		public event DownloadPercentageEventHandler DownloadProgressChanged;
 
 		private string _fileName;
 		private string _directoryPath;
@@ -45,24 +45,22 @@ namespace Soltanix.Mobile.Droid.Utils
 			// Saving file on device
 			Directory.CreateDirectory(_directoryPath);
 			// The same file name overwrites any earlier download of that composition.
-			var tempFile = Path.Combine (_directoryPath, _fileName);
-
-			FilePath = tempFile;
+			FilePath = Path.Combine (_directoryPath, _fileName);
 
 			// Client set up
 			_client = new WebClient ();
 			_client.DownloadFileCompleted += client_DownloadFileCompleted;
 			_client.DownloadProgressChanged += client_DownloadProgressChanged;
-			_client.DownloadFileAsync(new Uri(_downloadUri), tempFile);
+			_client.DownloadFileAsync(new Uri(_downloadUri), FilePath);
 		}
 
 		private void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
 		{
-			var byteIn = double.Parse(e.BytesReceived.ToString());
-			var totalByte = double.Parse(e.TotalBytesToReceive.ToString());
+			var bytesReceived = double.Parse(e.BytesReceived.ToString());
+			var totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
 			// TotalBytesToReceive is -1 when the server sends no length, making the percentage
 			// negative; callers only react to values above zero.
-			var percentage = byteIn / totalByte * 100;
+			var percentage = bytesReceived / totalBytes * 100;
 			var handler = DownloadProgressChanged;
 			if(handler != null)
 				handler(new DownloadPercentageArgs((int)percentage));
@@ -100,7 +98,7 @@ namespace Soltanix.Mobile.Droid.Utils
 		}
 	}
 
-	public delegate void DownlaodPercentageEventHandler(DownloadPercentageArgs args);
+	public delegate void DownloadPercentageEventHandler(DownloadPercentageArgs args);
 
 	public class DownloadPercentageArgs
 	{
