@@ -64,8 +64,8 @@ namespace Soltanix.Mobile.Droid
         {
             base.OnViewModelSet();
 
-            var gv = FindViewById<MvxGridView>(Resource.Id.GalleryListing);
-            gv.ItemClick = new MvxCommand<CompositionElementViewModel>(ChoosePicture);
+            var galleryGrid = FindViewById<MvxGridView>(Resource.Id.GalleryListing);
+            galleryGrid.ItemClick = new MvxCommand<CompositionElementViewModel>(ChoosePicture);
         }
 
         /// <summary>
@@ -80,8 +80,8 @@ namespace Soltanix.Mobile.Droid
             {
                 // Target crop size in pixels, e.g. MaxWidth 400 at Scale 1.5 gives 600; Round
                 // avoids truncating 599.9 to 599.
-                int widthInPiecels = (int)Math.Round(this.SelectedItem.MaxWidth * this.SelectedItem.Scale);
-                int heightInPiecels = (int)Math.Round(this.SelectedItem.MaxHeight * this.SelectedItem.Scale);
+                int widthInPixels = (int)Math.Round(this.SelectedItem.MaxWidth * this.SelectedItem.Scale);
+                int heightInPixels = (int)Math.Round(this.SelectedItem.MaxHeight * this.SelectedItem.Scale);
 
                 // Only ACTION_OPEN_DOCUMENT results carry persistable grants; taking them keeps
                 // the Uri readable after this activity is gone.
@@ -96,7 +96,7 @@ namespace Soltanix.Mobile.Droid
 
                 if (requestCode == GALLERY_INTENT_CALLED || requestCode == GALLERY_KITKAT_INTENT_CALLED)
                 {
-                    using (var image = await ImageManipulation.CropToCenter(data.Data, widthInPiecels, heightInPiecels, ContentResolver))
+                    using (var image = await ImageManipulation.CropToCenter(data.Data, widthInPixels, heightInPixels, ContentResolver))
                     {
                         // Scale is reset even when cropping yields no image, so a retry asks for
                         // MaxWidth by MaxHeight.
@@ -106,12 +106,12 @@ namespace Soltanix.Mobile.Droid
                         if (image != null && image.ByteCount > 0)
                         {
                             string path = FileSystem.TempFolder(new ContextWrapper(ApplicationContext));
-                            var fileName = new Java.IO.File(path, FileSystem.RandomFileName("png"));
+                            var imageFile = new Java.IO.File(path, FileSystem.RandomFileName("png"));
 
                             // A failed write is traced and leaves the slot unchanged.
                             try
                             {
-                                using (FileStream outStream = new FileStream(fileName.AbsolutePath,FileMode.Create))
+                                using (FileStream outStream = new FileStream(imageFile.AbsolutePath,FileMode.Create))
                                 {
                                     image.Compress(Bitmap.CompressFormat.Png, 100, outStream);
                                 }
@@ -122,7 +122,7 @@ namespace Soltanix.Mobile.Droid
                                 return;
                             }
 
-                            this.SelectedItem.ReplaceFromUrl(fileName.AbsolutePath);
+                            this.SelectedItem.ReplaceFromUrl(imageFile.AbsolutePath);
                         }
                     }
                 }
