@@ -18,32 +18,32 @@ namespace Soltanix.Mobile.Droid.Utils
         {
 
 
-			BitmapFactory.Options opts = new BitmapFactory.Options()
+			BitmapFactory.Options boundsOptions = new BitmapFactory.Options()
 			{
 				InJustDecodeBounds = true
 			};
 
-			global::Android.Content.Res.AssetFileDescriptor fd = contentResolver.OpenAssetFileDescriptor(uri, "r");
+			global::Android.Content.Res.AssetFileDescriptor fileDescriptor = contentResolver.OpenAssetFileDescriptor(uri, "r");
 
-			BitmapFactory.Options opts2 = new BitmapFactory.Options()
+			BitmapFactory.Options sampledOptions = new BitmapFactory.Options()
 			{
 				InSampleSize = 8
 			};
 
 			// Decodes at one eighth of the width and height, so a 4000 by 3000 photo is held as
 			// about 500 by 375 pixels.
-			Bitmap scaled = await BitmapFactory.DecodeFileDescriptorAsync(fd.FileDescriptor, null, opts2);
+			Bitmap scaled = await BitmapFactory.DecodeFileDescriptorAsync(fileDescriptor.FileDescriptor, null, sampledOptions);
 
 			// we start by calculating the sample size to be able
 			// to load a big bitmap most efficient 
-			opts.InSampleSize = calculateSampleSize(orgImageWidth, orgImageHeight, 150, 150);
+			boundsOptions.InSampleSize = calculateSampleSize(orgImageWidth, orgImageHeight, 150, 150);
 
 
 			// With InJustDecodeBounds set, this only fills OutWidth and OutHeight; no pixel memory
 			// is allocated.
-			BitmapFactory.DecodeFileDescriptor(fd.FileDescriptor, null, opts);
-			int imageHeight = opts.OutHeight;
-            int imageWidth = opts.OutWidth;
+			BitmapFactory.DecodeFileDescriptor(fileDescriptor.FileDescriptor, null, boundsOptions);
+			int imageHeight = boundsOptions.OutHeight;
+            int imageWidth = boundsOptions.OutWidth;
             // based on the ratio between cells and images we can 
             // define if it is necessary to scale the image up or down
 			float imgRatio = (float)imageWidth / (float)imageHeight;
@@ -91,13 +91,13 @@ namespace Soltanix.Mobile.Droid.Utils
         {
             Bitmap output = Bitmap.CreateBitmap(wantedWidth, wantedHeight, Bitmap.Config.Argb8888);
             Canvas canvas = new Canvas(output);
-            Matrix m = new Matrix();
-            m.SetScale((float)wantedWidth / bitmap.Width, (float)wantedHeight / bitmap.Height);
+            Matrix matrix = new Matrix();
+            matrix.SetScale((float)wantedWidth / bitmap.Width, (float)wantedHeight / bitmap.Height);
             Paint paint = new Paint();
             paint.AntiAlias = true;
             paint.FilterBitmap = true;
             paint.Dither = true;
-            canvas.DrawBitmap(bitmap, m, paint);
+            canvas.DrawBitmap(bitmap, matrix, paint);
 
             return output;
         }
