@@ -53,9 +53,9 @@ namespace Soltanix.Mobile.Touch.Services
 
                 // Checks that some installed app handles market: links before launching, because
                 // StartActivity throws when no activity matches the intent.
-                var mody = manager.QueryIntentActivities(intent, 0);
+                var marketActivities = manager.QueryIntentActivities(intent, 0);
 
-                if (mody != null && mody.Count > 0)
+                if (marketActivities != null && marketActivities.Count > 0)
                 {
                     // Show Market App
                     _currentActivity.StartActivity(intent);
