@@ -74,8 +74,8 @@ namespace Soltanix.Mobile.Droid.Services
         {
             get
             {
-                var pi = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
-                return string.Format("Version: {0}", pi.VersionName);
+                var packageInfo = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
+                return string.Format("Version: {0}", packageInfo.VersionName);
             }
         }
 
@@ -83,10 +83,10 @@ namespace Soltanix.Mobile.Droid.Services
         {
             get
             {
-                var pi = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
+                var packageInfo = _context.PackageManager.GetPackageInfo(_context.PackageName, 0);
                 // VersionCode is the integer build number, while VersionName is the text shown to
                 // users.
-                return string.Format("{0}", pi.VersionCode);
+                return string.Format("{0}", packageInfo.VersionCode);
             }
         }
 
