@@ -42,7 +42,6 @@ namespace Soltanix.Mobile.Droid
 		/// </summary>
 		protected override void OnActivityResult (int requestCode, Android.App.Result resultCode, Intent data)
 		{
-			var contentResolver = ContentResolver;
 			base.OnActivityResult (requestCode, resultCode, data);
 
 			// Cancelling the picker returns a non-Ok result or no data and leaves Emails
@@ -57,7 +56,7 @@ namespace Soltanix.Mobile.Droid
 				if (cursor.MoveToFirst()) {
 					var contactId = cursor.GetString(cursor.GetColumnIndexOrThrow(ContactsContract.PhoneLookup.InterfaceConsts.Id));
 
-					var emailCursor = contentResolver.Query (
+					var emailCursor = ContentResolver.Query (
 											ContactsContract.CommonDataKinds.Email.ContentUri,
 											null,
 											ContactsContract.CommonDataKinds.Email.InterfaceConsts.ContactId + " = ?",
