@@ -42,7 +42,7 @@ namespace Soltanix.Mobile.Droid
                 {
                     // Waits 400 ms off the UI thread before closing; errors from Finish are
                     // swallowed.
-                    var tVideoFinished = new Task(() =>
+                    var finishTask = new Task(() =>
                         {
                             Thread.Sleep(400);
                             try
@@ -51,7 +51,7 @@ namespace Soltanix.Mobile.Droid
                             }
                             catch { }
                         });
-                    tVideoFinished.Start();
+                    finishTask.Start();
                 };
 
             _videoView.Prepared += (sender, e) => { _progress.Visibility = ViewStates.Gone; };
