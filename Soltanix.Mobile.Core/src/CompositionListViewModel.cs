@@ -10,7 +10,7 @@ namespace Soltanix.Mobile.Core
 	{
         #region Fields
         ObservableCollection<CompositionViewModel> _compositions;
-        public CompositionListViewModel(IAnalytics analaytics, ObservableCollection<CompositionViewModel> compositions) : base(analaytics) {
+        public CompositionListViewModel(IAnalytics analytics, ObservableCollection<CompositionViewModel> compositions) : base(analytics) {
             Compositions = compositions;
         }
         #endregion

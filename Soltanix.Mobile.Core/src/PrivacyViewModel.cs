@@ -23,8 +23,8 @@ namespace Soltanix.Mobile.Core
         private readonly ISettings _settings;
         private string _htmlContent;
 
-        public PrivacyViewModel(IAnalytics analaytics, IAccountService accountService, IStaticContentRepository staticContentRepository, ISettings settings)
-            : base(analaytics)
+        public PrivacyViewModel(IAnalytics analytics, IAccountService accountService, IStaticContentRepository staticContentRepository, ISettings settings)
+            : base(analytics)
         {
             _accountService = accountService;
             _staticContentRepository = staticContentRepository;
@@ -37,7 +37,7 @@ namespace Soltanix.Mobile.Core
             await LoadData();
             // Only tracked on phones, so this page is not tracked as a separate page view on other
             // devices.
-            if (_settings.IsPhone) Analaytics.TrackPageView(this);
+            if (_settings.IsPhone) Analytics.TrackPageView(this);
         }
         
         public string HtmlContent

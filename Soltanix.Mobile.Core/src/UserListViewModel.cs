@@ -12,7 +12,7 @@ namespace Soltanix.Mobile.Core
         #region Fields
         ObservableCollection<UserViewModel> _users;
         
-        public UserListViewModel(IAnalytics analaytics, ObservableCollection<UserViewModel> users) : base(analaytics)
+        public UserListViewModel(IAnalytics analytics, ObservableCollection<UserViewModel> users) : base(analytics)
         {
             Users = users;
         }

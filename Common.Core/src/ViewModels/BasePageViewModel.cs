@@ -6,19 +6,19 @@ namespace Common.Core.ViewModels
 {
 	public abstract class BasePageViewModel : BaseViewModel
 	{
-		private readonly IAnalytics _analaytics;
+		private readonly IAnalytics _analytics;
 
 		/// <summary>
 		/// The tracker is held for subclasses to report usage through.
 		/// </summary>
-		protected BasePageViewModel(IAnalytics analaytics)
+		protected BasePageViewModel(IAnalytics analytics)
 		{
-			_analaytics = analaytics;
+			_analytics = analytics;
 		}
 
-		protected IAnalytics Analaytics
+		protected IAnalytics Analytics
 		{
-			get { return _analaytics; }
+			get { return _analytics; }
 		}
 
 		protected virtual void NavigateBack(object sender)

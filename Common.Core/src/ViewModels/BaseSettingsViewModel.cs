@@ -49,8 +49,8 @@ namespace Common.Core.ViewModels
 
         #region constructor
 
-        public BaseSettingsViewModel(IAnalytics analaytics, ICoreSettings settings)
-            : base(analaytics)
+        public BaseSettingsViewModel(IAnalytics analytics, ICoreSettings settings)
+            : base(analytics)
         {
             _settings = settings;
         }
@@ -65,7 +65,7 @@ namespace Common.Core.ViewModels
         public virtual void Init()
         {
             LoadData();
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
         public virtual void LoadData()

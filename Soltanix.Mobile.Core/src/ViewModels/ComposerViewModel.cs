@@ -41,8 +41,8 @@ namespace Soltanix.Mobile.Core.ViewModels
         private const int DefaultJpegQuality = 64;
         private readonly bool Verbose;
 
-        public ComposerViewModel(IAnalytics analaytics, IComposerService composerService)
-            : base(analaytics)
+        public ComposerViewModel(IAnalytics analytics, IComposerService composerService)
+            : base(analytics)
         {
             if (Verbose)
                 Mvx.Resolve<IMvxTrace>().Trace(MvxTraceLevel.Diagnostic, GetType().Name, "CTOR");
@@ -65,7 +65,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             _compositionId = id;
             await LoadData();
 
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
         public override async Task LoadData()

@@ -30,7 +30,7 @@ namespace Soltanix.Mobile.Core.ViewModels
                 private Items.UserViewModel _user;
                 private UserProfileViewModel _userProfile;
 
-                public CompositionDetailViewModel(IAnalytics analaytics, ICompositionRepository compositionRepository) : base(analaytics)
+                public CompositionDetailViewModel(IAnalytics analytics, ICompositionRepository compositionRepository) : base(analytics)
                 {
                         _compositionRepository = compositionRepository;
                         _abuseRepository = Mvx.Resolve<IAbuseRepository>();
@@ -51,7 +51,7 @@ namespace Soltanix.Mobile.Core.ViewModels
                                 // The author view model depends on the fetched composition, so it
                                 // can only be built after the Get call succeeds.
                                 User = new Items.UserViewModel(composition.User, userRepository);
-                                UserProfile = new UserProfileViewModel(Analaytics, userRepository,
+                                UserProfile = new UserProfileViewModel(Analytics, userRepository,
                                         Mvx.Resolve<IAccountService>(), Mvx.Resolve<ISettings>());
                                 // Uses the author's id from User, so the profile must be created
                                 // after User is assigned.

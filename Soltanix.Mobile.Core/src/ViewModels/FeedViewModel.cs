@@ -32,8 +32,8 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         private bool _isLoadingMoreItems;
 
-        public FeedViewModel(IAnalytics analaytics, BasePageViewModel basePageViewModel, IBackgroundNotificationService notificationService)
-            : base(analaytics)
+        public FeedViewModel(IAnalytics analytics, BasePageViewModel basePageViewModel, IBackgroundNotificationService notificationService)
+            : base(analytics)
         {
             _notificationService = notificationService;
 
@@ -97,7 +97,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             ActiveFeedFilterType = feedFilterType;
             await LoadData();
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
         public int ActiveFilteredCompositionListIndex
@@ -130,7 +130,7 @@ namespace Soltanix.Mobile.Core.ViewModels
                 await SwitchList();
             }
 
-            Analaytics.TrackEvent("feed", "filterType", ActiveFeedFilterType.ToString());
+            Analytics.TrackEvent("feed", "filterType", ActiveFeedFilterType.ToString());
         }
 
         public FeedFilterType ActiveFeedFilterType

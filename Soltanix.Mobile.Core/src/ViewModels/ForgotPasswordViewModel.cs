@@ -20,10 +20,10 @@ namespace Soltanix.Mobile.Core.ViewModels
         private readonly ISettings _settings;
 
         public ForgotPasswordViewModel(
-            IAnalytics analaytics,
+            IAnalytics analytics,
             IAuthenticationRepository authenticationRepository,
             ISettings settings)
-            : base(analaytics)
+            : base(analytics)
         {
             // The validator comes from the MvvmCross container, so it must be registered before
             // this view model is built, or Resolve throws.
@@ -35,7 +35,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         public void Init()
         {
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
         #region Observables

@@ -11,8 +11,8 @@ namespace Soltanix.Mobile.Core.ViewModels
 {
     public class IntroViewModel : BasePageViewModel
     {
-        public IntroViewModel(IAnalytics analaytics)
-            : base(analaytics)
+        public IntroViewModel(IAnalytics analytics)
+            : base(analytics)
         {
             // Three fixed slides. Header, text and image names all come from resources, so adding
             // a slide means adding resource entries too.
@@ -61,7 +61,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             // Page views are tracked in Init, not in the constructor, so tracking follows
             // navigation.
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
     }
 }

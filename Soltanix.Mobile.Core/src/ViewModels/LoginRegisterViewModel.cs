@@ -30,8 +30,8 @@ namespace Soltanix.Mobile.Core.ViewModels
         private bool _eulaAccepted;
         private LoginRegisterState _activeState;
 
-        public LoginRegisterViewModel(IAnalytics analaytics, IAuthenticationRepository authenticationRepository, IAccountRepository accountRepository, ISettings settings, IOAuthLogin oAuthLogin)
-            : base(analaytics)
+        public LoginRegisterViewModel(IAnalytics analytics, IAuthenticationRepository authenticationRepository, IAccountRepository accountRepository, ISettings settings, IOAuthLogin oAuthLogin)
+            : base(analytics)
         {
             // The validator is resolved from the container here, not injected through the
             // constructor.
@@ -45,7 +45,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         public void Init(LoginRegisterState activeState)
         {
             ActiveState = activeState;
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
         public string Email { get { return _email; } set { SetProperty(ref _email, value, () => Email); } }

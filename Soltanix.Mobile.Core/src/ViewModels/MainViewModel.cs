@@ -42,8 +42,8 @@ namespace Soltanix.Mobile.Core.ViewModels
         private UserViewModel _userViewModel;
         private int _activeTabIndex;
 
-        public MainViewModel(IAnalytics analaytics, ISettings settings, IMvxFileStore fileStore, IAccountService accountService, IRateMyAppService rateMyApp)
-			: base(analaytics)
+        public MainViewModel(IAnalytics analytics, ISettings settings, IMvxFileStore fileStore, IAccountService accountService, IRateMyAppService rateMyApp)
+			: base(analytics)
 		{
             _accountService = accountService;
             _settings = settings;
@@ -52,23 +52,23 @@ namespace Soltanix.Mobile.Core.ViewModels
 		    _userRepository = Mvx.Resolve<IUserRepository>();
 
 			TabViewModels = new List<ShBasePageViewModel>();
-            Feed = new FeedViewModel(analaytics, this, Mvx.Resolve<IBackgroundNotificationService>());
+            Feed = new FeedViewModel(analytics, this, Mvx.Resolve<IBackgroundNotificationService>());
             TabViewModels.Add(Feed);
             // The second tab is the recorder on phones and the composer elsewhere, so either
             // Recording or Composer stays null for the life of this instance.
             if (settings.IsPhone)
             {
-                Recording = new RecordingViewModel(settings, analaytics, fileStore);
+                Recording = new RecordingViewModel(settings, analytics, fileStore);
                 TabViewModels.Add(Recording);
             }
             else
             {
-                Composer = new ComposerViewModel(analaytics, Mvx.Resolve<IComposerService>());
+                Composer = new ComposerViewModel(analytics, Mvx.Resolve<IComposerService>());
                 TabViewModels.Add(Composer);
             }
-            Wizard = new WizardTemplateChooserViewModel(analaytics, this);
+            Wizard = new WizardTemplateChooserViewModel(analytics, this);
             TabViewModels.Add(Wizard);
-			Profile = new UserProfileViewModel(analaytics, _userRepository, Mvx.Resolve<IAccountService>(), settings);
+			Profile = new UserProfileViewModel(analytics, _userRepository, Mvx.Resolve<IAccountService>(), settings);
 			TabViewModels.Add(Profile);
 
 		    _backgroundNotificationService = Mvx.Resolve<IBackgroundNotificationService>();
@@ -233,7 +233,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 			RaisePropertyChanged(() => ActiveTabViewModel);
 			RaisePropertyChanged(() => ActiveTabIndex);
 
-			this.Analaytics.TrackPageView(tab);
+			this.Analytics.TrackPageView(tab);
 
 		}
 

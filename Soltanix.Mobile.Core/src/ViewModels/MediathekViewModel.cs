@@ -28,8 +28,8 @@ namespace Soltanix.Mobile.Core.ViewModels
 
         private readonly bool Verbose = false;
 
-        public MediathekViewModel(IAnalytics analaytics)
-            : base(analaytics)
+        public MediathekViewModel(IAnalytics analytics)
+            : base(analytics)
         {
             #region Initialize Sources
 
@@ -105,7 +105,7 @@ namespace Soltanix.Mobile.Core.ViewModels
                 ActiveMediaType = mediaType;
             }
 
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
         
         #region Context Management / Switching

@@ -23,7 +23,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         private readonly INotificationSettingsRepository _notificationSettingsRepository;
         private bool _dataLoaded = false;
 
-        public NotificationSettingPageViewModel(IAnalytics analaytics, INotificationSettingsRepository notificationSettingsRepository, ISettings settings) : base(analaytics)
+        public NotificationSettingPageViewModel(IAnalytics analytics, INotificationSettingsRepository notificationSettingsRepository, ISettings settings) : base(analytics)
         {
             _notificationSettingsRepository = notificationSettingsRepository;
             _settings = settings;
@@ -56,7 +56,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             // With the page view already tracked at the end of LoadData, phones record this page
             // view twice.
             if (_settings.IsPhone)
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
         }
 
         private async Task LoadData(MailType type)
@@ -87,7 +87,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             IsLoading = false;
 
             if (_settings.IsPhone)
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
 
             // NotificationSettings has a private setter with no change notice, so this refresh is
             // what updates its bindings.

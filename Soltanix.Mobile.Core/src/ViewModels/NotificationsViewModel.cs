@@ -16,7 +16,7 @@ namespace Soltanix.Mobile.Core.ViewModels
     {
         private readonly IBackgroundNotificationService _notificationService;
 
-        public NotificationsViewModel(IAnalytics analaytics, IBackgroundNotificationService notificationService) : base(analaytics)
+        public NotificationsViewModel(IAnalytics analytics, IBackgroundNotificationService notificationService) : base(analytics)
         {
             _notificationService = notificationService;
         }
@@ -36,7 +36,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         public async Task Init()
         {
             await LoadData();
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
 

@@ -55,10 +55,10 @@ namespace Soltanix.Mobile.Core.ViewModels
 		private bool _isPlaying;
 
 		public PhoneComposerViewModel(
-			IAnalytics analaytics, 
+			IAnalytics analytics, 
 			IComposerService composerService,
 			IMvxFileStore fileStore)
-			: base(analaytics)
+			: base(analytics)
 		{
 			_composerService = composerService;
 			_compositionRepository = Mvx.Resolve<ICompositionRepository>();
@@ -127,7 +127,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 			VideoHeight = videoHeight;
 			PhoneMusic = new ObservableCollection<ContentItemViewModel>();
 			await LoadData();
-			Analaytics.TrackPageView(this);
+			Analytics.TrackPageView(this);
 		}
 
 		public bool InternetConnection
@@ -152,7 +152,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 						_soundPreviewService.Stop();
 					}
 					RaisePropertyChanged(() => SoundSelectorVisible);
-					Analaytics.TrackEvent("phoneComposer", "soundSelector", value ? "show" : "hide");
+					Analytics.TrackEvent("phoneComposer", "soundSelector", value ? "show" : "hide");
 				}
 			}
 		}
@@ -169,7 +169,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 						_soundPreviewService.Stop();
 					}
 					SetProperty(ref _speechSelectorVisible, value, () => SpeechSelectorVisible);
-					Analaytics.TrackEvent("phoneComposer", "speechSelector", value ? "show" : "hide");
+					Analytics.TrackEvent("phoneComposer", "speechSelector", value ? "show" : "hide");
 				}
 			}
 		}
@@ -250,7 +250,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 				{
 					_muteAudioTracks = value;
 					RaisePropertyChanged(() => MuteAudioTracks);
-					Analaytics.TrackEvent("phoneComposer", "muteVideo", value.ToString());
+					Analytics.TrackEvent("phoneComposer", "muteVideo", value.ToString());
 				}
 			}
 		}
@@ -295,7 +295,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 					_soundItem = value;
 					RaisePropertyChanged(() => SoundItem);
 					RaisePropertyChanged(() => HasSound);
-					Analaytics.TrackEvent("phoneComposer", "soundItem", value == null ? string.Empty : value.Title,
+					Analytics.TrackEvent("phoneComposer", "soundItem", value == null ? string.Empty : value.Title,
 						value == null ? 0L : (long)Math.Round(value.Duration));
 				}
 			}
@@ -323,7 +323,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 				}
 				RaisePropertyChanged(() => SpeechItem);
 				RaisePropertyChanged(() => HasSpeech);
-				Analaytics.TrackEvent("phoneComposer", "speechItem", value == null ? string.Empty : value.Title,
+				Analytics.TrackEvent("phoneComposer", "speechItem", value == null ? string.Empty : value.Title,
 					value == null ? 0L : (long)Math.Round(value.Duration));
 			}
 		}

@@ -37,7 +37,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             try
             {
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
             }
             catch (Exception)
             {

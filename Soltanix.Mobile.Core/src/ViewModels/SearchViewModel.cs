@@ -55,7 +55,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             SearchTerm = searchTerm;
             await LoadData();
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
         public override async Task LoadData()

@@ -30,9 +30,9 @@ namespace Soltanix.Mobile.Core.ViewModels
         private readonly IContactRepository _contactRepository;
         private readonly IUserInteraction _userInteraction;
 
-        public SettingsViewModel(IAnalytics analaytics, IAccountService accountService, ISettings settings) : base(analaytics)
+        public SettingsViewModel(IAnalytics analytics, IAccountService accountService, ISettings settings) : base(analytics)
         {
-            _analytics = analaytics;
+            _analytics = analytics;
             _accountService = accountService;
             _settings = settings;
             // These two services are resolved from the container here instead of being passed in
@@ -106,7 +106,7 @@ namespace Soltanix.Mobile.Core.ViewModels
         public async Task Init()
         {
             await LoadData();          
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
         public async Task LoadData()
@@ -190,7 +190,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             }
             
             RaisePropertyChanged(() => ActivePage);
-            Analaytics.TrackPageView(value as MvxViewModel);
+            Analytics.TrackPageView(value as MvxViewModel);
         }
 
         public ISettingsViewModel ActivePage
@@ -301,7 +301,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             _settings.Token = string.Empty;
             var push = Mvx.Resolve<IPushNotificationService>();
             push.UnRegisterPushNotifications();
-            Analaytics.TrackEvent("settings", "logout", "logout", 0);
+            Analytics.TrackEvent("settings", "logout", "logout", 0);
             ShowViewModel<LoginRegisterViewModel>();
         }
 

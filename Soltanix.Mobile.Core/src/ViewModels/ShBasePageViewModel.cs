@@ -10,7 +10,7 @@ namespace Soltanix.Mobile.Core.ViewModels
     /// </summary>
     public abstract class ShBasePageViewModel : BasePageViewModel, ILoadData
     {
-        protected ShBasePageViewModel(IAnalytics analaytics) : base(analaytics)
+        protected ShBasePageViewModel(IAnalytics analytics) : base(analytics)
         {
         }
 

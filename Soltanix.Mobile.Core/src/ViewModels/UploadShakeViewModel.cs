@@ -54,8 +54,8 @@ namespace Soltanix.Mobile.Core.ViewModels
         private ShareModel _shareModel;
         #endregion
 
-        public UploadShakeViewModel(IAnalytics analaytics)
-            : base(analaytics)
+        public UploadShakeViewModel(IAnalytics analytics)
+            : base(analytics)
         {
             _settings = Mvx.Resolve<ISettings>();
             _fileStore = Mvx.Resolve<IMvxFileStore>();
@@ -131,7 +131,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             }
 
             // Track view
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
         public bool InternetConnection

@@ -42,23 +42,23 @@ namespace Soltanix.Mobile.Core.ViewModels
 		private bool _isRefreshingItems;
 
 		public UserProfileViewModel(
-			IAnalytics analaytics,
+			IAnalytics analytics,
             IUserRepository userRepository,
             IAccountService accountService,
             ISettings settings
-            ) : base(analaytics)
+            ) : base(analytics)
         {
             _settings = settings;
             _userRepository = userRepository;
 			_accountService = accountService;
 			_compositionRepository = Mvx.Resolve<ICompositionRepository>();
-			_analytics = analaytics;
+			_analytics = analytics;
 
 			// The three tabs start with empty collections so they can be bound before the profile
 			// loads. Profile's setter replaces them later.
-			CompositionsViewModel = new CompositionListViewModel (analaytics, new ObservableCollection<CompositionViewModel> ());
-			FollowerViewModel = new UserListViewModel (analaytics, new ObservableCollection<UserViewModel> ());
-			FollowingViewModel = new UserListViewModel (analaytics, new ObservableCollection<UserViewModel> ());
+			CompositionsViewModel = new CompositionListViewModel (analytics, new ObservableCollection<CompositionViewModel> ());
+			FollowerViewModel = new UserListViewModel (analytics, new ObservableCollection<UserViewModel> ());
+			FollowingViewModel = new UserListViewModel (analytics, new ObservableCollection<UserViewModel> ());
 
 			// The order in this list is the tab order: creations, followers, following.
 			TabViewModels = new List<Common.Core.ViewModels.BaseViewModel> ();
@@ -239,7 +239,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 		{
 			_profileId = profileId;
 			await LoadData ();
-			Analaytics.TrackPageView (this);
+			Analytics.TrackPageView (this);
 		}
 
 		public async Task LoadMoreData()

@@ -18,8 +18,8 @@ namespace Soltanix.Mobile.Core.ViewModels
     {
         #region Constructors and Destructor
 
-        public WizardImageChooserViewModel(IAnalytics analaytics)
-            : base(analaytics)
+        public WizardImageChooserViewModel(IAnalytics analytics)
+            : base(analytics)
         {
             _composerService = Mvx.Resolve<IComposerService>();
         }
@@ -54,7 +54,7 @@ namespace Soltanix.Mobile.Core.ViewModels
             ItemId = id;
             await LoadData();
 
-            Analaytics.TrackPageView(this);
+            Analytics.TrackPageView(this);
         }
 
 

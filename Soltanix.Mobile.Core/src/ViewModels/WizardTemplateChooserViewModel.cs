@@ -29,9 +29,9 @@ namespace Soltanix.Mobile.Core.ViewModels
         /// Repositories come from the Mvx container, while the page view model is passed in and
         /// shared by every CompositionViewModel this class creates.
         /// </summary>
-        public WizardTemplateChooserViewModel(IAnalytics analaytics,
+        public WizardTemplateChooserViewModel(IAnalytics analytics,
                                               BasePageViewModel basePageViewModel)
-            : base(analaytics)
+            : base(analytics)
         {
             _compositionRepository = Mvx.Resolve<ICompositionRepository>();
             _commentRepository = Mvx.Resolve<ICommentRepository>();

@@ -30,8 +30,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
         private Account _account;
 
-        public AccountViewModel(IAnalytics analaytics, ISettings settings, IAccountService accountService,
-            IMvxMessenger messenger) : base(analaytics)
+        public AccountViewModel(IAnalytics analytics, ISettings settings, IAccountService accountService,
+            IMvxMessenger messenger) : base(analytics)
         {
             _settings = settings;
             _accountService = accountService;
@@ -50,7 +50,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
             if (_settings.IsPhone)
             {
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
             }
         }
 
@@ -78,7 +78,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
             // tracked twice.
             if (_settings.IsPhone)
             {
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
             }
         }
 

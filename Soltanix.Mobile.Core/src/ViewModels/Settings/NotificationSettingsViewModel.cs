@@ -19,7 +19,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
         private readonly ISettings _settings;
         private readonly INotificationSettingsRepository _notificationSettingsRepository;
 
-        public NotificationSettingsViewModel(IAnalytics analaytics, INotificationSettingsRepository notificationSettingsRepository, ISettings settings) : base(analaytics)
+        public NotificationSettingsViewModel(IAnalytics analytics, INotificationSettingsRepository notificationSettingsRepository, ISettings settings) : base(analytics)
         {
             _notificationSettingsRepository = notificationSettingsRepository;
             _settings = settings;
@@ -33,7 +33,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
             if (_settings.IsPhone)
             {
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
             if (_settings.IsPhone)
             {
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
             }
 
             RaiseAllPropertiesChanged();

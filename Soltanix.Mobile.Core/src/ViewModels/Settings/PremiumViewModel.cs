@@ -31,8 +31,8 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
         private InAppPurchase _inAppPurchaseItem;
         private string _somethingWentWrong;
 
-        public PremiumViewModel(IAnalytics analaytics, IAccountService accountService)
-            : base(analaytics)
+        public PremiumViewModel(IAnalytics analytics, IAccountService accountService)
+            : base(analytics)
         {
             _accountService = accountService;
             _inAppPurchase = Mvx.Resolve<IInAppPurchase>();
@@ -48,7 +48,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
             // Page views are tracked here only on phones.
             if (_settings.IsPhone)
             {
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
             }
         }
 
@@ -281,7 +281,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
                 try
                 {
                     await _inAppPurchaseRepository.Post(InAppPurchaseItem);
-                    Analaytics.TrackTransaction(SoltanixNonRenewableSubscriptionItem, InAppPurchaseItem.TransactionId);
+                    Analytics.TrackTransaction(SoltanixNonRenewableSubscriptionItem, InAppPurchaseItem.TransactionId);
                     await _accountService.Load();
                     _account = _accountService.Account;
                 }
@@ -336,7 +336,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
                     var pushNotificationService = Mvx.Resolve<IPushNotificationService>();
                     pushNotificationService.UnRegisterPushNotifications();
 
-                    Analaytics.TrackEvent("settings", "logout", "restore logout");
+                    Analytics.TrackEvent("settings", "logout", "restore logout");
                     ShowViewModel<LoginRegisterViewModel>();
                 }
             }

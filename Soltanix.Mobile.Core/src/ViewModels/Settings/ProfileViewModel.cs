@@ -27,7 +27,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
     {
         #region Constructors and Destructors
 
-        public ProfileViewModel(IAnalytics analaytics, IUserRepository userRepository, IAccountService accountService, ISettings settings) : base(analaytics)
+        public ProfileViewModel(IAnalytics analytics, IUserRepository userRepository, IAccountService accountService, ISettings settings) : base(analytics)
         {
             _userRepository = userRepository;
             _accountService = accountService;
@@ -51,7 +51,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
             if (_settings.IsPhone)
             {
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
             }
         }
 

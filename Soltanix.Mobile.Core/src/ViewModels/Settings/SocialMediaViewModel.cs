@@ -23,9 +23,9 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
         private Account _account;
         private ISettings _settings;
 
-        public SocialMediaViewModel(IAnalytics analaytics, 
+        public SocialMediaViewModel(IAnalytics analytics, 
                                     IAccountService accountService, 
-                                    ISettings settings) : base(analaytics)
+                                    ISettings settings) : base(analytics)
         {
             _accountService = accountService;
             _settings = settings;
@@ -39,7 +39,7 @@ namespace Soltanix.Mobile.Core.ViewModels.Settings
 
             if (_settings.IsPhone)
             {
-                Analaytics.TrackPageView(this);
+                Analytics.TrackPageView(this);
             }
         }
 
