@@ -497,7 +497,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 		{
 			// Speech is regenerated unless an item exists and text, voice, pitch and rate all
 			// equal the values from the last generation.
-			if (SpeechItem != null && !(_oldText != SpeechText)
+			if (SpeechItem != null && _oldText == SpeechText
 				&& _oldVoiceType == Voice.VoiceType
 				&& _oldVoicePitch == VoicePitch
 				&& _oldVoiceRate == VoiceRate)
@@ -533,7 +533,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 		private async void SpeechAddItem()
 		{
-			if (SpeechItem != null && !(_oldText != SpeechText)
+			if (SpeechItem != null && _oldText == SpeechText
 				&& _oldVoiceType == Voice.VoiceType
 				&& _oldVoicePitch == VoicePitch
 				&& _oldVoiceRate == VoiceRate)
