@@ -186,7 +186,6 @@ namespace Soltanix.Mobile.Core.ViewModels
         {
             IsLoadingMoreItems = true;
             await ActiveFilteredCompositionList.LoadMoreData();
-            var list = new List<CompositionViewModel>();
 
             if (ActiveFilteredCompositionList.Compositions == null)
             {
@@ -198,7 +197,6 @@ namespace Soltanix.Mobile.Core.ViewModels
             {
                 if (CurrentCompositionList.FirstOrDefault(shown => composition.Item.Id == shown.Item.Id) == null)
                 {
-                    list.Add(composition);
                     CurrentCompositionList.Add(composition);
                 }
             }
