@@ -97,16 +97,7 @@ namespace Soltanix.Mobile.Core.Data
             request.Content = new StringContent(data, Encoding.UTF8, "application/json");
 
             // If sending throws, the exception goes on to the caller, as for the other requests.
-            HttpResponseMessage result = null;
-
-            try
-            {
-                result = await client.SendAsync(request);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            HttpResponseMessage result = await client.SendAsync(request);
 
             return CheckResult(result);
         }
