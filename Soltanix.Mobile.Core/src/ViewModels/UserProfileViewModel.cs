@@ -313,7 +313,7 @@ namespace Soltanix.Mobile.Core.ViewModels
 
 			_compositions.Clear();
 
-			if (compositions == null || compositions.Count == 0) {
+			if (compositions.Count == 0) {
 				_canLoadMore = false;
 			} else {
 				foreach (var composition in compositions) {
